@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Condition that checks the distance from an AI transform to a certain layer in a specified direction.
+/// </summary>
+public class DownDistanceCondition : DirectionDistanceCondition
+{
+    [HideInInspector]
+    protected override Direction direction => Direction.Down;
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class QuitGameComponent : MonoBehaviour
+{
+    public void QuitGame()
+    {
+        Application.Quit();
+    }
+}

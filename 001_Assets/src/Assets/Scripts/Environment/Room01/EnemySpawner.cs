@@ -1,0 +1,31 @@
+using System;
+using Lightbug.CharacterControllerPro.Implementation;
+using ObservableCollections;
+using R3;
+using R3.Triggers;
+using UnityEngine;
+using VContainer;
+using VContainer.Unity;
+
+public class EnemySpawner : MonoBehaviour
+{
+    [Inject] public IObjectResolver ObjectResolver;
+    [SerializeField] private GameObject enemyPrefab;
+
+    public ObservableList<PlayableCharacterController> enemies = new();
+    
+    public void SpawnEnemy()
+    {
+        var obj = ObjectResolver.Instantiate(enemyPrefab, transform.position, Quaternion.identity);
+        var controller = obj.GetComponentInChildren<PlayableCharacterController>();
+        enemies.Add(controller);
+        controller.StateMachine.CurrentState
+            .Where(state => state == CharacterState.Dead || state == CharacterState.InstantDeath)
+            .AsUnitObservable()
+            .Merge(obj.OnDestroyAsObservable())
+            .Subscribe(_ =>
+            {
+                enemies.Remove(controller);
+            }).AddTo(this);
+    }
+}

@@ -1,0 +1,8 @@
+using VContainer;
+
+public class BlackSceneLifetimeScope : SceneLifetimeScope
+{
+    protected override void Config(IContainerBuilder builder)
+    {
+    }
+}

@@ -1,0 +1,7 @@
+using Cysharp.Threading.Tasks;
+using UnityEngine;
+using VContainer;
+
+public class BlackSceneManager : SceneManagerBase
+{
+}

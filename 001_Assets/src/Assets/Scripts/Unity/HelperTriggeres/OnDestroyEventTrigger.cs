@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public class OnDestroyEventTrigger : MonoBehaviour
+{
+    [SerializeField]
+    private UnityEvent @event;
+    private void OnDestroy()
+    {
+        @event.Invoke();
+    }
+}

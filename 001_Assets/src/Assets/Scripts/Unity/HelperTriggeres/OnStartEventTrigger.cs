@@ -1,0 +1,12 @@
+using UnityEngine;
+using UnityEngine.Events;
+
+public class OnStartEventTrigger : MonoBehaviour
+{
+    [SerializeField]
+    private UnityEvent @event;
+    private void Start()
+    {
+        @event.Invoke();
+    }
+}

@@ -1,0 +1,28 @@
+using R3;
+using UnityEngine;
+using UnityEngine.Events;
+
+public class TriggerLogic : MonoBehaviour
+{
+    [SerializeField]
+    private UnityEvent @event;
+    [SerializeField]
+    private float delaySeconds;
+
+    [Header("End Event")]
+    public UnityEvent onEventEnd;
+
+    private void OnEnable()
+    {
+        Observable.Timer(System.TimeSpan.FromSeconds(delaySeconds))
+        .Subscribe(_ =>
+                    {
+                        @event.Invoke();
+                    }).AddTo(this);
+    }
+
+    public void OnEventEnd()
+    {
+        onEventEnd?.Invoke();
+    }
+}

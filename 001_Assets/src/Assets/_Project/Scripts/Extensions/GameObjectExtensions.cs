@@ -1,0 +1,37 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+public static class GameObjectExtensions
+{
+    public static string GetFullName(this GameObject gameObject)
+    {
+        var name = gameObject.name;
+        var parent = gameObject.transform.parent;
+        while (parent != null)
+        {
+            name = parent.name + "/" + name;
+            parent = parent.parent;
+        }
+
+        return name;
+    }
+
+    public static List<GameObject> GetChildrenWithLayer(this GameObject root, int layer)
+    {
+        var results = new List<GameObject>();
+        CollectChildrenWithLayer(root.transform, layer, results);
+        return results;
+    }
+
+    private static void CollectChildrenWithLayer(Transform parent, int envLayer, List<GameObject> results)
+    {
+        foreach (Transform child in parent)
+        {
+            if (child.gameObject.layer == envLayer)
+            {
+                results.Add(child.gameObject);
+            }
+            CollectChildrenWithLayer(child, envLayer, results);
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class UrlOpenComponent : MonoBehaviour
+{
+    public string url;
+
+    public void OpenUrl()
+    {
+        Application.OpenURL(url);
+    }
+}

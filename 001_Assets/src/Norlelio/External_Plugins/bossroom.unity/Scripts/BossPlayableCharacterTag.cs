@@ -1,0 +1,7 @@
+using Lightbug.CharacterControllerPro.Implementation;
+using UnityEngine;
+
+public class BossPlayableCharacterTag : MonoBehaviour
+{
+    public PlayableCharacterController playableCharacterController;
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+using VContainer;
+
+public class telporttoboss : MonoBehaviour
+{
+    public Vector3 targetPosition;
+
+    [Inject] private MainCharacterPlayableCharacterController mainCharacterPlayableCharacterController;
+    public void Teleport()
+    {
+        mainCharacterPlayableCharacterController.PlayableCharacterController.CharacterTeleport.Teleport(targetPosition);
+    }
+}

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+[System.Serializable]
+public class TeleportPoints : List<TeleportPoint>
+{
+    public TeleportPoints(TeleportPoint[] points) : base(points)
+    {
+    }
+}

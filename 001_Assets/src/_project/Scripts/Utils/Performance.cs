@@ -1,0 +1,18 @@
+using System;
+
+namespace Utils
+{
+    public static class Performance
+    {
+        public static void Measure(Action action, string label = null)
+        {
+            action();
+        }
+
+        public static T Measure<T>(Func<T> func, string label = null)
+        {
+            T result = func();
+            return result;
+        }
+    }
+}

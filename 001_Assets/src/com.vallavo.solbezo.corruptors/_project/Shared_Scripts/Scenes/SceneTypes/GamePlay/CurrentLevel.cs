@@ -1,0 +1,5 @@
+using R3;
+
+public class CurrentLevel : ReactiveProperty<SceneName>
+{
+}

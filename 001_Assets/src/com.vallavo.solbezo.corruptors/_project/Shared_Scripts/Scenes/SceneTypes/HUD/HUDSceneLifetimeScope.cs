@@ -1,0 +1,9 @@
+using VContainer;
+
+public class HUDSceneLifetimeScope : SceneLifetimeScope
+{
+    protected override void Config(IContainerBuilder builder)
+    {
+
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+[Serializable]
+public class StickInputMap
+{
+    public Stick stick;
+    public StickDirection stickDirection;
+}

@@ -1,0 +1,9 @@
+using System;
+
+[Serializable]
+public enum CustomGamepadButton
+{
+    None = 0,
+
+    PlayStationTouchpadButton = 1,
+}

@@ -1,0 +1,5 @@
+public enum JoystickInputType
+{
+    Button,
+    Stick
+}

@@ -1,0 +1,5 @@
+public enum Stick
+{
+    Left,
+    Right
+}

@@ -1,0 +1,5 @@
+public enum ActionButtonState
+{
+    Up,
+    Down
+}

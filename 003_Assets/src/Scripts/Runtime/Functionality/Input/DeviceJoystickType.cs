@@ -1,0 +1,9 @@
+/// <summary>
+///     Represents the type of joystick currently in use.
+/// </summary>
+public enum DeviceJoystickType
+{
+    PlayStation,
+    Xbox,
+    Switch
+}

@@ -1,0 +1,7 @@
+using System;
+[Serializable]
+public enum InputType
+{
+    Keyboard = 0,
+    Joystick = 1,
+}

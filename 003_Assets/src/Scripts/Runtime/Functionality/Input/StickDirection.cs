@@ -1,0 +1,7 @@
+public enum StickDirection
+{
+    Up,
+    Down,
+    Left,
+    Right
+}

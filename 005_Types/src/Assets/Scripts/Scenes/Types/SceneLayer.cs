@@ -1,0 +1,5 @@
+public enum SceneLayer
+{
+    None   = 0,
+    Level  = 1
+}

@@ -1,0 +1,7 @@
+public static class SceneLayerExtensions
+{
+    public static bool IsStackable( this SceneLayer sceneLayer )
+    {
+        return sceneLayer != SceneLayer.Level;
+    }
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "DefaultSceneSO", menuName = "ScriptableObjects/Scene/DefaultSceneSO")]
+public class DefaultSceneSO : ScriptableObject {
+    public SceneName defaultSceneName;
+}
