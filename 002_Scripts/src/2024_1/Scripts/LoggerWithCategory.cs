@@ -52,6 +52,6 @@ public class LoggerWithCategory : ILogger
 
     public void LogException(System.Exception exception)
     {
-        _Logger.LogException(exception, _Logger.LogCategory.Other, true);
+        _Logger.LogException(exception, category, writeToConsole);
     }
 }

@@ -12,7 +12,10 @@ public static class _Logger
         Other,
         Performance,
         InputDeviceManager,
-        Character
+        Character,
+        General,
+        DefaultLog,
+        INPUT
     }
 
     public static string FileName { get; set; } = Path.Combine(Application.persistentDataPath, "log.txt");

@@ -1,0 +1,7 @@
+// The program's start: plays Unity's part for the game's scripts (see README).
+public static class Program
+{
+    public static void Main(string[] args)
+    {
+    }
+}
