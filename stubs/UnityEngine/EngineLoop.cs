@@ -1,5 +1,6 @@
 // Stand-in for Unity's player loop: runs frames of simulated time (1/60 s each) for the host and the tests.
 using System;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -96,5 +97,27 @@ namespace UnityEngine
                 if (a != null && a.loadType == loadType) m.Invoke(null, null);
             }
         }
+    }
+}
+
+namespace UnityEngine
+{
+    public static partial class EngineLoop
+    {
+        /// <summary>For the tests: destroys every object, drops pending timers and scenes, and sets timeScale back to 1.</summary>
+        public static void ResetWorld()
+        {
+            foreach (var go in GameObject.AllGameObjects.ToArray())
+                if (go && go.transform.parent == null) Object.DestroyImmediate(go);
+            GameObject.AllGameObjects.Clear();
+            Object.FlushDestroyed();
+            _timers.Clear();
+            SceneManagement.SceneManager.ResetScenes();
+            Time.timeScale = 1f;
+            WorldReset?.Invoke();
+        }
+
+        /// <summary>Raised by ResetWorld so other stand-ins drop their state too.</summary>
+        public static event Action WorldReset;
     }
 }

@@ -69,3 +69,17 @@ namespace UnityEngine.SceneManagement
         public static void MoveGameObjectToScene(GameObject go, Scene scene) => go.MoveToScene(scene.Data);
     }
 }
+
+namespace UnityEngine.SceneManagement
+{
+    public static partial class SceneManager
+    {
+        internal static void ResetScenes()
+        {
+            Loaded.Clear();
+            _active = null;
+            _dontDestroy = null;
+            Loading = null;
+        }
+    }
+}
