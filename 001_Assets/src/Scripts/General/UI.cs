@@ -1,15 +1,12 @@
 using System;
 using DG.Tweening;
 using DG.Tweening.Core;
-using Lofelt.NiceVibrations;
 using Spine;
-using Spine.Unity;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Serialization;
 using UnityEngine.UI;
 
-using Animation = Spine.Animation;
 using Slot = Spine.Slot;
 
 public static class UI
@@ -88,17 +85,17 @@ public static class UI
         return TweenFloat(() => canvasGroup.alpha, x => canvasGroup.alpha = x, settings, link, instant);
     }
 
-    public static Tween FadeIn(CanvasGroup canvasGroup, FadeInTweenSettings settings, GameObject link, bool instant)
+    public static Tween FadeIn(this CanvasGroup canvasGroup, FadeInTweenSettings settings, GameObject link, bool instant = false)
     {
         return FloatTween(canvasGroup, settings, link, instant);
     }
 
-    public static Tween FadeOut(CanvasGroup canvasGroup, FadeOutTweenSettings settings, GameObject link, bool instant)
+    public static Tween FadeOut(this CanvasGroup canvasGroup, FadeOutTweenSettings settings, GameObject link, bool instant = false)
     {
         return FloatTween(canvasGroup, settings, link, instant);
     }
 
-    public static Tween FadeInOut(CanvasGroup canvasGroup, FadeInOutTween fadeTween, GameObject link, bool instant)
+    public static Tween FadeInOut(this CanvasGroup canvasGroup, FadeInOutTween fadeTween, GameObject link, bool instant)
     {
         return DOTween.Sequence()
             .Append(FadeIn(canvasGroup, fadeTween.@in, link, instant))
@@ -168,7 +165,7 @@ public static class UI
     }
 
     public static Tween Fade(Material material, FloatTweenSettings settings, GameObject link, string alphaPropertyName,
-        bool instant)
+        bool instant = false)
     {
         return TweenFloat(() => material.GetFloat(alphaPropertyName),
             x => { material.SetFloat(alphaPropertyName, x); }, settings, link, instant);

@@ -1,0 +1,49 @@
+// Stand-in for UnityEngine's Renderer, MeshRenderer, Material and MaterialPropertyBlock: nothing is drawn, values are kept.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Material : Object
+    {
+        readonly Dictionary<string, float> _floats;
+        public Color color { get; set; } = Color.white;
+
+        public Material(string name = "Material") { this.name = name; _floats = new Dictionary<string, float>(); }
+        public Material(Material source) { name = source.name; color = source.color; _floats = new Dictionary<string, float>(source._floats); }
+
+        public float GetFloat(string property) => _floats.TryGetValue(property, out var v) ? v : 0f;
+        public void SetFloat(string property, float value) => _floats[property] = value;
+        public bool HasProperty(string property) => _floats.ContainsKey(property) || property == "_Color";
+    }
+
+    public sealed class MaterialPropertyBlock
+    {
+        readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
+        public float GetFloat(string property) => _floats.TryGetValue(property, out var v) ? v : 0f;
+        public void SetFloat(string property, float value) => _floats[property] = value;
+        public bool isEmpty => _floats.Count == 0;
+        public void Clear() => _floats.Clear();
+        internal void CopyTo(MaterialPropertyBlock other) { other._floats.Clear(); foreach (var kv in _floats) other._floats[kv.Key] = kv.Value; }
+    }
+
+    public class Renderer : Component
+    {
+        Material _shared = new Material();
+        bool _instanced;
+        readonly MaterialPropertyBlock _block = new MaterialPropertyBlock();
+
+        public bool enabled { get; set; } = true;
+        public Material sharedMaterial { get => _shared; set { _shared = value; _instanced = false; } }
+        /// <summary>As Unity: the first read gives this renderer its own copy of the shared material.</summary>
+        public Material material
+        {
+            get { if (!_instanced && _shared != null) { _shared = new Material(_shared); _instanced = true; } return _shared; }
+            set { _shared = value; _instanced = true; }
+        }
+
+        public void GetPropertyBlock(MaterialPropertyBlock properties) => _block.CopyTo(properties);
+        public void SetPropertyBlock(MaterialPropertyBlock properties) => properties.CopyTo(_block);
+    }
+
+    public class MeshRenderer : Renderer { }
+}
