@@ -74,7 +74,7 @@ namespace DG.Tweening
             }
             float full = FullDuration;
             elapsed = Math.Min(time, full);
-            bool end = elapsed >= full;
+            bool end = elapsed >= full - 1e-5f; // frame times summed in floats fall a hair short
             int loop; float t;
             if (duration <= 0f) { loop = Math.Max(0, (loops < 0 ? 1 : loops) - 1); t = 0f; end = true; }
             else if (end) { loop = loops - 1; t = duration; }
