@@ -1,5 +1,4 @@
 using System;
-using Norlelio.ScriptableObjects;
 
 public interface IActionMap<TAction> where TAction : Enum
 {

@@ -115,7 +115,7 @@ public class InputGamepadSpriteMapSO : ScriptableObject
         switch (button)
         {
             case CustomGamepadButton.None: return -1;
-            case CustomGamepadButton.BottomActionButton: return 0;
+            case CustomGamepadButton.PlayStationTouchpadButton: return 0;
             default: return -1;
         }
     }

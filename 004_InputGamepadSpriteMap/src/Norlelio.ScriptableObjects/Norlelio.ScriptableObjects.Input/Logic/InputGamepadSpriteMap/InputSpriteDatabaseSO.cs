@@ -29,7 +29,7 @@ public class InputSpriteDatabaseSO : ScriptableObject
             case InputType.Keyboard:
                 return GetKeyboardSprite(text, group, inputKeyboardMapper);
 
-            case InputType.ControllerOrJoystick:
+            case InputType.Joystick:
                 return GetGamepadSprite(text, group, watcher, inputJoystickMapper);
 
             default:

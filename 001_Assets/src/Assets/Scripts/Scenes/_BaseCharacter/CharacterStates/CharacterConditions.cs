@@ -45,7 +45,7 @@ public class CharacterConditions
         Math.Sign(Data.HorizontalMovementInput.Value) != 0 && !(Data.variables.attacksUnlocked.Value < 1);
 
     public bool WallGripFallDown =>
-        Data.input[GamePlayAction.Down].CurrentValue == ActionButtonState.Pressed &&
+        Data.input[GamePlayAction.Down].CurrentValue == ActionButtonState.Down &&
         Data.variables.attackInterruptible.Value;
 
     public bool JumpAfterAttack => Jump && Data.variables.attackInterruptible.Value;
@@ -55,7 +55,7 @@ public class CharacterConditions
     public bool AirDashUnlocked => Data.variables.airDashUnlocked.Value;
     public bool IsUpInputActionDown => Data.input[GamePlayAction.Up].IsDown();
 
-    public bool AttackDown => Data.input[GamePlayAction.Primary].IsDown();
+    public bool AttackDown => Data.input[GamePlayAction.PrimaryAttack].IsDown();
 
     public bool AttackHeld => Data.variables.attackHeld.Value;
 
@@ -73,7 +73,7 @@ public class CharacterConditions
     public bool AttackInterruptibleWithoutIgnore => Data.variables.attackInterruptible.Value;
 
     public bool StartHealing => Data.energyComponent.EnoughEnergyForHeal && !Data.healthComponent.IsHealthFull;
-    public bool HealingIsPressed => Data.input[GamePlayAction.Heal].CurrentValue == ActionButtonState.Pressed;
+    public bool HealingIsPressed => Data.input[GamePlayAction.Heal].CurrentValue == ActionButtonState.Down;
     public bool IsGrounded => Data.variables.isGrounded.Value;
     public bool HealingCompound => StartHealing && HealingIsPressed && IsGrounded;
 }

@@ -517,7 +517,7 @@ public partial class PlayableCharacterController : CharacterStateData
             .Where(_ => variables.isJumpInputEnabled.Value)
             .Select(_ => CharacterEvent.StopJump);
 
-        startAttackEventTrigger = input[GamePlayAction.Attack].Pressed()
+        startAttackEventTrigger = input[GamePlayAction.PrimaryAttack].Pressed()
             .Select(_ => CharacterEvent.StartAttack);
 
         startBlockEventTrigger = input[GamePlayAction.Block].Pressed()

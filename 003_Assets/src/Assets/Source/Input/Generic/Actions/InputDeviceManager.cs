@@ -13,6 +13,7 @@ public class InputDeviceManager : IInitializable, IStartable, System.IDisposable
 
     public void Initialize()
     {
+        InputSystem.onDeviceChange += DeviceChanged;
     }
 
     public void Start()
@@ -58,5 +59,6 @@ public class InputDeviceManager : IInitializable, IStartable, System.IDisposable
 
     public void Dispose()
     {
+        InputSystem.onDeviceChange -= DeviceChanged;
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Norlelio.ScriptableObjects;
 public interface IJoystickActionMap<TAction> : IActionMap<TAction> where TAction : Enum
 {
     /// <summary>Whether the action has been assigned a binding.</summary>
