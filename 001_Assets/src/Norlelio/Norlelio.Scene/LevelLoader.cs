@@ -12,8 +12,6 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using VContainer;
 using VContainer.Unity;
-using Awaitable = UnityEngine.Awaitable;
-using SPSamples.FrameworkExtensions;
 
 // ReSharper disable RedundantAssignment
 

@@ -1,5 +1,6 @@
 public enum SceneLayer
 {
     None   = 0,
-    Level  = 1
+    Level  = 1,
+    Persistent = 2
 }

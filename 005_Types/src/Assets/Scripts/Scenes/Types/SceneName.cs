@@ -40,6 +40,9 @@ public enum SceneName
     WatchTower,
     Darkwood,
     InnerTunnel,
+    _2,
+    COLOSSEUM,
+    Carppasoo_Overworld0,
     Zenrovex = 900,
     
     // System Scenes
