@@ -1,7 +1,6 @@
 using UnityEngine;
 using VContainer;
 
-[RequireComponent(typeof(CurrentViewController))]
 public class GlobalUIInputManager : MonoBehaviour
 {
 
@@ -12,6 +11,7 @@ public class GlobalUIInputManager : MonoBehaviour
     [SerializeField] private bool enableGlobalNavigationFeedback = false;
 
     [Inject] private IInput Input;
+    [Inject] private IObjectResolver _resolver;
 
     private void Start()
     {
@@ -24,17 +24,17 @@ public class GlobalUIInputManager : MonoBehaviour
 
         if (enableGlobalConfirmInput && GetComponent<GlobalConfirmInputHandler>() == null)
         {
-            gameObject.AddComponent<GlobalConfirmInputHandler>();
+            _resolver.Inject(gameObject.AddComponent<GlobalConfirmInputHandler>());
         }
 
         if (enableGlobalCancelInput && GetComponent<GlobalCancelInputHandler>() == null)
         {
-            gameObject.AddComponent<GlobalCancelInputHandler>();
+            _resolver.Inject(gameObject.AddComponent<GlobalCancelInputHandler>());
         }
 
         if (enableGlobalDeleteInput && GetComponent<GlobalDeleteInputHandler>() == null)
         {
-            gameObject.AddComponent<GlobalDeleteInputHandler>();
+            _resolver.Inject(gameObject.AddComponent<GlobalDeleteInputHandler>());
         }
 
         if (enableGlobalNavigationFeedback && GetComponent<GlobalNavigationVisualFeedback>() == null)
