@@ -1,0 +1,6 @@
+using UnityEngine;
+
+// The localizations asset MasterSceneLifetimeScope registers.
+public class LocalizationsSO : ScriptableObject
+{
+}
