@@ -132,7 +132,7 @@ namespace DG.Tweening
         readonly Core.DOSetter<T> _setter;
         readonly Func<T, T, float, T> _lerp;
         readonly T _end;
-        readonly bool _hasFrom;
+        bool _hasFrom;
         T _start;
 
         internal TweenerCore(Core.DOGetter<T> getter, Core.DOSetter<T> setter, T end, float duration, Func<T, T, float, T> lerp, bool hasFrom = false, T from = default)
@@ -143,6 +143,8 @@ namespace DG.Tweening
         }
 
         protected override void Startup() { if (!_hasFrom) _start = _getter(); }
+
+        internal void SetFrom(T from, bool setImmediately) { _hasFrom = true; _start = from; if (setImmediately) _setter(from); }
 
         protected override void Render(int loop, float t)
         {

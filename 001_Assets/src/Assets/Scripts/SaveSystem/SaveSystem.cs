@@ -31,9 +31,9 @@ public class SaveSystem
     {
         if (!_saveData.TryGetValue(index, out var saveData))
         {
-            var injector = (SaveData a) => { ObjectResolver.Inject(a); };
+            System.Action<SaveData> injector = (SaveData a) => { ObjectResolver.Inject(a); };
 
-            var factory = () =>
+            System.Func<SaveData> factory = () =>
             {
                 var saveData = new SaveData();
                 injector(saveData);
