@@ -252,6 +252,8 @@ namespace VContainer
             {
                 foreach (var f in t.GetFields(flags).Where(f => f.IsDefined(typeof(InjectAttribute), true)))
                 {
+                    var given = parameters?.FirstOrDefault(x => x.name != null ? x.name == f.Name : x.type == f.FieldType) ?? default;
+                    if (given.name != null || given.type != null) { f.SetValue(instance, given.value); continue; }
                     if (!TryResolve(f.FieldType, out var v)) throw new VContainerException(f.FieldType, $"Failed to resolve {instance.GetType()} : No such registration of type: {f.FieldType}");
                     f.SetValue(instance, v);
                 }

@@ -10,7 +10,7 @@ using VContainer;
 using VContainer.Unity;
 using Xunit;
 
-public class InputTests : EngineTest
+public class InputTests : EngineTest, IDisposable
 {
     readonly InputKeyboardMapper keys = ScriptableObject.CreateInstance<InputKeyboardMapper>();
     readonly InputJoystickMapper pads = ScriptableObject.CreateInstance<InputJoystickMapper>();
@@ -28,6 +28,9 @@ public class InputTests : EngineTest
         Enable(keys);
         Enable(pads);
     }
+
+    // The code under test logs; leave the logger's queue empty for the next test.
+    public void Dispose() => typeof(_Logger).GetMethod("Flush", BindingFlags.Static | BindingFlags.NonPublic).Invoke(null, null);
 
     static InputJoystickGamePlayActionMap PadMap(GamePlayAction a, GamepadButton b) =>
         new InputJoystickGamePlayActionMap { action = a, inputType = JoystickInputType.Button, button = new ButtonInputMap { button = b } };
@@ -193,6 +196,7 @@ public class InputTests : EngineTest
         db.Playstation.GamePlayButtons.Add(new InputGamepadButtonSpriteMap { button = GamepadButton.South, spriteName = "ps_cross" });
         Set(db.Xbox, "joystickMapper", pads);
         Set(db.Playstation, "joystickMapper", pads);
+        Enable(db.Keyboard); Enable(db.Xbox); Enable(db.Playstation);
         string Sprite(string text) => db.GetSprite(text, input, watcher, pads, keys);
 
         Assert.Equal(KeyCode.Space, keys.Gimme1Gimme1("GamePlayActions.Jump"));
