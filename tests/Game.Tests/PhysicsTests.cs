@@ -104,4 +104,62 @@ public class PhysicsTests : EngineTest
         Frames(2);
         Assert.Equal(new[] { "enter", "exit" }, log);
     }
+
+    [Fact]
+    public void Box_overlap_and_ray_cast_components_fire_on_tagged_colliders_in_their_layers()
+    {
+        var check = Add<BoxOverlapCheck>("check");
+        var box = check.gameObject.AddComponent<BoxCollider>();
+        box.size = Vector3.one * 2;
+        Set(check, "boxCollider", box);
+        Set(check, "targetTag", "Enemy");
+        Set(check, "layerMask", (LayerMask)(1 << 8));
+        int overlaps = 0;
+        check.onOverlap.AddListener(() => overlaps++);
+        var enemy = Body("Enemy", new Vector3(1.4f, 0, 0), rigidbody: false);
+        enemy.layer = 8;
+        Assert.True(check.CheckOverlapBox());
+        enemy.layer = 0;
+        Assert.False(check.CheckOverlapBox());
+        Assert.Equal(1, overlaps);
+        check.gameObject.SetActive(false);
+
+        var ray = Add<RayCastComponent>("ray");
+        ray.transform.position = new Vector3(-5, 0, 0);
+        Set(ray, "direction", Vector3.right);
+        Set(ray, "distance", 10f);
+        Set(ray, "layerMask", (LayerMask)(-1));
+        Set(ray, "targetTag", "Enemy");
+        var hits = new List<Vector3>();
+        ray.onHit.AddListener(hits.Add);
+        Assert.True(ray.CheckRayCast());
+        Assert.Equal(0.9f, hits[0].x, 3);
+        Set(ray, "targetTag", "Player");
+        Assert.False(ray.CheckRayCast());
+        Set(ray, "distance", 3f);
+        Set(ray, "targetTag", "");
+        Assert.False(ray.CheckRayCast());
+    }
+
+    [Fact]
+    public void Sphere_query_filters_its_box_to_an_ellipsoid_and_ignores_triggers()
+    {
+        var q = Add<OverlapSphereQuery>("query");
+        q.radii = new Vector3(3, 0.5f, 0.5f);
+        var inside = Body("a", new Vector3(2.5f, 0, 0), rigidbody: false);
+        var corner = Body("b", new Vector3(2.5f, 0.9f, 0), rigidbody: false);
+        Body("trigger", Vector3.zero, rigidbody: false).GetComponent<Collider>().isTrigger = true;
+        Assert.Equal(new[] { "a", "b" }, System.Array.ConvertAll(q.Query(-1), c => c.name));
+        Set(q, "useEllipsoid", true);
+        var results = new Collider[4];
+        Assert.Equal(1, q.QueryNonAlloc(results, -1));
+        Assert.Equal("a", results[0].name);
+
+        var box = Add<OverlapBoxQuery>("box");
+        box.halfExtents = new Vector3(3, 0.1f, 0.1f);
+        box.transform.rotation = Quaternion.Euler(0, 0, 90);
+        Assert.Empty(box.Query(-1));
+        box.transform.rotation = Quaternion.identity;
+        Assert.Equal(1, box.QueryNonAlloc(results, -1));
+    }
 }
