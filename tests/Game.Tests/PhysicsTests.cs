@@ -162,4 +162,77 @@ public class PhysicsTests : EngineTest
         box.transform.rotation = Quaternion.identity;
         Assert.Equal(1, box.QueryNonAlloc(results, -1));
     }
+
+    [Fact]
+    public void Moving_platform_moves_its_body_along_the_curve_and_turns_its_object()
+    {
+        var curve = new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1));
+        MovingPlatform p;
+        using (Lifecycle.DeferWake())
+        {
+            var go = new GameObject("platform");
+            go.transform.position = new Vector3(2, -3, 0);
+            var rb = go.AddComponent<Rigidbody>();
+            p = go.AddComponent<MovingPlatform>();
+            p.pointA = new GameObject("A").transform;
+            p.pointB = new GameObject("B").transform;
+            p.pointB.position = new Vector3(2, 5, 0);
+            p.rotatingObject = new GameObject("wheel").transform;
+            p.speed = 5;
+            p.enterCurve = p.exitCurve = curve;
+            p.defaultPosition = new Vector3(0, -10, 0);
+        }
+        Frames(2);
+        Assert.Equal(new Vector3(2, 0, 0), p.transform.position);
+        Assert.False(p.GetComponent<Rigidbody>().isKinematic);
+        int entered = 0;
+        p.onEnterPlatform.AddListener(() => entered++);
+        p.OnEnterPlatform();
+        Frames(30);
+        Assert.InRange(p.transform.position.y, 1.5f, 3.5f);
+        Frames(40);
+        Assert.Equal(new Vector3(2, 5, 0), p.transform.position);
+        Assert.Equal(90f, p.rotatingObject.localEulerAngles.z, 2);
+        Assert.Equal(1, entered);
+        p.TeleportBasedOnButton(false);
+        Frames(1);
+        Assert.Equal(new Vector3(0, -10, 0), p.transform.position);
+        Assert.True(p.GetComponent<Rigidbody>().isKinematic);
+        p.OnExitPlatform();
+        Frames(80);
+        Assert.Equal(new Vector3(0, -10, 0), p.transform.position);
+    }
+
+    [Fact]
+    public void Deck_wave_explosion_and_mirrored_collider_act_on_bodies_and_colliders()
+    {
+        var deck = Add<Rigidbody>("deck").gameObject.AddComponent<DeckWave>();
+        deck.targetRigidbody.isKinematic = true;
+        deck.usePerlin = false;
+        Frames(20);
+        Assert.NotEqual(0f, Quaternion.Angle(Quaternion.identity, deck.transform.rotation));
+        deck.enabled = false;
+        Frames(2);
+        Assert.Equal(0f, Quaternion.Angle(Quaternion.identity, deck.transform.rotation), 2);
+
+        var near = Body("near", new Vector3(1, 0, 0));
+        var far = Body("far", new Vector3(-9, 0, 0));
+        var prop = Add<ExplodingProp>("prop");
+        Set(prop, "rigidbodies", new List<Rigidbody> { near.GetComponent<Rigidbody>(), far.GetComponent<Rigidbody>() });
+        Set(prop, "explosionRadius", 5f);
+        Set(prop, "explosionUpward", 0f);
+        Frames(3);
+        Assert.Equal(10f * (1 - 1 / 5f) * Time.fixedDeltaTime, near.GetComponent<Rigidbody>().velocity.x, 3);
+        Assert.True(near.transform.position.x > 1);
+        Assert.Equal(Vector3.zero, far.GetComponent<Rigidbody>().velocity);
+
+        var mirror = Add<MirrorColliderX>("mirror");
+        mirror.GetComponent<BoxCollider>().center = new Vector3(3, 1, 0);
+        mirror.GetComponent<BoxCollider>().isTrigger = true;
+        Frames(1);
+        var added = mirror.GetComponents<BoxCollider>()[1];
+        Assert.Equal(new Vector3(-3, 1, 0), added.center);
+        Assert.True(added.isTrigger);
+        Assert.Contains(added, Physics.OverlapSphere(new Vector3(-3, 1, 0), 0.1f));
+    }
 }
