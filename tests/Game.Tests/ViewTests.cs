@@ -37,15 +37,16 @@ public class ViewTests : EngineTest
 
     /// <summary>A master scope (EventSystem, CurrentViewController and what else is given) and a menu scene scope
     /// holding views A (tiles a1 above a2), B (b1) and C (c1; a DeletableView), as MainMenuSceneLifetimeScope registers them.</summary>
-    protected LifetimeScope Menu(Action<IContainerBuilder> master = null, params GameObject[] masterObjects)
+    protected LifetimeScope Menu(Action<IContainerBuilder> master = null, params Type[] onEventSystem)
     {
         events = new GameObject("EventSystem").AddComponent<EventSystem>();
+        foreach (var t in onEventSystem) events.gameObject.AddComponent(t);
         LifetimeScope root;
         using (LifetimeScope.Enqueue(b => { b.RegisterInstance(events); b.Register<CurrentViewController>(Lifetime.Singleton); master?.Invoke(b); }))
         using (Lifecycle.DeferWake())
         {
             root = new GameObject("Master").AddComponent<LifetimeScope>();
-            Set(root, "autoInjectGameObjects", new List<GameObject>(masterObjects));
+            Set(root, "autoInjectGameObjects", new List<GameObject> { events.gameObject });
         }
         current = root.Container.Resolve<CurrentViewController>();
         var list = new List<View>();
@@ -158,5 +159,56 @@ public class ViewTests : EngineTest
         background.OnPointerClick(new PointerEventData(events));
         Assert.Same(a2.gameObject, Selected);
         Assert.Equal(1, a2.clicks);
+    }
+
+    static void Tap(KeyCode key) { Input.Press(key); Frames(); Input.Release(key); Frames(); }
+
+    // Job 4: GlobalUIInputManager's handlers act on UIAction Confirm, Cancel and Delete for the current view.
+    [Fact]
+    public void Global_ui_input_confirms_cancels_deletes_and_hover_follows_the_selection()
+    {
+        var keys = ScriptableObject.CreateInstance<InputKeyboardMapper>();
+        foreach (var (a, k) in new[] { (UIAction.Confirm, KeyCode.Return), (UIAction.Cancel, KeyCode.Escape), (UIAction.Delete, KeyCode.Delete) })
+            ((List<InputKeyboardUIActionMap>)keys.UIActionMap).Add(new InputKeyboardUIActionMap { action = a, key = k });
+        var pads = ScriptableObject.CreateInstance<InputJoystickMapper>();
+        foreach (var asset in new ScriptableObject[] { keys, pads }) asset.GetType().GetMethod("OnEnable", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(asset, null);
+        var root = Menu(b =>
+        {
+            b.RegisterInstance(keys);
+            b.RegisterInstance(pads);
+            b.Register<JoystickInputManager>(Lifetime.Singleton).As<JoystickInputManager, IDisposable, IInitializable>();
+            b.Register<KeyboardInputManager>(Lifetime.Singleton).As<KeyboardInputManager, IDisposable, IInitializable>();
+            b.Register<ActionInput>(Lifetime.Singleton).As<IInput, ITickable, IPostInitializable, IDisposable>();
+        }, typeof(GlobalUIInputManager));
+        Set(events.GetComponent<GlobalUIInputManager>(), "enableGlobalNavigationFeedback", true);
+        root.Container.Resolve<IInput>().ApplyCustomSettings(InputMode.Menu.InputGroupSettings());
+        controller.PushViewInstant("A").Forget();
+        Frames(2);
+        Assert.NotNull(events.GetComponent<GlobalNavigationVisualFeedback>());
+
+        Tap(KeyCode.Return);
+        Assert.Equal(1, tiles["a1"].clicks);
+        events.SetSelectedGameObject(tiles["a2"].gameObject);
+        Frames();
+        Assert.Equal(2, tiles["a2"].enters); // the view's and the global feedback
+
+        controller.PushViewInstant("B").Forget(); // A still fades out first
+        Frames(40);
+        Tap(KeyCode.Escape);
+        Frames(70);
+        Assert.Same(views["A"], current.GetCurrentView());
+
+        int cancels = 0;
+        views["A"].OnCancelInputEvent.AddListener(() => cancels++);
+        Tap(KeyCode.Escape);
+        Frames(40);
+        Assert.Equal(1, cancels);
+        Assert.Same(views["A"], current.GetCurrentView());
+
+        Tap(KeyCode.Delete);
+        controller.PushViewInstant("C").Forget();
+        Frames(40);
+        Tap(KeyCode.Delete);
+        Assert.Equal(1, ((DeletableView)views["C"]).deletes);
     }
 }
