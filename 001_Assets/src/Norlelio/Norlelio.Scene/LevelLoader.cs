@@ -277,11 +277,7 @@ public class LevelLoader {
             return;
         }
 
-        LevelLoaderData.IsTransitioning.Value = true;
-
-        SceneManager.LoadScene(SceneName.MainMenu.Name());
-
-        LevelLoaderData.IsTransitioning.Value = false;
+        await LoadLevel(SceneName.MainMenu);
     }
 
     private static IEnumerable<SceneName> GetAllLoadedScenes() {
