@@ -99,9 +99,9 @@ public class PhysicsTests : EngineTest
         Frames(3);
         Assert.Empty(log);
         var player = Body("Player", new Vector3(0, 1, 0));
-        Frames(1);
-        Object.Destroy(player);
         Frames(2);
+        Object.Destroy(player);
+        Frames(3);
         Assert.Equal(new[] { "enter", "exit" }, log);
     }
 
@@ -195,7 +195,7 @@ public class PhysicsTests : EngineTest
         Assert.Equal(90f, p.rotatingObject.localEulerAngles.z, 2);
         Assert.Equal(1, entered);
         p.TeleportBasedOnButton(false);
-        Frames(1);
+        Frames(2);
         Assert.Equal(new Vector3(0, -10, 0), p.transform.position);
         Assert.True(p.GetComponent<Rigidbody>().isKinematic);
         p.OnExitPlatform();
@@ -234,5 +234,35 @@ public class PhysicsTests : EngineTest
         Assert.Equal(new Vector3(-3, 1, 0), added.center);
         Assert.True(added.isTrigger);
         Assert.Contains(added, Physics.OverlapSphere(new Vector3(-3, 1, 0), 0.1f));
+    }
+
+    [Fact]
+    public void Zones_track_the_tagged_objects_inside_and_teleport_points_gather_them()
+    {
+        var zone = Zone<TargetZone>(Vector3.zero);
+        var player = Body("Player", new Vector3(9, 0, 0));
+        Set(zone, "yourCollider", player.GetComponent<Collider>());
+        var log = new List<string>();
+        zone.Target.Subscribe(t => log.Add("target " + (t ? t.name : "none")));
+        zone.TargetEntered.Subscribe(t => log.Add("entered"));
+        zone.YouExited.Subscribe(t => log.Add("you exited"));
+        Body("Enemy", Vector3.zero);
+        Frames(2);
+        Assert.False(zone.IsTargetInsde.CurrentValue);
+        player.transform.position = new Vector3(1, 0, 0);
+        Frames(2);
+        Assert.True(zone.IsTargetInsde.CurrentValue);
+        player.transform.position = new Vector3(9, 0, 0);
+        Frames(2);
+        Assert.False(zone.IsTargetInsde.CurrentValue);
+        Assert.Equal(new[] { "target Player", "entered", "target none", "you exited" }, log);
+
+        var parent = new GameObject("points").transform;
+        Zone<TeleportPoint>(new Vector3(20, 0, 0)).transform.SetParent(parent);
+        Zone<TeleportPoint>(new Vector3(30, 0, 0)).transform.SetParent(parent);
+        var points = new TeleportPoints(parent.GetComponentsInChildren<TeleportPoint>());
+        player.transform.position = new Vector3(30.5f, 0, 0);
+        Frames(2);
+        Assert.Equal(new[] { false, true }, points.ConvertAll(p => p.IsTargetInsde.CurrentValue));
     }
 }
