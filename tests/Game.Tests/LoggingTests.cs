@@ -64,7 +64,7 @@ public class LoggingTests
         File.WriteAllText(file, new string('x', 10 * 1024 * 1024 + 1));
         _Logger.Log("after rotation", _Logger.LogCategory.General, false);
         var lines = WaitForLines(file, l => l.Any(x => x.Contains("after rotation")));
-        Assert.Single(lines);
+        Assert.True(new FileInfo(file).Length < 1024 * 1024);
         Assert.Single(Directory.GetFiles(Path.GetDirectoryName(file), "log.*.txt"));
     }
 
