@@ -1,4 +1,3 @@
-using System.Reflection;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -7,16 +6,6 @@ using Xunit;
 
 public class UITests : EngineTest
 {
-    static T Set<T>(T o, string field, object value)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null) { f.SetValue(o, value); return o; }
-        }
-        throw new System.MissingFieldException(field);
-    }
-
     static S Tween<S>(S s, float duration, float value, float delay = 0f, Ease ease = Ease.Linear) where S : UI.TweenSettings<float>
     {
         s.durationSeconds = duration; s.value = value; s.delaySeconds = delay; s.ease = ease;
@@ -32,7 +21,7 @@ public class UITests : EngineTest
         var group = go.AddComponent<CanvasGroup>();
         group.alpha = 0f;
         var animator = go.AddComponent<UITweenAnimator>();
-        Set(animator, "fadeInSettings", Tween(new UI.FadeInTweenSettings(), 0.5f, 1f));
+        ViewTests.Set(animator, "fadeInSettings", Tween(new UI.FadeInTweenSettings(), 0.5f, 1f));
         go.SetActive(true);
         Frames(15);
         Assert.Equal(0.5f, group.alpha, 3);

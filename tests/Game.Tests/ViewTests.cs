@@ -26,7 +26,7 @@ public class ViewTests : EngineTest
     }
 
     static object Get(object o, string f) => Field(o.GetType(), f).GetValue(o);
-    static void Set(object o, string f, object v) => Field(o.GetType(), f).SetValue(o, v);
+    internal static void Set(object o, string f, object v) => Field(o.GetType(), f).SetValue(o, v);
     static FieldInfo Field(Type t, string f) => t.GetField(f, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) ?? Field(t.BaseType, f);
 
     protected EventSystem events;
