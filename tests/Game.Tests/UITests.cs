@@ -91,6 +91,26 @@ public class UITests : EngineTest
         Assert.InRange(Mathf.DeltaAngle(0f, target.localEulerAngles.z), 0f, 1f);
     }
 
+    [Fact]
+    public void Distortion_hide_kills_the_show_tweens_and_deactivates_at_the_end()
+    {
+        var ui = Add<DistortionUI>();
+        var material = new Material();
+        ViewTests.Set(ui, "material", material);
+        ViewTests.Set(ui, "fadeTweenSettings", new UI.FadeInOutTween { @in = Tween(new UI.FadeInTweenSettings(), 2f, 1f), @out = Tween(new UI.FadeOutTweenSettings(), 0.5f, 0f) });
+        ui.Show();
+        Frames(30);
+        Assert.Equal(0.25f, material.GetFloat("_Alpha"), 3);
+        Assert.Equal(1.44f, material.GetFloat("_Squircle"), 2);
+        ui.Hide();
+        Frames(15);
+        Assert.Equal(0.125f, material.GetFloat("_Alpha"), 3);
+        Frames(40);
+        Assert.Equal(1000f, material.GetFloat("_Squircle"), 2);
+        Assert.Equal(0f, material.GetFloat("_Alpha"));
+        Assert.False(ui.gameObject.activeSelf);
+    }
+
     static Button Tile(string name, float x, float y)
     {
         var b = new GameObject(name, typeof(RectTransform)).AddComponent<Button>();
