@@ -14,6 +14,7 @@ public class LoggingTests
     {
         var dir = Path.Combine(Path.GetTempPath(), "logtests-" + Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(dir);
+        typeof(_Logger).GetMethod("Flush", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null); // earlier tests' lines go to their own file
         return _Logger.FileName = Path.Combine(dir, "log.txt");
     }
 

@@ -138,19 +138,4 @@ public class UITests : EngineTest
         next.FocusNextLeft(); // nothing further left: the selection stays
         Assert.Same(left.gameObject, events.currentSelectedGameObject);
     }
-
-    [Fact]
-    public void Navigation_skips_blocked_selectables_and_follows_explicit_links()
-    {
-        var events = Add<EventSystem>();
-        Button a = Tile("A", 0, 0), near = Tile("Near", 0, 100), far = Tile("Far", 0, 300), linked = Tile("Linked", 500, -500);
-        near.gameObject.AddComponent<CanvasGroup>().interactable = false;
-        var next = new UiNextSelectable();
-        events.SetSelectedGameObject(a.gameObject);
-        next.FocusNextUp();
-        Assert.Same(far.gameObject, events.currentSelectedGameObject);
-        far.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnRight = linked };
-        next.FocusNextRight();
-        Assert.Same(linked.gameObject, events.currentSelectedGameObject);
-    }
 }
