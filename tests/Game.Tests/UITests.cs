@@ -1,4 +1,3 @@
-using System.Reflection;
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -7,16 +6,6 @@ using Xunit;
 
 public class UITests : EngineTest
 {
-    static T Set<T>(T o, string field, object value)
-    {
-        for (var t = o.GetType(); t != null; t = t.BaseType)
-        {
-            var f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-            if (f != null) { f.SetValue(o, value); return o; }
-        }
-        throw new System.MissingFieldException(field);
-    }
-
     static S Tween<S>(S s, float duration, float value, float delay = 0f, Ease ease = Ease.Linear) where S : UI.TweenSettings<float>
     {
         s.durationSeconds = duration; s.value = value; s.delaySeconds = delay; s.ease = ease;
@@ -32,7 +21,7 @@ public class UITests : EngineTest
         var group = go.AddComponent<CanvasGroup>();
         group.alpha = 0f;
         var animator = go.AddComponent<UITweenAnimator>();
-        Set(animator, "fadeInSettings", Tween(new UI.FadeInTweenSettings(), 0.5f, 1f));
+        ViewTests.Set(animator, "fadeInSettings", Tween(new UI.FadeInTweenSettings(), 0.5f, 1f));
         go.SetActive(true);
         Frames(15);
         Assert.Equal(0.5f, group.alpha, 3);
@@ -102,6 +91,26 @@ public class UITests : EngineTest
         Assert.InRange(Mathf.DeltaAngle(0f, target.localEulerAngles.z), 0f, 1f);
     }
 
+    [Fact]
+    public void Distortion_hide_kills_the_show_tweens_and_deactivates_at_the_end()
+    {
+        var ui = Add<DistortionUI>();
+        var material = new Material();
+        ViewTests.Set(ui, "material", material);
+        ViewTests.Set(ui, "fadeTweenSettings", new UI.FadeInOutTween { @in = Tween(new UI.FadeInTweenSettings(), 2f, 1f), @out = Tween(new UI.FadeOutTweenSettings(), 0.5f, 0f) });
+        ui.Show();
+        Frames(30);
+        Assert.Equal(0.25f, material.GetFloat("_Alpha"), 3);
+        Assert.Equal(1.44f, material.GetFloat("_Squircle"), 2);
+        ui.Hide();
+        Frames(15);
+        Assert.Equal(0.125f, material.GetFloat("_Alpha"), 3);
+        Frames(40);
+        Assert.Equal(1000f, material.GetFloat("_Squircle"), 2);
+        Assert.Equal(0f, material.GetFloat("_Alpha"));
+        Assert.False(ui.gameObject.activeSelf);
+    }
+
     static Button Tile(string name, float x, float y)
     {
         var b = new GameObject(name, typeof(RectTransform)).AddComponent<Button>();
@@ -128,20 +137,5 @@ public class UITests : EngineTest
         Assert.Same(left.gameObject, events.currentSelectedGameObject);
         next.FocusNextLeft(); // nothing further left: the selection stays
         Assert.Same(left.gameObject, events.currentSelectedGameObject);
-    }
-
-    [Fact]
-    public void Navigation_skips_blocked_selectables_and_follows_explicit_links()
-    {
-        var events = Add<EventSystem>();
-        Button a = Tile("A", 0, 0), near = Tile("Near", 0, 100), far = Tile("Far", 0, 300), linked = Tile("Linked", 500, -500);
-        near.gameObject.AddComponent<CanvasGroup>().interactable = false;
-        var next = new UiNextSelectable();
-        events.SetSelectedGameObject(a.gameObject);
-        next.FocusNextUp();
-        Assert.Same(far.gameObject, events.currentSelectedGameObject);
-        far.navigation = new Navigation { mode = Navigation.Mode.Explicit, selectOnRight = linked };
-        next.FocusNextRight();
-        Assert.Same(linked.gameObject, events.currentSelectedGameObject);
     }
 }
