@@ -130,6 +130,33 @@ public class InputTests : EngineTest, IDisposable
     }
 
     [Fact]
+    public void Action_edges_and_hold_durations_run_in_game_time()
+    {
+        var jump = Master().GetAction(GamePlayAction.Jump);
+        int pressed = 0, released = 0, held = 0, shortTaps = 0;
+        float seconds = -1;
+        jump.Pressed().Subscribe(_ => pressed++);
+        jump.Released().Subscribe(_ => released++);
+        jump.HeldForDuration(0.5f).Subscribe(_ => held++);
+        jump.HeldForLessThanDuration(0.5f).Subscribe(_ => shortTaps++);
+        jump.IsDownObservable().HeldSeconds(true).Subscribe(t => seconds = t);
+        Assert.Equal(0, pressed + released);
+
+        Tap(KeyCode.Space, true);
+        Frames(10);
+        Tap(KeyCode.Space, false);
+        Assert.Equal((1, 1, 0, 1, 0f), (pressed, released, held, shortTaps, seconds));
+
+        Tap(KeyCode.Space, true);
+        Frames(40);
+        Assert.True(UniRxExtensions.IsDown(jump));
+        Assert.Equal(1, held);
+        Assert.InRange(seconds, 39 / 60f, 41 / 60f);
+        Tap(KeyCode.Space, false);
+        Assert.Equal((2, 1), (released, shortTaps));
+    }
+
+    [Fact]
     public void Character_input_forwards_global_actions_and_mock_stays_up()
     {
         Master();
@@ -150,7 +177,7 @@ public class InputTests : EngineTest, IDisposable
     }
 
     [Fact]
-    public void Pad_brand_follows_device_changes()
+    public void Pad_brand_follows_device_changes_and_the_interval()
     {
         Master();
         var watcher = master.Container.Resolve<TEMP_DeviceJoystickTypeWatcher_>();
@@ -158,6 +185,14 @@ public class InputTests : EngineTest, IDisposable
         Assert.Equal(DeviceJoystickType.PlayStation, watcher.CurrentDeviceType.Value);
         var xbox = InputSystem.AddDevice(new Gamepad("XInputControllerWindows"));
         Assert.Equal(DeviceJoystickType.Xbox, watcher.CurrentDeviceType.Value);
+
+        // The PlayStation pad becomes current without a device change: the 2 s interval catches it.
+        ps.SetButton(GamepadButton.South, true);
+        Frames(60);
+        Assert.Equal(DeviceJoystickType.Xbox, watcher.CurrentDeviceType.Value);
+        Frames(65);
+        Assert.Equal(DeviceJoystickType.PlayStation, watcher.CurrentDeviceType.Value);
+
         InputSystem.RemoveDevice(xbox);
         InputSystem.RemoveDevice(ps);
         Assert.Null(watcher.CurrentDeviceType.Value);
