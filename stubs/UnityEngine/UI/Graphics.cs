@@ -41,6 +41,7 @@ namespace UnityEngine.UI
         float _fill = 1f;
         public Type type { get; set; }
         public float fillAmount { get => _fill; set => _fill = Mathf.Clamp01(value); }
+        public Sprite sprite { get; set; }
     }
 
     public abstract class BaseRaycaster : UIBehaviour { }
