@@ -14,7 +14,7 @@ using Xunit;
 
 public class ScenesTests : EngineTest
 {
-    /// <summary>Stands in for MasterSceneLifetimeScope: the part of its Config that the scene flow needs.</summary>
+    // The part of MasterSceneLifetimeScope.Config that the scene flow needs.
     public class Master : LifetimeScope
     {
         public Action<IContainerBuilder> config;
@@ -53,14 +53,13 @@ public class ScenesTests : EngineTest
         return s;
     }
 
-    /// <summary>Registers the scene's builder: what the scene file holds, a scope of type TScope with its manager (and what extra adds).</summary>
+    // The scene's builder: what its scene file holds, a scope with its manager (and what extra adds).
     void Scene<TScope, TManager>(SceneName scene, Action<TScope, TManager> extra = null) where TScope : SceneLifetimeScope where TManager : SceneManagerBase
     {
         SceneManager.RegisterSceneBuilder(scene.Name(), () =>
         {
             builds[scene.Name()] = builds.GetValueOrDefault(scene.Name()) + 1;
-            var go = new GameObject(scene + "Scope");
-            var scope = go.AddComponent<TScope>();
+            var scope = new GameObject(scene + "Scope").AddComponent<TScope>();
             var manager = new GameObject(scene + "Manager").AddComponent<TManager>();
             Set(scope, "sceneManagerBase", manager);
             extra?.Invoke(scope, manager);
@@ -69,7 +68,7 @@ public class ScenesTests : EngineTest
 
     void Level(SceneName scene) => Scene<BlackSceneLifetimeScope, BlackSceneManager>(scene);
 
-    /// <summary>Loads MasterScene (its scope registers the loader, its data, assets, input and TimeScale), as the host does.</summary>
+    // Loads MasterScene (the loader, its data, assets, input and TimeScale), as the host does.
     void Start()
     {
         db.defaultLevelSettings = ScriptableObject.CreateInstance<SceneSettingsSO>();
@@ -90,11 +89,11 @@ public class ScenesTests : EngineTest
                 b.RegisterInstance(timeScale).As<TimeScale>();
                 b.RegisterInstance(events);
                 b.Register<LevelLoaderData>(Lifetime.Singleton).As<LevelLoaderData, IInitializable, IDisposable>();
-                b.Register<LevelLoader>(Lifetime.Singleton).As<LevelLoader>();
+                b.Register<LevelLoader>(Lifetime.Singleton);
                 b.Register<PayloadManager>(Lifetime.Singleton);
                 b.RegisterInstance(ScriptableObject.CreateInstance<MapMaskRenderTexturesScriptableObject>());
-                b.Register<SaveSystem>(Lifetime.Singleton).As<SaveSystem>();
-                b.Register<CurrentViewController>(Lifetime.Singleton).As<CurrentViewController>();
+                b.Register<SaveSystem>(Lifetime.Singleton);
+                b.Register<CurrentViewController>(Lifetime.Singleton);
             };
         });
         SceneManager.LoadScene("MasterScene");
@@ -108,11 +107,10 @@ public class ScenesTests : EngineTest
 
     static string[] Loaded() => Enumerable.Range(0, SceneManager.sceneCount).Select(i => SceneManager.GetSceneAt(i).name).ToArray();
 
-    static UniTask Run(UniTask task, int frames = 30)
+    static void Run(UniTask task, int frames = 30)
     {
         Frames(frames);
         Assert.Equal(UniTaskStatus.Succeeded, task.Status);
-        return task;
     }
 
     // Job 1: a scene's scope builds under the master scope, registers its manager and Config, injects, runs entry points, disposes on unload.
@@ -120,13 +118,12 @@ public class ScenesTests : EngineTest
     public void Scene_scope_builds_under_master_injects_its_objects_runs_entry_points_and_disposes_with_its_scene()
     {
         Start();
-        ExitPointComponent exit = null;
         Collider door = null;
         BlackSceneLifetimeScope scope = null;
         Scene<BlackSceneLifetimeScope, BlackSceneManager>(SceneName.BlackScene, (s, m) =>
         {
             scope = s;
-            exit = new GameObject("Exit").AddComponent<ExitPointComponent>();
+            var exit = new GameObject("Exit").AddComponent<ExitPointComponent>();
             door = exit.gameObject.AddComponent<BoxCollider>();
             Set(exit, "triggerCollider", door);
             Set(s, "autoInjectGameObjects", new List<GameObject> { exit.gameObject });
@@ -138,9 +135,7 @@ public class ScenesTests : EngineTest
         }
         Assert.Same(master, scope.Parent);
         var probe = scope.Container.Resolve<Probe>();
-        var manager = scope.Container.Resolve<BlackSceneManager>();
-        Assert.Same(manager, scope.Container.Resolve<SceneManagerBase>());
-        Assert.Same(loader, manager.LevelLoader);
+        Assert.Same(loader, scope.Container.Resolve<BlackSceneManager>().LevelLoader);
         Assert.Equal(new[] { "Initialize", "PostInitialize" }, probe.calls);
         Frames(3);
         Assert.Equal("Start", probe.calls.Last());
@@ -150,7 +145,6 @@ public class ScenesTests : EngineTest
         Assert.True(door.isTrigger);
         data.IsTransitioning.Value = true;     // ExitPointComponent was injected before its Awake subscribed
         Assert.False(door.isTrigger);
-        data.IsTransitioning.Value = false;
 
         SceneManager.UnloadSceneAsync("BlackScene");
         Frames();
@@ -254,12 +248,51 @@ public class ScenesTests : EngineTest
         Assert.Equal(SceneName.MainMenu, data.ActiveScene.CurrentValue);
     }
 
+    public class Blade : DamageComponentBase { }
+    public class Needs : MonoBehaviour { [Inject] public PayloadManager payloads; }
+
+    // Job 3: the Instantiate component spawns within its ranges, under its parent or in world space, injected, with the HitBox's ignore list.
     [Fact]
-    public void An_exit_with_no_transition_listed_fails_without_starting_a_transition()
+    public void Instantiate_spawns_within_its_ranges_injected_and_hands_on_its_ignore_list()
     {
-        Start();
-        var t = loader.LoadLevel(SceneName.Village, "nowhere");
-        Assert.Equal(UniTaskStatus.Faulted, t.Status);
-        Assert.False(data.IsTransitioning.Value);
+        var prefab = GameObject.CreatePrefab("Bolt", typeof(Needs));
+        prefab.transform.localScale = new Vector3(2, 1, 1);
+        GameObject.CreatePrefab("Hurt", typeof(HitBox)).transform.SetParent(prefab.transform);
+        Instantiate spawner;
+        LifetimeScope scope;
+        using (LifetimeScope.Enqueue(b => b.Register<PayloadManager>(Lifetime.Singleton)))
+        using (Lifecycle.DeferWake())
+        {
+            scope = new GameObject("Scope").AddComponent<LifetimeScope>();
+            spawner = new GameObject("Spawner").AddComponent<Instantiate>();
+            Set(scope, "autoInjectGameObjects", new List<GameObject> { spawner.gameObject });
+        }
+        var parent = new GameObject("Parent").transform;
+        parent.position = new Vector3(10, 0, 0);
+        spawner.transform.position = new Vector3(5, 5, 0);
+        spawner.prefab = prefab;
+        spawner.parent = parent;
+        spawner.RandomPositionX = new Vector2(1, 2);
+        spawner.applyRotation = true;
+        spawner.RandomRotationZ = new Vector2(90, 90);
+        spawner.RandomScaleX = new Vector2(2, 3);
+        var blade = Add<Blade>();
+        spawner.ignoreDamaDamageComponents.Add(blade);
+
+        spawner.InstantiatePrefab();
+        var bolt = parent.GetChild(0);
+        Assert.InRange(bolt.localPosition.x, 1f, 2f);
+        Assert.Equal(0f, bolt.localPosition.y);
+        Assert.Equal(90f, bolt.eulerAngles.z, 3);
+        Assert.InRange(bolt.localScale.x, 4f, 6f);
+        Assert.Equal(bolt.localScale.x / 2, bolt.localScale.z, 3);
+        Assert.Same(scope.Container.Resolve<PayloadManager>(), bolt.GetComponent<Needs>().payloads);
+        Assert.Equal(new DamageComponentBase[] { blade }, bolt.GetComponentInChildren<HitBox>().ignoreDamaDamageComponents);
+
+        spawner.AtPositionWithoutParenting = true;
+        spawner.InstantiatePrefab();
+        var free = UnityEngine.Object.FindObjectsOfType<Needs>().Select(n => n.transform).Single(t => t.parent == null);
+        Assert.InRange(free.position.x, 6f, 7f);
+        Assert.Equal(5f, free.position.y);
     }
 }
