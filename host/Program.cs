@@ -3,5 +3,12 @@ public static class Program
 {
     public static void Main(string[] args)
     {
+        GameHost.Start();
+        string line;
+        while ((line = System.Console.ReadLine()) != null)
+        {
+            if (!GameHost.Execute(line)) break;
+        }
+        GameHost.Quit();
     }
 }

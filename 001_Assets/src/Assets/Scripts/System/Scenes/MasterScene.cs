@@ -28,22 +28,22 @@ public class MasterSceneManager : SceneManagerBase
         
         input.GetAction<UIAction>(UIAction.FocusUp)
             .Pressed()
-            .Subscribe(uiNextSelectable.FocusNextUp)
+            .Subscribe(_ => uiNextSelectable.FocusNextUp())
             .AddTo(this);
         
         input.GetAction<UIAction>(UIAction.FocusDown)
             .Pressed()
-            .Subscribe(uiNextSelectable.FocusNextDown)
+            .Subscribe(_ => uiNextSelectable.FocusNextDown())
             .AddTo(this);
         
         input.GetAction<UIAction>(UIAction.FocusLeft)
             .Pressed()
-            .Subscribe(uiNextSelectable.FocusNextLeft)
+            .Subscribe(_ => uiNextSelectable.FocusNextLeft())
             .AddTo(this);
         
         input.GetAction<UIAction>(UIAction.FocusRight)
             .Pressed()
-            .Subscribe(uiNextSelectable.FocusNextRight)
+            .Subscribe(_ => uiNextSelectable.FocusNextRight())
             .AddTo(this);
         
         await LevelLoader.LoadLevel(DefaultSceneSO.defaultSceneName);

@@ -1,8 +1,6 @@
 using System;
 using Cysharp.Threading.Tasks;
-using Globals;
 using R3;
-using Slash.Util;
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;

@@ -1,0 +1,101 @@
+// The assets MasterSceneLifetimeScope holds, made in code in their plainest working form (as the project's asset files would be).
+using System.Collections.Generic;
+using System.Reflection;
+using Lofelt.NiceVibrations;
+using ScriptableObjects;
+using UnityEngine;
+using UnityEngine.Audio;
+using UnityEngine.InputSystem.LowLevel;
+
+public class HostAssets
+{
+    public InputKeyboardMapper KeyboardMapper;
+    public InputJoystickMapper JoystickMapper;
+    public LevelTransitionsList LevelTransitions;
+    public MapMaskRenderTexturesScriptableObject MapMaskRenderTextures;
+    public GamepadRumblesSO GamepadRumbles;
+    public InputSpriteDatabaseSO InputSprites;
+    public AudioMixer AudioMixer;
+    public DefaultSceneSO DefaultScene;
+    public SaveDataSettingsSO SaveDataSettings;
+    public SceneDatabaseSO SceneDatabase;
+    public MiniMapLocatorSO MiniMapLocator;
+    public LocalizationsSO Localizations;
+
+    public static HostAssets Create()
+    {
+        var a = new HostAssets
+        {
+            KeyboardMapper = Asset<InputKeyboardMapper>(),
+            JoystickMapper = Asset<InputJoystickMapper>(),
+            LevelTransitions = Asset<LevelTransitionsList>(),
+            MapMaskRenderTextures = Asset<MapMaskRenderTexturesScriptableObject>(),
+            GamepadRumbles = Asset<GamepadRumblesSO>(),
+            InputSprites = Asset<InputSpriteDatabaseSO>(),
+            AudioMixer = new AudioMixer { name = "AudioMixer" },
+            DefaultScene = Asset<DefaultSceneSO>(),
+            SaveDataSettings = Asset<SaveDataSettingsSO>(),
+            SceneDatabase = Asset<SceneDatabaseSO>(),
+            MiniMapLocator = Asset<MiniMapLocatorSO>(),
+            Localizations = Asset<LocalizationsSO>(),
+        };
+        DefaultBindings.Apply(a.KeyboardMapper, a.JoystickMapper);
+        a.MapMaskRenderTextures.renderTextures = new[] { new RenderTexture(256, 256, 0) };
+        FillHapticClips(a.GamepadRumbles);
+        a.DefaultScene.defaultSceneName = SceneName.MainMenu;
+
+        // Scene settings: the master scene stays, a menu, the loading screen, and levels (the default) with the loading screen.
+        a.SceneDatabase.defaultLevelSettings = Settings("LevelSettings", SceneLayer.Level, InputMode.Gameplay, SceneName.DefaultLevelLoadingScene);
+        a.SceneDatabase.scenes = new List<SceneDatabaseEntry>
+        {
+            Entry(SceneName.MasterScene, Settings("MasterSceneSettings", SceneLayer.Persistent, InputMode.None)),
+            Entry(SceneName.MainMenu, Settings("MainMenuSettings", SceneLayer.Level, InputMode.Menu)),
+            Entry(SceneName.DefaultLevelLoadingScene, Settings("LoadingSettings", SceneLayer.None, InputMode.None)),
+            Entry(SceneName.BlackScene, Settings("BlackSceneSettings", SceneLayer.None, InputMode.None)),
+        };
+        return a;
+    }
+
+    static T Asset<T>() where T : ScriptableObject
+    {
+        var asset = ScriptableObject.CreateInstance<T>();
+        asset.name = typeof(T).Name;
+        return asset;
+    }
+
+    static SceneSettingsSO Settings(string name, SceneLayer layer, InputMode inputMode, SceneName? loadingScene = null)
+    {
+        var s = Asset<SceneSettingsSO>();
+        s.name = name;
+        s.layer = layer;
+        s.inputMode = inputMode;
+        s.hasLoadingScene = loadingScene.HasValue;
+        if (loadingScene.HasValue) s.LoadingScene = loadingScene.Value;
+        s.timeScale = 1f;
+        return s;
+    }
+
+    static SceneDatabaseEntry Entry(SceneName scene, SceneSettingsSO settings) => new SceneDatabaseEntry { sceneName = scene, settings = settings };
+
+    // Each catalogue field gets a clip of its own name: a short rumble on both motors.
+    static void FillHapticClips(GamepadRumblesSO rumbles)
+    {
+        foreach (var group in typeof(GamepadRumblesSO).GetFields())
+        {
+            var catalogue = group.GetValue(rumbles);
+            if (catalogue == null) continue;
+            foreach (var field in catalogue.GetType().GetFields())
+            {
+                var clip = Asset<HapticClip>();
+                clip.name = field.Name;
+                clip.gamepadRumble = new GamepadRumble
+                {
+                    durationsMs = new[] { 100 },
+                    lowFrequencyMotorSpeeds = new[] { 0.5f },
+                    highFrequencyMotorSpeeds = new[] { 0.5f },
+                };
+                field.SetValue(catalogue, clip);
+            }
+        }
+    }
+}
