@@ -262,4 +262,34 @@ public class ScenesTests : EngineTest
         Assert.Equal(UniTaskStatus.Faulted, t.Status);
         Assert.False(data.IsTransitioning.Value);
     }
+
+    // Input job 7: a scene's InputMode switches the action groups on activation; leaving it brings the previous settings back.
+    [Fact]
+    public void Scene_input_modes_switch_action_groups_and_the_previous_settings_come_back()
+    {
+        Start();
+        ((List<InputKeyboardGamePlayActionMap>)master.Container.Resolve<InputKeyboardMapper>().GamePlayActionMap)
+            .Add(new InputKeyboardGamePlayActionMap { action = GamePlayAction.Jump, key = KeyCode.Space });
+        Settings(SceneName.Village, SceneLayer.Level);
+        Settings(SceneName.MapScene, mode: InputMode.Menu);
+        Level(SceneName.Village);
+        Level(SceneName.MapScene);
+        Run(loader.LoadLevel(SceneName.Village));
+        Assert.Equal(InputMode.Gameplay.InputGroupSettings().ToString(), input.GetCurrentSettings().ToString());
+        var own = InputMode.Gameplay.InputGroupSettings();
+        own.enableDebugActions = false;
+        input.ApplyCustomSettings(own);
+        Input.Press(KeyCode.Space);
+        Frames();
+        var jump = input.GetAction(GamePlayAction.Jump);
+        Assert.Equal(ActionButtonState.Down, jump.CurrentValue);
+
+        Run(loader.LoadLevel(SceneName.MapScene));
+        Assert.Equal(InputMode.Menu.InputGroupSettings().ToString(), input.GetCurrentSettings().ToString());
+        Assert.Equal(ActionButtonState.Up, jump.CurrentValue);
+
+        Run(loader.PopScene(SceneName.MapScene));
+        Assert.Equal(own.ToString(), input.GetCurrentSettings().ToString());
+        Assert.Equal(ActionButtonState.Down, jump.CurrentValue);
+    }
 }
