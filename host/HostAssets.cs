@@ -1,11 +1,9 @@
 // The assets MasterSceneLifetimeScope holds, made in code in their plainest working form (as the project's asset files would be).
 using System.Collections.Generic;
-using System.Reflection;
 using Lofelt.NiceVibrations;
 using ScriptableObjects;
 using UnityEngine;
 using UnityEngine.Audio;
-using UnityEngine.InputSystem.LowLevel;
 
 public class HostAssets
 {
