@@ -111,6 +111,35 @@ public class UITests : EngineTest
         Assert.False(ui.gameObject.activeSelf);
     }
 
+    [Fact]
+    public void Background_button_effect_fades_per_case_and_a_new_case_cuts_the_running_one()
+    {
+        var go = new GameObject("TileEffect");
+        go.SetActive(false);
+        var group = go.AddComponent<CanvasGroup>();
+        var effect = go.AddComponent<BackgroundButtonEffectController>();
+        ViewTests.Set(effect, "effectCanvasGroup", group);
+        ViewTests.Set(effect, "initialFadeInSettings", Tween(new UI.FadeInTweenSettings(), 1f, 1f));
+        ViewTests.Set(effect, "fadeInSettings", Tween(new UI.FadeInTweenSettings(), 0.25f, 1f));
+        ViewTests.Set(effect, "fadeOutSettings", Tween(new UI.FadeOutTweenSettings(), 0.5f, 0.2f));
+        ViewTests.Set(effect, "exitFadeOutSettings", Tween(new UI.FadeOutTweenSettings(), 0f, 0f));
+        group.alpha = 1f;
+        go.SetActive(true);
+        Assert.Equal(0f, group.alpha);
+        effect.InitialFadeIn();
+        Frames(30);
+        Assert.Equal(0.5f, group.alpha, 2);
+        effect.FadeOut();
+        Frames(60);
+        Assert.Equal(0.2f, group.alpha, 3);
+        effect.FadeIn();
+        Frames(15);
+        Assert.Equal(1f, group.alpha, 3);
+        effect.ExitFadeOut();
+        Frames(1);
+        Assert.Equal(0f, group.alpha, 3);
+    }
+
     static Button Tile(string name, float x, float y)
     {
         var b = new GameObject(name, typeof(RectTransform)).AddComponent<Button>();
