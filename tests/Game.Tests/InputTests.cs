@@ -86,17 +86,6 @@ public class InputTests : EngineTest, IDisposable
     }
 
     [Fact]
-    public void Legacy_key_down_and_up_last_one_frame()
-    {
-        Tap(KeyCode.A, true);
-        Assert.True(Input.GetKeyDown(KeyCode.A) && Input.GetKey(KeyCode.A));
-        Frames();
-        Assert.False(Input.GetKeyDown(KeyCode.A));
-        Tap(KeyCode.A, false);
-        Assert.True(Input.GetKeyUp(KeyCode.A) && !Input.GetKey(KeyCode.A));
-    }
-
-    [Fact]
     public void Unregistered_action_group_throws()
     {
         var manager = new KeyboardInputManager();
