@@ -8,6 +8,9 @@ namespace UnityEngine
     {
         public const float FrameSeconds = 1f / 60f;
 
+        // The engine makes R3's timers and frames run on its own loop, as R3's Unity part does at start-up.
+        static EngineLoop() => R3.UnityProviderInitializer.SetDefaultObservableSystem();
+
         /// <summary>Start of the frame, after Time has advanced.</summary>
         public static event Action Initialization;
         /// <summary>Each fixed step, before the scripts' FixedUpdate.</summary>

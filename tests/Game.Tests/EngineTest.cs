@@ -3,11 +3,7 @@ using UnityEngine;
 /// <summary>Base of the tests that run the stand-in engine: each test starts from an empty world.</summary>
 public abstract class EngineTest
 {
-    protected EngineTest()
-    {
-        EngineLoop.ResetWorld();
-        R3.UnityProviderInitializer.SetDefaultObservableSystem();
-    }
+    protected EngineTest() => EngineLoop.ResetWorld();
 
     protected static void Frames(int count = 1) => EngineLoop.RunFrames(count);
 
