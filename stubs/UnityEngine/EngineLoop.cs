@@ -26,8 +26,6 @@ namespace UnityEngine
         /// <summary>End of frame (WaitForEndOfFrame), before destroyed objects go.</summary>
         public static event Action EndOfFrame;
 
-        public static bool InFrame { get; private set; }
-
         public static void RunFrames(int count)
         {
             for (int i = 0; i < count; i++) RunFrame();
@@ -35,34 +33,26 @@ namespace UnityEngine
 
         public static void RunFrame()
         {
-            InFrame = true;
-            try
+            Time.Advance(FrameSeconds);
+            Safe(Initialization);
+            while (Time.TryFixedStep())
             {
-                Time.Advance(FrameSeconds);
-                Safe(Initialization);
-                while (Time.TryFixedStep())
-                {
-                    Safe(FixedUpdate);
-                    ScriptsFixedUpdate();
-                    Safe(PhysicsStep);
-                    CoroutinesAfterFixedUpdate();
-                }
-                Time.EndFixedSteps();
-                ScriptsStart();
-                Safe(Update);
-                ScriptsUpdate();
-                CoroutinesUpdate();
-                Safe(PreLateUpdate);
-                ScriptsLateUpdate();
-                Safe(PostLateUpdate);
-                CoroutinesEndOfFrame();
-                Safe(EndOfFrame);
-                DestroyPending();
+                Safe(FixedUpdate);
+                ScriptsFixedUpdate();
+                Safe(PhysicsStep);
+                CoroutinesAfterFixedUpdate();
             }
-            finally
-            {
-                InFrame = false;
-            }
+            Time.EndFixedSteps();
+            ScriptsStart();
+            Safe(Update);
+            ScriptsUpdate();
+            CoroutinesUpdate();
+            Safe(PreLateUpdate);
+            ScriptsLateUpdate();
+            Safe(PostLateUpdate);
+            CoroutinesEndOfFrame();
+            Safe(EndOfFrame);
+            DestroyPending();
         }
 
         static void Safe(Action hooks)

@@ -267,13 +267,6 @@ namespace UnityEngine
                 foreach (var co in mb.Coroutines.ToList()) co.Poll(phase);
             }
         }
-
-        // Re-queue Start for behaviours enabled again before they started.
-        internal static void Requeue(MonoBehaviour mb)
-        {
-            var s = St(mb);
-            if (!s.Started && !s.StartQueued && s.Enabled) { s.StartQueued = true; _startQueue.Add(mb); }
-        }
     }
 
     public static partial class EngineLoop
