@@ -35,13 +35,13 @@ namespace R3
         {
             readonly TimerCallback _callback;
             readonly object _state;
-            readonly EngineHookRunner _runner;
+            readonly HookRunner _runner;
             readonly bool _unscaled;
             double _due, _period, _elapsed;
             int _startFrame;
             bool _armed, _registered, _disposed;
 
-            public FrameTimer(TimerCallback callback, object state, TimeSpan dueTime, TimeSpan period, EngineHookRunner runner, bool unscaled)
+            public FrameTimer(TimerCallback callback, object state, TimeSpan dueTime, TimeSpan period, HookRunner runner, bool unscaled)
             {
                 _callback = callback; _state = state; _runner = runner; _unscaled = unscaled;
                 Change(dueTime, period);

@@ -1,8 +1,5 @@
 // Stand-in for TextMeshPro (TMPro): TMP_Text and TextMeshProUGUI keep their text; TMP_Dropdown opens and keeps its value.
 using System;
-using System.Collections.Generic;
-using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace TMPro
@@ -18,25 +15,6 @@ namespace TMPro
     public class TextMeshProUGUI : TMP_Text { }
     public class TextMeshPro : TMP_Text { }
 
-    public class TMP_Dropdown : Selectable, IPointerClickHandler, ISubmitHandler
-    {
-        [Serializable] public class DropdownEvent : UnityEvent<int> { }
-        [Serializable] public class OptionData { public string text; public OptionData() { } public OptionData(string text) { this.text = text; } }
-
-        int m_Value;
-        public List<OptionData> options = new List<OptionData>();
-        public DropdownEvent onValueChanged = new DropdownEvent();
-        public bool IsExpanded { get; private set; }
-
-        public int value
-        {
-            get => m_Value;
-            set { if (m_Value == value) return; m_Value = value; onValueChanged.Invoke(value); }
-        }
-
-        public void Show() { if (IsActive() && IsInteractable()) IsExpanded = true; }
-        public void Hide() => IsExpanded = false;
-        public virtual void OnPointerClick(PointerEventData eventData) => Show();
-        public virtual void OnSubmit(BaseEventData eventData) => Show();
-    }
+    /// <summary>Opens and keeps its value as uGUI's Dropdown does.</summary>
+    public class TMP_Dropdown : Dropdown { }
 }

@@ -22,44 +22,6 @@ namespace Cysharp.Threading.Tasks
 
     public static class PlayerLoopHelper
     {
-        sealed class Runner
-        {
-            readonly object _gate = new object();
-            readonly List<Func<bool>> _active = new List<Func<bool>>();
-            readonly List<Func<bool>> _waiting = new List<Func<bool>>();
-
-            int _generation;
-            bool _ticking;
-
-            public void Add(Func<bool> step) { lock (_gate) _waiting.Add(step); }
-
-            /// <summary>Drops every pending step (the world was reset).</summary>
-            public void Clear() { lock (_gate) { _waiting.Clear(); _generation++; if (!_ticking) _active.Clear(); } }
-
-            /// <summary>Steps everything added before this tick; what is added during it waits for the next one.</summary>
-            public void Tick()
-            {
-                int generation;
-                lock (_gate) { _active.AddRange(_waiting); _waiting.Clear(); generation = _generation; }
-                _ticking = true;
-                try
-                {
-                    int kept = 0;
-                    for (int i = 0; i < _active.Count; i++)
-                    {
-                        var step = _active[i];
-                        bool keep;
-                        try { keep = step(); }
-                        catch (Exception e) { Debug.LogException(e); keep = false; }
-                        if (generation != _generation) { _active.Clear(); return; }
-                        if (keep) _active[kept++] = step;
-                    }
-                    _active.RemoveRange(kept, _active.Count - kept);
-                }
-                finally { _ticking = false; }
-            }
-        }
-
         /// <summary>The main loop's SynchronizationContext (Unity's UnitySynchronizationContext): Post queues work for the next Update hook.</summary>
         sealed class MainLoopContext : SynchronizationContext
         {
@@ -79,8 +41,9 @@ namespace Cysharp.Threading.Tasks
         }
 
         static readonly ConcurrentQueue<(SendOrPostCallback callback, object state)> _posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
-        static readonly Runner _initialization = new Runner(), _fixedUpdate = new Runner(), _update = new Runner(),
-            _preLateUpdate = new Runner(), _postLateUpdate = new Runner(), _endOfFrame = new Runner();
+        static readonly HookRunner _initialization = new HookRunner(Debug.LogException), _fixedUpdate = new HookRunner(Debug.LogException),
+            _update = new HookRunner(Debug.LogException), _preLateUpdate = new HookRunner(Debug.LogException),
+            _postLateUpdate = new HookRunner(Debug.LogException), _endOfFrame = new HookRunner(Debug.LogException);
 
         // Two instances on purpose: continuations are captured with CaptureContext while frames run with FrameContext,
         // so a completion never runs its continuation inline; it is always queued for the loop.
@@ -152,7 +115,7 @@ namespace Cysharp.Threading.Tasks
         /// <summary>Adds a step run once per tick of the timing's hook, from the next tick on, until it returns false.</summary>
         internal static void AddAction(PlayerLoopTiming timing, Func<bool> step) => RunnerFor(timing).Add(step);
 
-        static Runner RunnerFor(PlayerLoopTiming timing)
+        static HookRunner RunnerFor(PlayerLoopTiming timing)
         {
             switch (timing)
             {
