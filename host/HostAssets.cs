@@ -44,12 +44,18 @@ public class HostAssets
 
         // Scene settings: the master scene stays, a menu, the loading screen, and levels (the default) with the loading screen.
         a.SceneDatabase.defaultLevelSettings = Settings("LevelSettings", SceneLayer.Level, InputMode.Gameplay, SceneName.DefaultLevelLoadingScene);
+        // The demo levels (new game) take the gameplay and the UI actions, so that ToggleMenu opens the game menu.
+        var demoLevel = Settings("DemoLevelSettings", SceneLayer.Level, InputMode.Custom, SceneName.DefaultLevelLoadingScene);
+        demoLevel.inputSettings = new InputGroupSettings { enableGamePlayActions = true, enableUIActions = true, enableSystemActions = true, enableDebugActions = true };
         a.SceneDatabase.scenes = new List<SceneDatabaseEntry>
         {
             Entry(SceneName.MasterScene, Settings("MasterSceneSettings", SceneLayer.Persistent, InputMode.None)),
             Entry(SceneName.MainMenu, Settings("MainMenuSettings", SceneLayer.Level, InputMode.Menu)),
             Entry(SceneName.DefaultLevelLoadingScene, Settings("LoadingSettings", SceneLayer.None, InputMode.None)),
             Entry(SceneName.BlackScene, Settings("BlackSceneSettings", SceneLayer.None, InputMode.None)),
+            Entry(SceneName.GameUIScene, Settings("GameUISettings", SceneLayer.Level, InputMode.Pause, timeScale: 0f)),
+            Entry(SceneName._2, demoLevel),
+            Entry(SceneName.COLOSSEUM, demoLevel),
         };
         return a;
     }
@@ -61,7 +67,7 @@ public class HostAssets
         return asset;
     }
 
-    static SceneSettingsSO Settings(string name, SceneLayer layer, InputMode inputMode, SceneName? loadingScene = null)
+    static SceneSettingsSO Settings(string name, SceneLayer layer, InputMode inputMode, SceneName? loadingScene = null, float timeScale = 1f)
     {
         var s = Asset<SceneSettingsSO>();
         s.name = name;
@@ -69,7 +75,7 @@ public class HostAssets
         s.inputMode = inputMode;
         s.hasLoadingScene = loadingScene.HasValue;
         if (loadingScene.HasValue) s.LoadingScene = loadingScene.Value;
-        s.timeScale = 1f;
+        s.timeScale = timeScale;
         return s;
     }
 

@@ -1,14 +1,77 @@
-// Stand-in for UnityEngine.Animator: keeps the parameters set on it (a trigger reads as a set bool); no state machine runs.
+// Stand-in for UnityEngine.Animator, AnimationClip, AnimationEvent and RuntimeAnimatorController: the animator keeps the
+// parameters set on it (a trigger reads as a set bool). Its controller's state machine is reduced to this: a trigger enters
+// the state whose clip bears the trigger's name, which plays for the clip's length (scaled game time, after the scripts'
+// Update); each AnimationEvent calls its function by name on the animator's GameObject when the clip reaches its time.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
     public partial class Animator : Behaviour
     {
-        readonly Dictionary<string, bool> _bools = new();
+        static readonly List<Animator> _playing = new();
 
-        public void SetTrigger(string name) => _bools[name] = true;
+        static Animator()
+        {
+            EngineLoop.PreLateUpdate += () => { foreach (var a in _playing.ToList()) a.Step(); };
+            EngineLoop.WorldReset += _playing.Clear;
+        }
+
+        readonly Dictionary<string, bool> _bools = new();
+        AnimationClip _clip;
+        float _time;
+
+        public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+        public float speed { get; set; } = 1f;
+
+        public void SetTrigger(string name)
+        {
+            _bools[name] = true;
+            var clip = runtimeAnimatorController?.animationClips?.FirstOrDefault(c => c != null && c.name == name);
+            if (clip == null) return;
+            _clip = clip;
+            _time = 0f;
+            if (!_playing.Contains(this)) _playing.Add(this);
+        }
 
         public bool GetBool(string name) => _bools.TryGetValue(name, out var v) && v;
+
+        /// <summary>Advances the playing clip by a frame, calling the events in [before, now) (and those at its end when it ends).</summary>
+        void Step()
+        {
+            if (this == null) { _playing.Remove(this); return; }
+            if (!isActiveAndEnabled) return;
+            var clip = _clip;
+            var from = _time;
+            _time = Mathf.Min(_time + Time.deltaTime * speed, clip.length);
+            bool ended = _time >= clip.length;
+            foreach (var e in clip.events.Where(e => e.time >= from && (e.time < _time || ended && e.time <= _time)).ToList())
+                foreach (var mb in GetComponents<MonoBehaviour>())
+                    if (Lifecycle.FindMessage(mb.GetType(), e.functionName) != null) Lifecycle.Send(mb, e.functionName);
+                    else Lifecycle.Send(mb, e.functionName, e.stringParameter);
+            if (ended && _clip == clip) _playing.Remove(this);
+        }
+    }
+
+    public class AnimationEvent
+    {
+        public float time;
+        public string functionName;
+        public string stringParameter = "";
+    }
+
+    public class AnimationClip : Object
+    {
+        public float length { get; set; }
+
+        public AnimationEvent[] events { get; set; } = new AnimationEvent[0];
+
+        public void AddEvent(AnimationEvent evt) => events = events.Append(evt).ToArray();
+    }
+
+    public class RuntimeAnimatorController : Object
+    {
+        public AnimationClip[] animationClips { get; set; } = new AnimationClip[0];
     }
 }

@@ -239,6 +239,22 @@ public class LevelLoader {
         LevelLoaderData.IsTransitioning.Value = false;
     }
 
+    // The counterpart of PopScene: loads a scene over the active one, activates it and records it in the history.
+    public async UniTask PushScene(SceneName sceneName) {
+        if (LevelLoaderData.IsTransitioning.Value || sceneName.IsLoaded()) return;
+
+        LevelLoaderData.IsTransitioning.Value = true;
+
+        var task = LevelLoaderData.RequestSceneActivation.WhereNull().Skip(1).FirstAsync().AsUniTask();
+        LevelLoaderData.RequestSceneActivation.OnNext(sceneName);
+        var op = SceneManager.LoadSceneAsync(sceneName.Name(), LoadSceneMode.Additive);
+        await UniTask.WhenAll(task, UniTask.WaitUntil(() => op.isDone));
+
+        ActivateScene(sceneName);
+
+        LevelLoaderData.IsTransitioning.Value = false;
+    }
+
     private async UniTask LoadSceneAdditiveAsync(SceneName scene)
     {
         AsyncOperation op = SceneManager.LoadSceneAsync(scene.Name(), LoadSceneMode.Additive);

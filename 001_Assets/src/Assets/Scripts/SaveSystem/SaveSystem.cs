@@ -45,7 +45,7 @@ public class SaveSystem
             IsSaving.Value = true;
             await saveData.LoadAsync();
             IsSaving.Value = false;
-            _saveData.Add(index, saveData);
+            saveData = _saveData.TryAdd(index, saveData) ? saveData : _saveData[index];
         }
 
         return saveData.data;
