@@ -60,6 +60,7 @@ public class SaveData
 
     public void EnableAll()
     {
+        saveDataUnlockables.extraJumps.Value = SaveDataSettings.saveDataUnlockablesEnabled.extraJumps.Value;
         saveDataUnlockables.extraDashes.Value = SaveDataSettings.saveDataUnlockablesEnabled.extraDashes.Value;
         saveDataUnlockables.attacksUnlocked.Value = SaveDataSettings.saveDataUnlockablesEnabled.attacksUnlocked.Value;
         saveDataUnlockables.attacksHoldUnlocked.Value = SaveDataSettings.saveDataUnlockablesEnabled.attacksHoldUnlocked.Value;
