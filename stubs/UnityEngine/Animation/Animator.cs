@@ -23,8 +23,6 @@ namespace UnityEngine
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 
-        public float speed { get; set; } = 1f;
-
         public void SetTrigger(string name)
         {
             _bools[name] = true;
@@ -44,12 +42,10 @@ namespace UnityEngine
             if (!isActiveAndEnabled) return;
             var clip = _clip;
             var from = _time;
-            _time = Mathf.Min(_time + Time.deltaTime * speed, clip.length);
+            _time = Mathf.Min(_time + Time.deltaTime, clip.length);
             bool ended = _time >= clip.length;
             foreach (var e in clip.events.Where(e => e.time >= from && (e.time < _time || ended && e.time <= _time)).ToList())
-                foreach (var mb in GetComponents<MonoBehaviour>())
-                    if (Lifecycle.FindMessage(mb.GetType(), e.functionName) != null) Lifecycle.Send(mb, e.functionName);
-                    else Lifecycle.Send(mb, e.functionName, e.stringParameter);
+                foreach (var mb in GetComponents<MonoBehaviour>()) Lifecycle.Send(mb, e.functionName);
             if (ended && _clip == clip) _playing.Remove(this);
         }
     }
@@ -58,7 +54,6 @@ namespace UnityEngine
     {
         public float time;
         public string functionName;
-        public string stringParameter = "";
     }
 
     public class AnimationClip : Object
