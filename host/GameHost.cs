@@ -13,6 +13,9 @@ public static class GameHost
     /// <summary>The assets made for this run (as the scenes reference them).</summary>
     public static HostAssets Assets { get; private set; }
 
+    /// <summary>Set by the program: `wait` runs its frames at real time.</summary>
+    public static bool RealTime { get; set; }
+
     public static void Start()
     {
         _gamepad = null;
@@ -42,14 +45,17 @@ public static class GameHost
                     EngineLoop.RunFrame();
                     break;
                 case "stick":
-                    Pad().SetStick(parts[1] == "left", new Vector2(Number(parts[2]), Number(parts[3])));
+                    bool left = parts[1].Equals("left", StringComparison.OrdinalIgnoreCase);
+                    if (!left && !parts[1].Equals("right", StringComparison.OrdinalIgnoreCase)) throw new FormatException();
+                    var value = new Vector2(Number(parts[2]), Number(parts[3]));
+                    Pad().SetStick(left, value);
                     break;
-                case "wait": EngineLoop.RunFrames(int.Parse(parts[1])); break;
+                case "wait": Wait(int.Parse(parts[1])); break;
                 case "quit": return false;
                 default: Console.WriteLine($"[host] unknown command: {line}"); break;
             }
         }
-        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException)
+        catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException || e is OverflowException)
         {
             Console.WriteLine($"[host] bad command: {line}");
         }
@@ -68,7 +74,24 @@ public static class GameHost
         {
             if (down) Input.Press(key); else Input.Release(key);
         }
-        else Pad().SetButton(Enum.Parse<GamepadButton>(name, true), down);
+        else
+        {
+            var button = Enum.Parse<GamepadButton>(name, true);
+            Pad().SetButton(button, down);
+        }
+    }
+
+    /// <summary>Runs the frames; paced at 1/60 s of real time when RealTime is set (the program, as Unity's player runs), unpaced for the tests.</summary>
+    static void Wait(int frames)
+    {
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        for (int i = 1; i <= frames; i++)
+        {
+            EngineLoop.RunFrame();
+            if (!RealTime) continue;
+            var ahead = TimeSpan.FromSeconds(i * EngineLoop.FrameSeconds) - clock.Elapsed;
+            if (ahead > TimeSpan.Zero) System.Threading.Thread.Sleep(ahead);
+        }
     }
 
     static Gamepad Pad() => _gamepad ??= InputSystem.AddDevice(new Gamepad());

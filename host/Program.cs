@@ -3,6 +3,7 @@ public static class Program
 {
     public static void Main(string[] args)
     {
+        GameHost.RealTime = true;
         GameHost.Start();
         string line;
         while ((line = System.Console.ReadLine()) != null)

@@ -48,7 +48,7 @@ namespace Cysharp.Threading.Tasks
         // Two instances on purpose: continuations are captured with CaptureContext while frames run with FrameContext,
         // so a completion never runs its continuation inline; it is always queued for the loop.
         internal static readonly SynchronizationContext CaptureContext = new MainLoopContext();
-        static readonly SynchronizationContext FrameContext = new MainLoopContext();
+        internal static readonly SynchronizationContext FrameContext = new MainLoopContext();
         static SynchronizationContext _previousContext;
         static bool _installed;
 

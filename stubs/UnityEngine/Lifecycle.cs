@@ -73,12 +73,17 @@ namespace UnityEngine
         static void Call(MonoBehaviour mb, MethodInfo m, object[] args = null)
         {
             if (m == null) return;
+            // Unity calls every script callback on the main thread under its main-loop context: awaits resume on the loop,
+            // and an exception escaping an async void callback is logged there.
+            var outer = System.Threading.SynchronizationContext.Current;
+            System.Threading.SynchronizationContext.SetSynchronizationContext(Cysharp.Threading.Tasks.PlayerLoopHelper.FrameContext);
             try
             {
                 var r = m.Invoke(mb, args);
                 if (r is System.Collections.IEnumerator e && mb.gameObject.activeInHierarchy) mb.StartCoroutine(e);
             }
             catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
+            finally { System.Threading.SynchronizationContext.SetSynchronizationContext(outer); }
         }
 
         static State St(MonoBehaviour mb)

@@ -194,6 +194,12 @@ public class PhysicsTests : EngineTest
         Assert.Equal(new Vector3(2, 5, 0), p.transform.position);
         Assert.Equal(90f, p.rotatingObject.localEulerAngles.z, 2);
         Assert.Equal(1, entered);
+        p.OnExitPlatform();
+        Frames(30);
+        Assert.InRange(p.rotatingObject.localEulerAngles.z, 30f, 70f);
+        Frames(40);
+        Assert.Equal(Vector3.zero, p.transform.position);
+        Assert.Equal(0f, p.rotatingObject.localEulerAngles.z, 2);
         p.TeleportBasedOnButton(false);
         Frames(2);
         Assert.Equal(new Vector3(0, -10, 0), p.transform.position);

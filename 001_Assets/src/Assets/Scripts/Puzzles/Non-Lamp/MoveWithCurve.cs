@@ -16,7 +16,7 @@ public class MoveWithCurve : MonoBehaviour
 
     private System.Collections.IEnumerator MoveObject(float duration)
     {
-        Vector3 startPos = startPoint.transform.position;
+        Vector3 startPos = transform.position;
         Vector3 endPos = endPoint.transform.position;
         float timeElapsed = 0f;
 

@@ -63,7 +63,7 @@ public class MovingPlatform : MonoBehaviour
 
         onEnterPlatform?.Invoke();
         MovePlatform(pointB.position, enterCurve);
-        RotateObject(90, enterCurve);
+        RotateObject(90, enterCurve, pointB.position);
     }
 
     public void OnExitPlatform()
@@ -72,7 +72,7 @@ public class MovingPlatform : MonoBehaviour
 
         onExitPlatform?.Invoke();
         MovePlatform(pointA.position, exitCurve);
-        RotateObject(-90, exitCurve);
+        RotateObject(-90, exitCurve, pointA.position);
     }
 
     public void MoveToExtraPoint()
@@ -80,7 +80,7 @@ public class MovingPlatform : MonoBehaviour
         if (!canMove || cutscene || extraPoint == null || extraCurve == null) return;
 
         MovePlatform(extraPoint.position, extraCurve);
-        RotateObject(-90, extraCurve);
+        RotateObject(-90, extraCurve, extraPoint.position);
     }
 
     private void MovePlatform(Vector3 target, AnimationCurve curve)
@@ -110,11 +110,11 @@ public class MovingPlatform : MonoBehaviour
         MoveOrTeleport(target);
     }
 
-    private void RotateObject(float targetAngle, AnimationCurve curve)
+    private void RotateObject(float targetAngle, AnimationCurve curve, Vector3 target)
     {
         if (rotatingObject == null) return;
         if (rotateCoroutine != null) StopCoroutine(rotateCoroutine);
-        float distance = pointB != null ? Vector3.Distance(transform.position, pointB.position) : 1f;
+        float distance = Vector3.Distance(transform.position, target);
         float duration = distance / Mathf.Max(speed, 0.001f);
         rotateCoroutine = StartCoroutine(RotateCoroutine(targetAngle, duration, curve));
     }
