@@ -61,6 +61,8 @@ namespace UnityEngine
 
     public static class Application
     {
+        static Application() => EngineLoop.WorldReset += () => QuitRequested = false;
+
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
         public static event LogCallback logMessageReceivedThreaded;
