@@ -7,5 +7,12 @@ public abstract class EngineTest
 
     protected static void Frames(int count = 1) => EngineLoop.RunFrames(count);
 
+    /// <summary>Runs frames until the condition holds (file access takes real time), with a bound.</summary>
+    protected static void Until(System.Func<bool> done)
+    {
+        for (int i = 0; i < 3000 && !done(); i++) { Frames(); System.Threading.Thread.Sleep(1); }
+        Xunit.Assert.True(done());
+    }
+
     protected static T Add<T>(string name = null) where T : Component => new GameObject(name ?? typeof(T).Name).AddComponent<T>();
 }

@@ -182,13 +182,6 @@ public class SaveTests : EngineTest
         Assert.Equal(new Vector3(1, 2, 3), ((ReactiveProperty<Vector3>)second.spot.ValueChangedObservable).Value);
     }
 
-    // Runs frames until the condition holds (file access takes real time), with a bound.
-    static void Until(Func<bool> done)
-    {
-        for (int i = 0; i < 3000 && !done(); i++) { Frames(); Thread.Sleep(1); }
-        Assert.True(done());
-    }
-
     static string Location(string tile) => Find(tile).transform.Find("location").GetComponent<TMP_Text>().text;
 
     static bool Loaded(SceneName scene) => SceneManager.GetSceneByName(scene.ToString()).isLoaded;
