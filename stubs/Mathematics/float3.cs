@@ -11,6 +11,5 @@ namespace Unity.Mathematics
 
         public static implicit operator Vector3(float3 v) => new Vector3(v.x, v.y, v.z);
         public static implicit operator float3(Vector3 v) => new float3(v.x, v.y, v.z);
-        public override string ToString() => $"float3({x}f, {y}f, {z}f)";
     }
 }

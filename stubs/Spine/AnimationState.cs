@@ -24,7 +24,6 @@ namespace Spine
         public int TrackIndex { get; }
         public Animation Animation { get; }
         public bool Loop { get; set; }
-        public float TimeScale { get; set; } = 1f;
         /// <summary>Seconds before the entry starts playing (counted down by Update).</summary>
         public float Delay { get; set; }
         /// <summary>The entry queued by AddAnimation to follow this one.</summary>
@@ -67,9 +66,6 @@ namespace Spine
 
         public AnimationState(SkeletonData data) { _data = data; }
 
-        public float TimeScale { get; set; } = 1f;
-        public SkeletonData Data => _data;
-
         public event TrackEntryDelegate End, Complete;
         public event TrackEntryEventDelegate Event;
 
@@ -86,9 +82,6 @@ namespace Spine
             if (current != null) Ended(current);
             return entry;
         }
-
-        public TrackEntry AddAnimation(int trackIndex, string animationName, bool loop, float delay) =>
-            AddAnimation(trackIndex, Find(animationName), loop, delay);
 
         /// <summary>Queues the animation after the track's last entry. A delay of 0 or less counts from the end of that
         /// entry (its next loop end when looping); on an empty track it plays after the delay.</summary>
@@ -118,15 +111,14 @@ namespace Spine
             Ended(current);
         }
 
-        /// <summary>Advances each track by delta seconds (scaled); a queued entry takes over once its delay is reached.</summary>
+        /// <summary>Advances each track by delta seconds; a queued entry takes over once its delay is reached.</summary>
         public void Update(float delta)
         {
-            delta *= TimeScale;
             for (int i = 0; i < _tracks.Count; i++)
             {
                 var current = _tracks[i];
                 if (current == null) continue;
-                float d = delta * current.TimeScale;
+                float d = delta;
                 if (current.Delay > 0)
                 {
                     current.Delay -= d;

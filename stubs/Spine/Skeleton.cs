@@ -1,5 +1,5 @@
 // Stand-in for Spine's Skeleton, Bone and BoneData (spine-csharp): the posed instance of a SkeletonData. Nothing is drawn;
-// bones keep their local positions (set by animations' translate timelines or by the scripts) and slots their attachments.
+// bones keep their local positions (set by animations' translate timelines or by the scripts), slots their attachment.
 using System.Collections.Generic;
 using System.Linq;
 
@@ -20,7 +20,6 @@ namespace Spine
         public BoneData Data { get; }
         public float X { get; set; }
         public float Y { get; set; }
-        public float Rotation { get; set; }
     }
 
     public class Skeleton
@@ -37,16 +36,8 @@ namespace Spine
         public List<Slot> Slots { get; }
         /// <summary>-1 mirrors the skeleton horizontally.</summary>
         public float ScaleX { get; set; } = 1f;
-        public float ScaleY { get; set; } = 1f;
 
         public Bone FindBone(string boneName) => Bones.FirstOrDefault(b => b.Data.Name == boneName);
         public Slot FindSlot(string slotName) => Slots.FirstOrDefault(s => s.Data.Name == slotName);
-
-        /// <summary>Shows the named attachment in the slot, or none when attachmentName is null.</summary>
-        public void SetAttachment(string slotName, string attachmentName)
-        {
-            var slot = FindSlot(slotName) ?? throw new System.ArgumentException("Slot not found: " + slotName, nameof(slotName));
-            slot.Attachment = attachmentName == null ? null : new Attachment(attachmentName);
-        }
     }
 }

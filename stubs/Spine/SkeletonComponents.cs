@@ -90,16 +90,13 @@ namespace Spine.Unity
         }
     }
 
-    public class SkeletonGraphic : MaskableGraphic, ISkeletonAnimation
+    public class SkeletonGraphic : MaskableGraphic
     {
         public SkeletonDataAsset skeletonDataAsset;
         Skeleton _skeleton;
         AnimationState _state;
 
-        public Skeleton Skeleton { get { Initialize(false); return _skeleton; } }
         public AnimationState AnimationState { get { Initialize(false); return _state; } }
-
-        public event UpdateBonesDelegate UpdateLocal;
 
         public void Initialize(bool overwrite)
         {
@@ -118,7 +115,6 @@ namespace Spine.Unity
             if (AnimationState == null) return;
             _state.Update(deltaTime);
             _state.Apply(_skeleton);
-            UpdateLocal?.Invoke(this);
         }
     }
 

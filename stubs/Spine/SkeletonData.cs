@@ -7,14 +7,12 @@ namespace Spine
 {
     public class SkeletonData
     {
-        public string Name { get; set; }
         public List<BoneData> Bones { get; } = new();
         public List<SlotData> Slots { get; } = new();
         public List<EventData> Events { get; } = new();
         public List<Animation> Animations { get; } = new();
 
         public Animation FindAnimation(string animationName) => Animations.FirstOrDefault(a => a.Name == animationName);
-        public EventData FindEvent(string eventDataName) => Events.FirstOrDefault(e => e.Name == eventDataName);
     }
 
     public class Animation
@@ -65,8 +63,6 @@ namespace Spine
         public EventData(string name) { Name = name; }
         public string Name { get; }
         public int Int { get; set; }
-        public float Float { get; set; }
-        public string String { get; set; }
     }
 
     public class Event
@@ -75,17 +71,11 @@ namespace Spine
         {
             Time = time;
             Data = data;
-            Int = data.Int;
-            Float = data.Float;
-            String = data.String;
         }
 
         public EventData Data { get; }
         /// <summary>The time within its animation at which the event fires.</summary>
         public float Time { get; }
-        public int Int { get; set; }
-        public float Float { get; set; }
-        public string String { get; set; }
         public override string ToString() => Data.Name;
     }
 }
