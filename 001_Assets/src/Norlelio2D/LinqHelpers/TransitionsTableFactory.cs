@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using R3;
-using SuperStateMachine;
 using UnityEngine;
 
 public partial class TransitionsTableFactory

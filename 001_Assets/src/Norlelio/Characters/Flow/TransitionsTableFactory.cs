@@ -7,18 +7,34 @@ using UnityEngine;
 using Norlelio.Characters.Animation;
 using Norlelio.Core.Util;
 
-namespace Norlelio.Characters.Change {
-    using Transition = Transition<CharacterState, CharacterEvent, CharacterStateData>;
+using Transition = Transition<CharacterState, CharacterEvent, CharacterStateData>;
 
     public partial class TransitionsTableFactory {
+        // Build's inputs, read by the other parts (Transitions2, GetAttacksCrouchTransitions, be).
+        private CharacterConditions conditions;
+        private int maxAttackChain;
+        private List<CharacterState> chainAttackState;
+        private List<CharacterEvent> chainAttackEvent;
+        private CharacterState[] chainAttackHoldState, chainAttackHoldSuccessState, chainAttackHoldFailState;
+        private CharacterEvent[] chainAttackHoldEvent, chainAttackHoldSuccessEvent, chainAttackHoldFailEvent;
+
+        private sealed partial class be {
+            internal CharacterConditions conditions;
+            internal CharacterState[] attackExtraState;
+            internal CharacterEvent[] attackExtraEvent;
+            internal System.Predicate<CharacterStateData> xi, xj, xk, xl;
+        }
+
         public TransitionsTable<CharacterState, CharacterEvent, CharacterStateData> Build(CharacterConditions conditions, int maxAttackChain, int maxAttackCrouchChain) {
 
             if (transitionsTable != null) {return transitionsTable;}
+            this.conditions = conditions;
+            this.maxAttackChain = maxAttackChain;
 
-            var chainAttackState = new List<CharacterState>{
+            chainAttackState = new List<CharacterState>{
                 CharacterState.Attack1, CharacterState.Attack2, CharacterState.Attack3, CharacterState.Attack4
             };
-            var chainAttackEvent = new List<CharacterEvent>{
+            chainAttackEvent = new List<CharacterEvent>{
                 CharacterEvent.EndAttack_1, CharacterEvent.EndAttack_2, CharacterEvent.EndAttack_3, CharacterEvent.EndAttack_4
             };
             
@@ -30,29 +46,29 @@ namespace Norlelio.Characters.Change {
                 CharacterEvent.EndAttackCrouch_5
             };
             
-            var chainAttackHoldState = new[] {
+            chainAttackHoldState = new[] {
                 CharacterState.AttackHold1, CharacterState.AttackHold2, CharacterState.AttackHold3, CharacterState.AttackHold4,
                 CharacterState.AttackHold5
             };
-            var chainAttackHoldEvent = new [] {
+            chainAttackHoldEvent = new [] {
                 CharacterEvent.EndAttackHold_1, CharacterEvent.EndAttackHold_2, CharacterEvent.EndAttackHold_3, CharacterEvent.EndAttackHold_4,
                 CharacterEvent.EndAttackHold_5
             };
             
-            var chainAttackHoldSuccessState = new [] {
+            chainAttackHoldSuccessState = new [] {
                 CharacterState.AttackHoldSuccess1, CharacterState.AttackHoldSuccess2, CharacterState.AttackHoldSuccess3, CharacterState.AttackHoldSuccess4,
                 CharacterState.AttackHoldSuccess5
             };
-            var chainAttackHoldSuccessEvent = new [] {
+            chainAttackHoldSuccessEvent = new [] {
                 CharacterEvent.EndAttackHoldSuccess_1, CharacterEvent.EndAttackHoldSuccess_2, CharacterEvent.EndAttackHoldSuccess_3,
                 CharacterEvent.EndAttackHoldSuccess_4, CharacterEvent.EndAttackHoldSuccess_5
             };
             
-            var chainAttackHoldFailState = new CharacterState[] {
+            chainAttackHoldFailState = new CharacterState[] {
                 CharacterState.AttackHoldFail1, CharacterState.AttackHoldFail2, CharacterState.AttackHoldFail3, CharacterState.AttackHoldFail4,
                 CharacterState.AttackHoldFail5
             };
-            var chainAttackHoldFailEvent = new CharacterEvent[] {
+            chainAttackHoldFailEvent = new CharacterEvent[] {
                 CharacterEvent.EndAttackHoldFail_1, CharacterEvent.EndAttackHoldFail_2, CharacterEvent.EndAttackHoldFail_3, CharacterEvent.EndAttackHoldFail_4,
                 CharacterEvent.EndAttackHoldFail_5
             };
@@ -68,6 +84,9 @@ namespace Norlelio.Characters.Change {
 
             var transitions =
                 new TransitionsTableBuilder<CharacterStateData, CharacterState, CharacterEvent>().InitialState(CharacterState.Idle)
+                    .Add(Transitions2)
+                    .Add(() => GetAttacksCrouchTransitions(chainAttackCrouchState, chainAttackCrouchEvent, maxAttackCrouchChain, conditions))
+                    .Add(new be { conditions = conditions, attackExtraState = attackExtraState, attackExtraEvent = attackExtraEvent }.BuildAttackExtraTransitions)
                     .Add(Transition.From(CharacterState.Rise, CharacterState.Fall).To(CharacterState.DashDown).On(CharacterEvent.StartDashDown))
                     .Add(Transition.From(CharacterState.DashDown).To(CharacterState.Fall).On(CharacterEvent.StartJump)
                         .When(data => data.animationHandler.DashDown.IsOverTime()))
@@ -206,7 +225,7 @@ namespace Norlelio.Characters.Change {
                         .When(data => !data.healService.CantHeal))
                     .Add(Transition.From(CharacterState.Idle, CharacterState.BlockGroundSuccess).To(CharacterState.Crouch).On(CharacterEvent.StartCrouch)
                         .When(data => data.animationHandler.Crouch.IsOverTime()))
-                    .Add(Transition.From(CharacterState.Idle, CharacterState.BlockGroundSuccess).To(CharacterState.Run).On(CharacterEvent.StartMovement))
+                    .Add(Transition.From(CharacterState.Idle, CharacterState.BlockGroundSuccess).To(CharacterState.Run).On(CharacterEvent.StartRunning))
                     .Add(Transition.From(CharacterState.Rise, CharacterState.Fall, CharacterState.DashDown).To(CharacterState.Healing).On(CharacterEvent.Land)
                         .When(data => data.animationHandler.AutoExitAir.IsOverTime() && !data.gInput.Movement.x.EqualsZero()))
                     .Add(Transition.From(CharacterState.Rise, CharacterState.Fall, CharacterState.DashDown).To(CharacterState.Crouch).On(CharacterEvent.Land)
@@ -313,7 +332,7 @@ namespace Norlelio.Characters.Change {
                         .When(data => data.animationHandler.DashBackwards.IsOverTime() && data.movement.IsGrounded))
                     .Add(Transition.From(CharacterState.GroundDashBackwards).To(CharacterState.Run).On(CharacterEvent.MovementInterruptible)
                         .When(data => data.statsHandler.ContinueRunningAfterInterruptDash && data.movement.IsGrounded && data.gInput.Movement.x != 0))
-                    .Add(Transition.From(CharacterState.GroundDashBackwards).To(CharacterState.Run).On(CharacterEvent.StartMovement)
+                    .Add(Transition.From(CharacterState.GroundDashBackwards).To(CharacterState.Run).On(CharacterEvent.StartRunning)
                         .When(data => data.statsHandler.ContinueRunningAfterInterruptDash && data.movement.IsGrounded && data.gInput.Movement.x != 0))
                     .Add(Transition.From(CharacterState.GroundDashBackwards).To(CharacterState.Rise).On(CharacterEvent.StartJump)
                         .When(data => !data.statsHandler.HoldingDash))
@@ -588,7 +607,7 @@ namespace Norlelio.Characters.Change {
                         .When(data => data.animationHandler.AttackExtra.IsOverTime() && !data.movement.IsTouchingGround))
                     .Add(Transition.From(attackExtraState).To(CharacterState.Staggered).On(CharacterEvent.AttackBlocked)
                         .When(data => data.animationHandler.AttackExtra.IsOverTime() && data.movement.IsTouchingGround))
-                    .Add(Transition.To(CharacterState.Attack1).On(CharacterEvent.StartAttack).When(data => data.attacking.CanAttack1EvenIfBusy()))
+                    .Add(Transition.FromAny().To(CharacterState.Attack1).On(CharacterEvent.StartAttack).When(data => data.attacking.CanAttack1EvenIfBusy()))
                     .Add(Transition.From(chainAttackState.AsEnumerable().Append(CharacterState.AttackSlide).ToArray()).To(CharacterState.Rise)
                         .On(CharacterEvent.StartJump).When(data => data.animationHandler.ChainAttackAnimations.IsOverTime() && data.statsHandler.CanStartJump))
                     .Add(Transition.From(chainAttackState.AsEnumerable().Append(CharacterState.AttackSlide).ToArray()).To(CharacterState.GroundDash)
@@ -669,7 +688,7 @@ namespace Norlelio.Characters.Change {
                         .When(data => data.animationHandler.AttackFailAnimationTime.IsOverTime() && !data.movement.IsTouchingGround))
                     .Add(Transition.From(chainAttackHoldFailState).To(CharacterState.Staggered).On(CharacterEvent.AttackBlocked)
                         .When(data => data.animationHandler.AttackFailAnimationTime.IsOverTime() && data.movement.IsTouchingGround))
-                    .Add(Transition.To(CharacterState.AttackCrouch1).On(CharacterEvent.StartAttack).When(data => data.movement.IsGrounded))
+                    .Add(Transition.FromAny().To(CharacterState.AttackCrouch1).On(CharacterEvent.StartAttack).When(data => data.movement.IsGrounded))
                     .Add(Transition.From(chainAttackCrouchState).To(CharacterState.Rise).On(CharacterEvent.StartJump)
                         .When(data => data.animationHandler.ChainAttackCrouchAnimations.IsOverTime() && data.statsHandler.CanStartJump && data.movement.IsGrounded))
                     .Add(Transition.From(chainAttackCrouchState).To(CharacterState.GroundDash).On(CharacterEvent.StartGroundDash)
@@ -688,7 +707,7 @@ namespace Norlelio.Characters.Change {
                         .When(data => data.animationHandler.ChainAttackCrouchAnimations.IsOverTime() && data.movement.IsTouchingGround))
                     .Add(Transition.From(chainAttackCrouchState).To(CharacterState.AirStaggered).On(CharacterEvent.AttackBlocked)
                         .When(data => data.animationHandler.ChainAttackCrouchAnimations.IsOverTime()))
-                    .Add(Transition.To(CharacterState.AttackComboSpecial).On(CharacterEvent.StartAttack)
+                    .Add(Transition.FromAny().To(CharacterState.AttackComboSpecial).On(CharacterEvent.StartAttack)
                         .When(data => data.statsHandler.CanAttack))
                     .Add(Transition.From(CharacterState.AttackComboSpecial).To(CharacterState.Healing).On(CharacterEvent.EndAttackComboSpecial)
                         .When(data => data.animationHandler.AttackSpecialTime.IsOverTime() && data.gInput.Movement.x != 0 && data.movement.IsGrounded))
@@ -722,7 +741,7 @@ namespace Norlelio.Characters.Change {
                         .When(data => data.attacking.CanAttack1()))
                     .Add(Transition.From(CharacterState.GroundBlock).To(CharacterState.Crouch).On(CharacterEvent.StartCrouch)
                         .When(data => data.animationHandler.Crouch.IsOverTime()))
-                    .Add(Transition.From(CharacterState.GroundBlock).To(CharacterState.Run).On(CharacterEvent.StartMovement)
+                    .Add(Transition.From(CharacterState.GroundBlock).To(CharacterState.Run).On(CharacterEvent.StartRunning)
                         .When(data => !data.statsHandler.CheckNeedHoldAttackToCancelBlock))
                     .Add(Transition.From(CharacterState.GroundBlock).To(CharacterState.Rise).On(CharacterEvent.StartJump)
                         .When(data => !data.statsHandler.CheckNeedHoldAttackToCancelBlock))
@@ -756,7 +775,7 @@ namespace Norlelio.Characters.Change {
                         .When(data => data.attacking.CanAttackAir()))
                     .Add(Transition.From(CharacterState.AirBlock).To(CharacterState.Crouch).On(CharacterEvent.StartCrouch)
                         .When(data => data.animationHandler.Crouch.IsOverTime()))
-                    .Add(Transition.From(CharacterState.AirBlock).To(CharacterState.Run).On(CharacterEvent.StartMovement)
+                    .Add(Transition.From(CharacterState.AirBlock).To(CharacterState.Run).On(CharacterEvent.StartRunning)
                         .When(data => !data.statsHandler.CheckNeedHoldAttackToCancelBlock))
                     .Add(Transition.From(CharacterState.AirBlock).To(CharacterState.Rise).On(CharacterEvent.StartJump)
                         .When(data => !data.statsHandler.CheckNeedHoldAttackToCancelBlock))
@@ -832,4 +851,3 @@ namespace Norlelio.Characters.Change {
             return transitionsTable;
         }
     }
-}

@@ -10,7 +10,7 @@ public class StateMachine<GlobalState, TState, TEvent> : IDisposable, IStartable
 
     public ReadOnlyReactiveProperty<TState> CurrentState => currentState;
     
-    private GlobalState globalState;
+    protected GlobalState globalState;
     private CompositeDisposable disposables = new CompositeDisposable();
     
     private TransitionsTable<TState, TEvent, GlobalState> transitionsTable;
@@ -163,6 +163,7 @@ public class StateMachine<GlobalState, TState, TEvent> : IDisposable, IStartable
 
     public void Start()
     {
+        currentStateInstance ??= CreateState(currentState.Value);
         currentStateInstance?.OnEnterState();
     }
 

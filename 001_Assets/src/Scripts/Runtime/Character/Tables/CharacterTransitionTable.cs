@@ -1,16 +1,5 @@
 using System.Collections.Generic;
-using CrossSceneReference;
-using Norlelio.Core.CharacterActionControllers.StateChangeConditionSO;
-using Norlelio.Core.CharacterActionControllers.StateDatas;
-using Norlelio.StateMachine;
-using Scripts.Runtime.Character.Actions;
-using Scripts.Runtime.Character.ActionControllers.StateChangeConditionSO;
-using Scripts.Runtime.Character.LeftHandWeapons.ActionControllers.StateChangeConditionSO;
-using Scripts.Runtime.Character.RightHandWeapons.ActionControllers.StateChangeConditionSO;
-using Scripts.Runtime.Character.RightHandWeapons.Scepter.ActionControllers.StateChangeConditionSO;
 
-namespace Scripts.Runtime.Character.Tables
-{
     public partial class TransitionsTableFactory
     {
         private sealed partial class be
@@ -386,4 +375,3 @@ namespace Scripts.Runtime.Character.Tables
             }
         }
     }
-}

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Spine.Unity;
 using VContainer;
 using BehaviorDesigner.Runtime;
-using CrossSceneReference;
 using Cysharp.Threading.Tasks;
 using Lightbug.CharacterControllerPro.Core;
 using Lightbug.CharacterControllerPro.Implementation;
@@ -177,4 +176,15 @@ public class CharacterStateData : MonoBehaviour
     public Observable<CharacterEvent> startAttackComboSpecialEventTrigger;
 
     public Observable<CharacterEvent> startDeadEventTrigger;
+
+    // What the transition rules (TransitionsTableFactory) read, over the variables, constants, input and components above.
+    private CharacterConditions rulesConditions;
+    private CharacterConditions RulesConditions => rulesConditions ??= new CharacterConditions { Data = this };
+    public Vector3 velocity => variables.velocity.Value;
+    public CharacterConstants data => constants;
+    public CharacterMovement movement => new CharacterMovement(RulesConditions);
+    public CharacterGameInput gInput => new CharacterGameInput(RulesConditions);
+    public CharacterStatsHandler statsHandler => new CharacterStatsHandler(RulesConditions);
+    public CharacterAttacking attacking => new CharacterAttacking(RulesConditions);
+    public CharacterHealService healService => new CharacterHealService(RulesConditions);
 }
