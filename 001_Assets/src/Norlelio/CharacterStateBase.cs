@@ -66,7 +66,7 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
     {
         base.OnEnterState();
 
-        if (stateEnum == CharacterState.Healing)
+        if (stateEnum.Equals(CharacterState.Healing))
         {
             state.healthComponent.HealStarted.OnNext(Unit.Default);
         }
@@ -277,7 +277,7 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
 
         if (stateSettings.TriggerEventOnAnimationComplete)
         {
-            StateBaseExtensions.AddTo(this.state.animationHandler.WhenAnimationComplete(stateEnum).Take(1).Subscribe(_ =>
+            StateBaseExtensions.AddTo(this.state.animationHandler.WhenAnimationComplete((CharacterState)stateEnum).Take(1).Subscribe(_ =>
             {
                 TriggerEvent(stateSettings.EventToTriggerOnAnimationComplete);
             }), this);
@@ -489,7 +489,7 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
     {
         base.OnExitState();
 
-        if (stateEnum == CharacterState.Healing)
+        if (stateEnum.Equals(CharacterState.Healing))
         {
             state.healthComponent.HealEnded.OnNext(Unit.Default);
         }
@@ -750,7 +750,7 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
             curve.Evaluate(normalizedTime) * (stateSettings.ApplyKnockbackMultiplier ? state.variables.knockbackMultiplier.Value : 1);
 
         var newVelocity = velocity.Value;
-        var isHit = this.stateEnum == CharacterState.Hit;
+        var isHit = this.stateEnum.Equals(CharacterState.Hit);
         var hitDirection = state.tookDamageReactiveProperty.Value?.GetDirection();
 
         if (isHit && hitDirection != null)

@@ -597,11 +597,11 @@ using Transition = Transition<CharacterState, CharacterEvent, CharacterStateData
                     .Add(Transition.From(attackExtraState).To(CharacterState.DashDown).On(CharacterEvent.StartDashDown)
                         .When(data => data.animationHandler.AttackExtra.IsOverTime()))
                     .Add(Transition.From(attackExtraState).To(CharacterState.GroundBlock).On(CharacterEvent.StartBlock)
-                        .When(data => data.statsHandler.CanBlock && data.movement.IsGrounded)
-                        .When(data => data.animationHandler.AttackExtra.IsOverTime()))
+                        .When(data => data.statsHandler.CanBlock && data.movement.IsGrounded
+                                      && data.animationHandler.AttackExtra.IsOverTime()))
                     .Add(Transition.From(attackExtraState).To(CharacterState.AirBlock).On(CharacterEvent.StartBlock)
-                        .When(data => data.statsHandler.CanBlock && !data.movement.IsGrounded)
-                        .When(data => data.animationHandler.AttackExtra.IsOverTime()))
+                        .When(data => data.statsHandler.CanBlock && !data.movement.IsGrounded
+                                      && data.animationHandler.AttackExtra.IsOverTime()))
                     .Add(Transition.From(attackExtraState).To(CharacterState.AirStaggered)
                         .On(CharacterEvent.AttackBlocked)
                         .When(data => data.animationHandler.AttackExtra.IsOverTime() && !data.movement.IsTouchingGround))

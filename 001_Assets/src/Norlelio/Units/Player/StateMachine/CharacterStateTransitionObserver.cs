@@ -38,13 +38,14 @@ public class CharacterStateTransitionObserver
 												previous,          // EnteredAt
 												PreviousLength,    // Length
 												exitedAt,          // ExitedAt
-												isTimed: !PreviousIsTimed       // IsTimed
+												isLooping: !PreviousIsTimed       // IsTimed
 												);
 
 												StateMetaData StateMetaDataCurrent = new(
 																current,
 																CurrentLength,
-																isTimed: !CurrentIsTimed
+																null,
+																isLooping: !CurrentIsTimed
 												);
 
 												StateWithMetaData<CharacterState> PreviousStatePass = new StateWithMetaData<CharacterState>(PreviousState, StateMetaDataPrevious);
