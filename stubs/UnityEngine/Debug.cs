@@ -100,6 +100,7 @@ namespace UnityEngine
 
         /// <summary>Recorded for the host and the tests: Quit was asked for, and the URLs opened.</summary>
         public static bool QuitRequested { get; private set; }
+        static Application() => EngineLoop.WorldReset += () => QuitRequested = false;
         public static readonly System.Collections.Generic.List<string> OpenedUrls = new();
 
         public static void Quit() => Quit(0);
