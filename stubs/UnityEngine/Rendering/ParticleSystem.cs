@@ -154,8 +154,14 @@ namespace UnityEngine
                     var to = f.transform.position - p.position;
                     if (to.magnitude <= f.endRange && to.magnitude > 0) v += to.normalized * (f.gravity * dt);
                 }
-                var next = p.position + v * dt;
-                if (colliders != null && colliders.Any(c => c.bounds.Contains(next))) { next = p.position; v = Vector3.zero; }
+                var next = p.position;
+                for (int axis = 0; axis < 3; axis++)
+                {
+                    var moved = next;
+                    moved[axis] += v[axis] * dt;
+                    if (colliders != null && colliders.Any(c => c.bounds.Contains(moved))) v[axis] = 0;
+                    else next = moved;
+                }
                 p.position = next;
                 p.velocity = v;
                 p.remainingLifetime -= dt;
