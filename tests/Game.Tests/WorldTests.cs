@@ -48,14 +48,16 @@ public class WorldTests : EngineTest
     }
 
     /// <summary>A level scope under the master one, registering what the gameplay and level scopes register for the parts
-    /// under test and injecting the given components as the level does.</summary>
-    static IObjectResolver Level(Action<IContainerBuilder> register, params Component[] inject)
+    /// under test (with a brain: it and the CinemachineBrainWrapper) and injecting the given components as the level does.</summary>
+    static IObjectResolver Level(CinemachineBrain brain, Action<IContainerBuilder> register, params Component[] inject)
     {
         using (LifetimeScope.Enqueue(b =>
         {
-            register(b);
-            b.Register<CinemachineBrainWrapper>(Lifetime.Scoped).As<CinemachineBrainWrapper, IStartable, ITickable, IDisposable>();
+            register?.Invoke(b);
             b.RegisterBuildCallback(r => { foreach (var c in inject) r.Inject(c); });
+            if (brain == null) return;
+            b.RegisterInstance(brain).As<CinemachineBrain>();
+            b.Register<CinemachineBrainWrapper>(Lifetime.Scoped).As<CinemachineBrainWrapper, IStartable, ITickable, IDisposable>();
         }))
             return new GameObject("Level").AddComponent<LifetimeScope>().Container;
     }
@@ -143,9 +145,8 @@ public class WorldTests : EngineTest
         var canvas = go.AddComponent<CanvasGroup>();
         canvas.alpha = 0;
         Set(manager, "canvasGroup", canvas);
-        Level(b =>
+        Level(brain, b =>
         {
-            b.RegisterInstance(brain).As<CinemachineBrain>();
             b.RegisterInstance(button);
             b.RegisterInstance(new List<PlayableDirector> { director });
             b.RegisterInstance(manager).As<CutSceneManager>();
@@ -177,7 +178,9 @@ public class WorldTests : EngineTest
         var fill = button.GetComponent<Image>().fillAmount;
         Assert.InRange(fill, 0.4f, 0.6f);
         Assert.Equal(1f, Time.timeScale);
-        Frames(32);
+        for (int i = 0; i < 40 && !manager.isSkippingCutscene.Value; i++) Frames();
+        Assert.True(manager.isSkippingCutscene.Value);
+        Frames();
         Assert.Equal(10f, Time.timeScale);
         Assert.Equal(0f, canvas.alpha);
         Frames(10);
@@ -203,7 +206,7 @@ public class WorldTests : EngineTest
         var priority = Add<CameraPriorityController>();
         priority.virtualCamera = boss;
         priority.newPriority = 20;
-        var wrapper = Level(b => b.RegisterInstance(brain).As<CinemachineBrain>(), near, far).Resolve<CinemachineBrainWrapper>();
+        var wrapper = Level(brain, null, near, far).Resolve<CinemachineBrainWrapper>();
 
         far.Shake();
         Frames(5);
@@ -241,7 +244,7 @@ public class WorldTests : EngineTest
         go.SetActive(false);
         var registrator = go.AddComponent<ParticleRegistrator>();
         Set(registrator, "particleSystem", particles);
-        Level(b => b.RegisterFactory<SaveData>(r => () => r.Resolve<SaveSystem>().GetSaveData(), Lifetime.Singleton), coin, registrator);
+        Level(null, b => b.RegisterFactory<SaveData>(r => () => r.Resolve<SaveSystem>().GetSaveData(), Lifetime.Singleton), coin, registrator);
         go.SetActive(true);
 
         coin.Collect();
