@@ -4,6 +4,7 @@ using System;
 namespace UnityEngine
 {
     public enum CursorLockMode { None, Locked, Confined }
+    public enum CursorMode { Auto, ForceSoftware }
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
 
     public static class Screen
@@ -21,6 +22,9 @@ namespace UnityEngine
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
+        /// <summary>The cursor image set last (null: the system's arrow), kept with its hot spot and mode.</summary>
+        public static (Texture2D texture, Vector2 hotspot, CursorMode mode) current { get; private set; }
+        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => current = (texture, hotspot, cursorMode);
     }
 
     public static class Gizmos

@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Transform and RectTransform: hierarchy, local and world position/rotation/scale.
+// Stand-in for UnityEngine.Transform, RectTransform and RectTransformUtility: hierarchy, local and world position/rotation/scale,
+// screen points over rects.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -186,5 +187,19 @@ namespace UnityEngine
             corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
             corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
         }
+    }
+
+    /// <summary>Screen points over UI: a screen-space canvas's world units are the screen's pixels, so the point is taken on
+    /// the rect's plane at its screen position (the stand-in camera projects nothing, so a camera canvas is taken alike).</summary>
+    public static class RectTransformUtility
+    {
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
+            return true;
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+            => ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
     }
 }

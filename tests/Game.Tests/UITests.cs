@@ -1,7 +1,11 @@
+using System.Collections.Generic;
 using DG.Tweening;
+using TMPro;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
+using VContainer;
+using VContainer.Unity;
 using Xunit;
 
 public class UITests : EngineTest
@@ -166,5 +170,104 @@ public class UITests : EngineTest
         Assert.Same(left.gameObject, events.currentSelectedGameObject);
         next.FocusNextLeft(); // nothing further left: the selection stays
         Assert.Same(left.gameObject, events.currentSelectedGameObject);
+    }
+
+    // Issue 18, job 6: a Hint shows its key's text through the level's HintManager and plays "HintShow" (asked while the hint
+    // panel is still off, played once it is on); HideHint plays "HintHide"; with playOnce a second hide does nothing.
+    [Fact]
+    public void Hint_shows_its_localized_text_and_plays_the_hint_states()
+    {
+        var panel = new GameObject("HintPanel", typeof(RectTransform));
+        panel.SetActive(false);
+        var manager = panel.AddComponent<HintManager>();
+        var text = new GameObject("HintText", typeof(RectTransform)).AddComponent<LocalizedTMP>();
+        text.transform.SetParent(panel.transform);
+        HostScenes.Set(manager, "hint", text);
+        HostScenes.Set(manager, "animator", panel.AddComponent<AnimatorPlayWithFixedRaceCondition>());
+        var hint = Add<Hint>();
+        HostScenes.Set(hint, "key", LocalizationService.Keys.MAIN_MENU.SAVE_TILE.NEW_GAME);
+        HostScenes.Set(hint, "playOnce", true);
+        using (LifetimeScope.Enqueue(b => { b.Register<LocalizationService>(Lifetime.Singleton).As<LocalizationService, IInitializable>(); b.RegisterInstance(manager); }))
+        using (Lifecycle.DeferWake())
+            HostScenes.Set(new GameObject("LevelScope").AddComponent<LifetimeScope>(), "autoInjectGameObjects", new List<GameObject> { panel, hint.gameObject });
+        Frames();
+        var animator = panel.GetComponent<Animator>();
+        hint.ShowAssignedHint();
+        Assert.Equal("New Game", text.text);
+        Frames();
+        Assert.False(animator.GetCurrentAnimatorStateInfo(0).IsName("HintShow"));
+        panel.SetActive(true);
+        Frames();
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("HintShow"));
+        hint.HideHint();
+        hint.HideInstant();
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("HintHide"));
+    }
+
+    // Issue 18, job 7: the hover tooltip shows after its delay and follows the mouse; the hover follower fades in over its
+    // zone and stays on screen; a toggle's UnityEvent sets the animator bool; the custom cursor is set on start.
+    [Fact]
+    public void Hover_tooltip_and_follower_track_the_mouse_and_the_helpers_set_bool_and_cursor()
+    {
+        var canvas = new GameObject("Canvas", typeof(RectTransform)).AddComponent<Canvas>();
+        canvas.transform.position = new Vector3(960, 540);
+        var panel = new GameObject("Tooltip", typeof(RectTransform));
+        panel.transform.SetParent(canvas.transform);
+        var label = panel.AddComponent<TextMeshProUGUI>();
+        var icon = new GameObject("Icon", typeof(RectTransform)).AddComponent<UITooltipFollowMouse>();
+        icon.transform.SetParent(canvas.transform);
+        HostScenes.Set(icon, "tooltipPanel", panel);
+        HostScenes.Set(icon, "tooltipText", label);
+        HostScenes.Set(icon, "showDelay", 0.5f);
+        Frames();
+        Input.mousePosition = new Vector3(1000, 600);
+        icon.OnPointerEnter(new PointerEventData(null));
+        Frames(20);
+        Assert.False(panel.activeSelf);
+        Frames(15);
+        Assert.True(panel.activeSelf);
+        Assert.Equal("Tooltip text here", label.text);
+        Input.mousePosition = new Vector3(1100, 500);
+        Frames();
+        Assert.Equal(new Vector3(150, -30), panel.transform.localPosition);
+        icon.SetTooltipMessage("Gate");
+        Assert.Equal("Gate", label.text);
+        icon.OnPointerExit(new PointerEventData(null));
+        Assert.False(panel.activeSelf);
+
+        var holder = new GameObject("Follower");
+        holder.SetActive(false);
+        var follower = holder.AddComponent<HoverFollower>();
+        var image = new GameObject("Image", typeof(RectTransform)).GetComponent<RectTransform>();
+        image.sizeDelta = new Vector2(100, 50);
+        var zone = new GameObject("Zone", typeof(RectTransform)).GetComponent<RectTransform>();
+        zone.position = new Vector3(500, 500);
+        HostScenes.Set(follower, "followerImage", image);
+        HostScenes.Set(follower, "hoverZone", zone);
+        holder.SetActive(true);
+        var group = image.GetComponent<CanvasGroup>();
+        Input.mousePosition = new Vector3(520, 520);
+        Frames(60);
+        Assert.InRange(group.alpha, 0.99f, 1f);
+        Assert.Equal(530f, image.position.x, 1);
+        Input.mousePosition = new Vector3(1915, 5);
+        Frames(120);
+        Assert.InRange(group.alpha, 0f, 0.01f);
+        Assert.InRange(Vector2.Distance(new Vector2(Screen.width - 60, 35), image.position), 0f, 0.01f);
+
+        var toggle = Add<Toggle>();
+        var handler = toggle.gameObject.AddComponent<AnimatorUnityEventHandler>();
+        handler.animator = toggle.gameObject.AddComponent<Animator>();
+        handler.boolName = "Open";
+        toggle.onValueChanged.AddListener(handler.SetBool);
+        toggle.isOn = true;
+        Assert.True(handler.animator.GetBool("Open"));
+
+        var texture = new Texture2D(8, 8);
+        var cursor = Add<CustomCursor>();
+        cursor.cursorTexture = texture;
+        cursor.hotSpot = new Vector2(4, 4);
+        Frames();
+        Assert.Equal((texture, new Vector2(4, 4), CursorMode.Auto), Cursor.current);
     }
 }
