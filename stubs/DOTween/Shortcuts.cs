@@ -1,4 +1,4 @@
-// Stand-in for DOTween's shortcut extensions (DOFade, DOScale, DOLocalRotate, DOLocalMoveY, DOFillAmount, DOColor, DOKill…):
+// Stand-in for DOTween's shortcut extensions (DOFade, DOScale, DOPunchScale, DOLocalRotate, DOLocalMoveY, DOFillAmount, DOColor, DOKill…):
 // each is a DOTween.To on the component's value with the component as its target.
 using UnityEngine;
 using UnityEngine.UI;
@@ -34,6 +34,16 @@ namespace DG.Tweening
                 (a, b, t) => mode == RotateMode.Fast
                     ? a + new Vector3(Mathf.DeltaAngle(a.x, b.x), Mathf.DeltaAngle(a.y, b.y), Mathf.DeltaAngle(a.z, b.z)) * t
                     : Vector3.LerpUnclamped(a, b, t))).SetTarget(target);
+
+        /// <summary>Kicks the scale by punch and swings it back to where it started: vibrato swings over the duration, each one
+        /// smaller, those past the start scaled by elasticity (0..1); it ends at the start scale.</summary>
+        public static TweenerCore<Vector3> DOPunchScale(this Transform target, Vector3 punch, float duration, int vibrato = 10, float elasticity = 1f)
+            => DOTween.Add(new TweenerCore<Vector3>(() => target.localScale, x => target.localScale = x, target.localScale, duration,
+                (a, _, t) =>
+                {
+                    float swing = Mathf.Sin(t * Mathf.PI * vibrato);
+                    return a + punch * ((1f - t) * (swing < 0f ? swing * Mathf.Clamp01(elasticity) : swing));
+                })).SetTarget(target);
 
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
     }

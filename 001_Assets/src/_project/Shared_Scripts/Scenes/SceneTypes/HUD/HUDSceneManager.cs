@@ -83,7 +83,7 @@ public class HUDSceneManager : SceneManagerBase
 
 
         LevelLoaderData.RequestSceneDeactivation
-            .Where(sceneName => sceneName is SceneName.MenuUI or SceneName.SettingsMenuUI)
+            .Where(sceneName => sceneName is SceneName.GameUIScene or SceneName.PauseMenu)
             .Subscribe(_ =>
             {
                PlayPopupAnimations();
