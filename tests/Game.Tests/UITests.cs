@@ -102,7 +102,9 @@ public class UITests : EngineTest
         var material = new Material();
         ViewTests.Set(ui, "material", material);
         ViewTests.Set(ui, "fadeTweenSettings", new UI.FadeInOutTween { @in = Tween(new UI.FadeInTweenSettings(), 2f, 1f), @out = Tween(new UI.FadeOutTweenSettings(), 0.5f, 0f) });
+        ui.gameObject.SetActive(false);
         ui.Show();
+        Assert.True(ui.gameObject.activeSelf);
         Frames(30);
         Assert.Equal(0.25f, material.GetFloat("_Alpha"), 3);
         Assert.Equal(1.44f, material.GetFloat("_Squircle"), 2);
