@@ -1,4 +1,4 @@
-// Stand-in for DOTween's shortcut extensions (DOFade, DOScale, DOLocalRotate, DOLocalMoveY, DOFillAmount, DOColor, DOKill…):
+// Stand-in for DOTween's shortcut extensions (DOFade, DOScale, DOLocalRotate, DOLocalMoveY, DOFillAmount, DOColor, DOIntensity, DOKill…):
 // each is a DOTween.To on the component's value with the component as its target.
 using UnityEngine;
 using UnityEngine.UI;
@@ -36,5 +36,11 @@ namespace DG.Tweening
                     : Vector3.LerpUnclamped(a, b, t))).SetTarget(target);
 
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
+
+        public static TweenerCore<Color> DOColor(this Light target, Color endValue, float duration)
+            => DOTween.To(() => target.color, x => target.color = x, endValue, duration).SetTarget(target);
+
+        public static TweenerCore<float> DOIntensity(this Light target, float endValue, float duration)
+            => DOTween.To(() => target.intensity, x => target.intensity = x, endValue, duration).SetTarget(target);
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Animator, AnimationClip, AnimationEvent and RuntimeAnimatorController: the animator keeps the
-// parameters set on it (a trigger reads as a set bool). Its controller's state machine is reduced to this: a trigger enters
-// the state whose clip bears the trigger's name, which plays for the clip's length (scaled game time, after the scripts'
+// parameters set on it (a trigger reads as a set bool). Its controller's state machine is reduced to this: a trigger (or Play)
+// enters the state whose clip bears the trigger's (state's) name, which plays for the clip's length (scaled game time, after the scripts'
 // Update); each AnimationEvent calls its function by name on the animator's GameObject when the clip reaches its time.
 using System.Collections.Generic;
 using System.Linq;
@@ -26,7 +26,12 @@ namespace UnityEngine
         public void SetTrigger(string name)
         {
             _bools[name] = true;
-            var clip = runtimeAnimatorController?.animationClips?.FirstOrDefault(c => c != null && c.name == name);
+            Play(name);
+        }
+
+        public void Play(string stateName)
+        {
+            var clip = runtimeAnimatorController?.animationClips?.FirstOrDefault(c => c != null && c.name == stateName);
             if (clip == null) return;
             _clip = clip;
             _time = 0f;
