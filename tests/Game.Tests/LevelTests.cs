@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Cysharp.Threading.Tasks;
+using R3;
 using ScriptableObjects;
 using TMPro;
 using UnityEngine;
@@ -121,7 +122,7 @@ public class LevelTests : EngineTest
         Assert.True(done());
     }
 
-    // Jobs 1, 2, 3, 5: new game loads GamePlayScene then the level under it (the level is current, the coins are the save's; the
+    // Jobs 1, 2, 3, 5: new game loads GamePlayScene then the level under it (the level is current and said loaded, the coins the save's; the
     // level scope registers its instances, lists and services and injects its toBeInjected objects);
     // the player entering the exit takes the transition's target level, the exit is solid meanwhile, and the player stands at
     // the entry of the linked name; the gameplay scene stays; play time grows with the level's game time, not while paused.
@@ -148,11 +149,14 @@ public class LevelTests : EngineTest
 
         var exit = Get<BoxCollider>(SceneName._2, "Exit");
         var solid = new List<bool>();
+        int loaded = 0;
+        gameplay.Resolve<GlobalEvents>().LevelLoaded.Subscribe(_ => loaded++);
         player.transform.position = exit.transform.position;
         Until(() => Active == SceneName.COLOSSEUM, () => { if (exit) solid.Add(exit.isTrigger); });
         Assert.Contains(false, solid);
         Assert.Equal(new Vector3(20, 0, 0), player.transform.position);
         Assert.Equal(SceneName.COLOSSEUM, gameplay.Resolve<CurrentLevel>().Value);
+        Assert.Equal(1, loaded);
         Assert.False(SceneManager.GetSceneByName("_2").isLoaded);
         Frames(60);
         Assert.True(Get<BoxCollider>(SceneName.COLOSSEUM, "Exit").isTrigger);
