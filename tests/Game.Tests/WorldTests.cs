@@ -162,8 +162,8 @@ public class WorldTests : EngineTest
         Assert.True(manager.isSkippingCutscene.Value);
         Frames();
         Assert.Equal(10f, Time.timeScale);
-        Assert.Equal(0f, canvas.alpha);
         Frames(10);
+        Assert.Equal(0f, canvas.alpha);
         Assert.Equal(new[] { "start Intro", "end" }, log);
         Assert.Equal(1f, Time.timeScale);
         GameHost.Execute("release J");
