@@ -16,6 +16,9 @@ namespace DG.Tweening
         public static TweenerCore<float> DOFade(this Graphic target, float endValue, float duration)
             => DOTween.To(() => target.color.a, x => { var c = target.color; c.a = x; target.color = c; }, endValue, duration).SetTarget(target);
 
+        public static TweenerCore<float> DOFade(this SpriteRenderer target, float endValue, float duration)
+            => DOTween.To(() => target.color.a, x => { var c = target.color; c.a = x; target.color = c; }, endValue, duration).SetTarget(target);
+
         public static TweenerCore<float> DOFillAmount(this Image target, float endValue, float duration)
             => DOTween.To(() => target.fillAmount, x => target.fillAmount = x, Mathf.Clamp01(endValue), duration).SetTarget(target);
 

@@ -248,7 +248,6 @@ public class ScenesTests : EngineTest
         Assert.Equal(SceneName.MainMenu, data.ActiveScene.CurrentValue);
     }
 
-    public class Blade : DamageComponentBase { }
     public class Needs : MonoBehaviour { [Inject] public PayloadManager payloads; }
 
     // Job 3: the Instantiate component spawns within its ranges, under its parent or in world space, injected, with the HitBox's ignore list.
@@ -276,7 +275,7 @@ public class ScenesTests : EngineTest
         spawner.applyRotation = true;
         spawner.RandomRotationZ = new Vector2(90, 90);
         spawner.RandomScaleX = new Vector2(2, 3);
-        var blade = Add<Blade>();
+        var blade = Add<DamageComponentSphere>();
         spawner.ignoreDamaDamageComponents.Add(blade);
 
         spawner.InstantiatePrefab();

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BehaviorDesigner.Runtime;
-using Cinemachine;
-using CrossSceneReference;
 using DG.Tweening;
 using Lightbug.CharacterControllerPro.Core;
 using Lightbug.CharacterControllerPro.Implementation;
@@ -12,6 +10,7 @@ using R3;
 using Spine;
 using Spine.Unity;
 using UnityEngine;
+using VContainer;
 using Event = Spine.Event;
 using Random = UnityEngine.Random;
 
@@ -148,6 +147,13 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
         if (stateSettings.ResetJumpsOnEnter)
         {
             this.state.playableCharacterController.ResetJumps();
+        }
+
+        if (stateSettings.DecreaseJumpsLeftOnEnter)
+        {
+            this.state.playableCharacterController.DecreaseJumps(stateSettings.ApplyVerticalVelocity && stateSettings.VerticalVelocity > 0
+                ? PlayableCharacterController.JumpMoment.Rise
+                : PlayableCharacterController.JumpMoment.FallStart);
         }
 
         StateBaseExtensions.AddTo(this.state.hitBox.EffectToApply.Subscribe(ApplyEffect), this);
@@ -701,7 +707,7 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
         state.characterActor.ForceNotGrounded(3);
         state.characterActor.Position = state.characterActor.Position -
                                         state.characterActor.Up *
-                                        (CharacterConstants.ColliderMinBottomOffset + desiredFallVelocity +
+                                        (Lightbug.CharacterControllerPro.Core.CharacterConstants.ColliderMinBottomOffset + desiredFallVelocity +
                                          safetyReserve);
         state.characterActor.VerticalVelocity = -state.characterActor.Up * desiredFallVelocity;
     }

@@ -43,4 +43,5 @@ public enum MapIconType {
     Dead,
     Information,
     RhombQuest,
+    MainCharacter,
 }

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Renderer, MeshRenderer, Material and MaterialPropertyBlock: nothing is drawn, values are kept.
+// Stand-in for UnityEngine's Renderer, MeshRenderer, SpriteRenderer, Material and MaterialPropertyBlock: nothing is drawn, values are kept.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -33,12 +33,20 @@ namespace UnityEngine
         readonly MaterialPropertyBlock _block = new MaterialPropertyBlock();
 
         public bool enabled { get; set; } = true;
-        public Material sharedMaterial { get => _shared; set { _shared = value; _instanced = false; } }
+        public Material sharedMaterial { get => _shared; set { _shared = value; _instanced = false; _materials = null; } }
         /// <summary>As Unity: the first read gives this renderer its own copy of the shared material.</summary>
         public Material material
         {
             get { if (!_instanced && _shared != null) { _shared = new Material(_shared); _instanced = true; } return _shared; }
-            set { _shared = value; _instanced = true; }
+            set { _shared = value; _instanced = true; _materials = null; }
+        }
+
+        Material[] _materials;
+        /// <summary>All the renderer's materials (the first is material); a copy of the array, set as a whole.</summary>
+        public Material[] materials
+        {
+            get => (Material[])(_materials ??= new[] { material }).Clone();
+            set { _materials = (Material[])value.Clone(); _shared = value.Length > 0 ? value[0] : null; _instanced = true; }
         }
 
         public void GetPropertyBlock(MaterialPropertyBlock properties) => _block.CopyTo(properties);
@@ -46,4 +54,10 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Sprite sprite { get; set; }
+        public Color color { get; set; } = Color.white;
+    }
 }

@@ -6,6 +6,17 @@ using UnityEngine;
 /// <summary>Hands out the attack tokens, so that only so many enemies attack at once.</summary>
 public class CombatDirector : MonoBehaviour
 {
+    private readonly System.Collections.Generic.HashSet<PlayableCharacterController> attackTokens = new();
+    private readonly System.Collections.Generic.HashSet<PlayableCharacterController> attackRangeTokens = new();
+
+    /// <summary>Gives the character an attack token whatever the limit (a state's exit asks for it).</summary>
+    public void ForceAcquireAttackToken(PlayableCharacterController character) => attackTokens.Add(character);
+
+    public void ForceAcquireAttackRangeToken(PlayableCharacterController character) => attackRangeTokens.Add(character);
+
+    public void ReleaseAttackToken(PlayableCharacterController character) => attackTokens.Remove(character);
+
+    public void ReleaseAttackRangeToken(PlayableCharacterController character) => attackRangeTokens.Remove(character);
 }
 
 /// <summary>Paints the level's revealed areas into the map mask.</summary>

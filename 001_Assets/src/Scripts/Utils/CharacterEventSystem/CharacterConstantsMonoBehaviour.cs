@@ -32,23 +32,23 @@ public class CharacterConstantsMonoBehaviour : MonoBehaviour
 
     public void ApplyToCharacterConstants()
     {
-        CharacterConstants.GroundTriggerOffset = GroundTriggerOffset;
-        CharacterConstants.MaxUnstableGroundContactTime = MaxUnstableGroundContactTime;
-        CharacterConstants.EdgeRaysSeparation = EdgeRaysSeparation;
-        CharacterConstants.EdgeRaysCastDistance = EdgeRaysCastDistance;
-        CharacterConstants.SkinWidth = SkinWidth;
-        CharacterConstants.ColliderMinBottomOffset = ColliderMinBottomOffset;
-        CharacterConstants.MinEdgeAngle = MinEdgeAngle;
-        CharacterConstants.MaxEdgeAngle = MaxEdgeAngle;
-        CharacterConstants.MinStepAngle = MinStepAngle;
-        CharacterConstants.MaxStepAngle = MaxStepAngle;
-        CharacterConstants.GroundCheckDistance = GroundCheckDistance;
-        CharacterConstants.MaxSlideIterations = MaxSlideIterations;
-        CharacterConstants.MaxPostSimulationSlideIterations = MaxPostSimulationSlideIterations;
-        CharacterConstants.DefaultGravity = DefaultGravity;
-        CharacterConstants.HeadContactMinAngle = HeadContactMinAngle;
-        CharacterConstants.WallContactAngleTolerance = WallContactAngleTolerance;
-        CharacterConstants.GroundPredictionDistance = GroundPredictionDistance;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.GroundTriggerOffset = GroundTriggerOffset;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.MaxUnstableGroundContactTime = MaxUnstableGroundContactTime;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.EdgeRaysSeparation = EdgeRaysSeparation;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.EdgeRaysCastDistance = EdgeRaysCastDistance;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.SkinWidth = SkinWidth;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.ColliderMinBottomOffset = ColliderMinBottomOffset;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.MinEdgeAngle = MinEdgeAngle;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.MaxEdgeAngle = MaxEdgeAngle;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.MinStepAngle = MinStepAngle;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.MaxStepAngle = MaxStepAngle;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.GroundCheckDistance = GroundCheckDistance;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.MaxSlideIterations = MaxSlideIterations;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.MaxPostSimulationSlideIterations = MaxPostSimulationSlideIterations;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.DefaultGravity = DefaultGravity;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.HeadContactMinAngle = HeadContactMinAngle;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.WallContactAngleTolerance = WallContactAngleTolerance;
+        Lightbug.CharacterControllerPro.Core.CharacterConstants.GroundPredictionDistance = GroundPredictionDistance;
     }
 
     private void Update()

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using R3;
 using UnityEngine;
 using VContainer;
-using CharacterController = UnityEngine.CharacterController;
 
 public class CollectableParticles : MonoBehaviour
 {

@@ -2,15 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BehaviorDesigner.Runtime;
-using CrossSceneReference;
 using DG.Tweening;
 using Lightbug.CharacterControllerPro.Core;
 using Lightbug.Utilities;
-using Norlelio.EnumUtils;
-using Norlelio.Input;
-using Norlelio.Input.Actions;
-using Norlelio.Input.ScriptableObjects;
-using Norlelio.Input.ScriptableObjects.Input;
 using ObservableCollections;
 using R3;
 using R3.Triggers;
@@ -18,6 +12,7 @@ using Spine.Unity;
 using UnityEngine;
 using UnityEngine.Events;
 using VContainer;
+using VContainer.Unity;
 using Random = UnityEngine.Random;
 
 public partial class PlayableCharacterController : CharacterStateData

@@ -1,6 +1,3 @@
-// PENDING (issue 14's tests): moves into tests/Game.Tests/ when CharacterStateData is in the build (issue 15 brings its closure:
-// PlayableCharacterController, CharacterLifetimeScope, Spine/CCP/Behavior Designer stand-ins, ...). Passed against the real table and
-// machine with that closure stood in by empty types locally (fsm branch, 52/52).
 using System.Collections.Generic;
 using System.Linq;
 using R3;
@@ -33,6 +30,7 @@ public class CharacterFsmTests : EngineTest
         var spine = new GameObject("Spine");
         spine.transform.SetParent(go.transform);
         data.animationHandler = spine.AddComponent<CharacterSkeletonAnimationHandler>();
+        data.animationHandler.animationReferences = HostCharacter.AnimationReferences(HostCharacter.Skeleton());
         data.input = new MockCharacterInput();
         data.variables.isGrounded.Value = true;
         return data;

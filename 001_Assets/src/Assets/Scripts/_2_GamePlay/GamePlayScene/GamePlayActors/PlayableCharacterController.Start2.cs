@@ -1,0 +1,11 @@
+public partial class PlayableCharacterController
+{
+    /// <summary>Joins the controller's parts at its start: the input, the particles, the shields and the state event triggers.</summary>
+    private void Start2()
+    {
+        WireInput();
+        WireParticles();
+        TrackShieldColliders();
+        InitializeStateEventTriggers();
+    }
+}

@@ -1,0 +1,6 @@
+public interface IDamageable
+{
+    bool CanGiveEnergy { get; }
+
+    void ApplyEffect(IEffect effect);
+}

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+/// <summary>Marks a shield's collider (PlayableCharacterController tracks the shields its activator touches).</summary>
+public class ShieldTag : MonoBehaviour
+{
+}

@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.Splines;
+
+/// <summary>A state's settings as the state machine reads them (CharacterStateSettingsComponent is the one the designer adds).</summary>
+public interface ICharacterStateSettings
+{
+    bool IsLooping { get; }
+    CharacterState State { get; }
+    bool IsAffectedByGravity { get; }
+    float GravityScale { get; }
+    bool ApplyVerticalVelocity { get; }
+    float VerticalVelocity { get; }
+    bool ApplyJumpInterruptFactorOnEnter { get; }
+    float JumpInterruptFactorOnEnter { get; }
+    bool ApplyJumpInterruptFactorOnExit { get; }
+    float JumpInterruptFactorOnExit { get; }
+    bool IsDirectionInputEnabled { get; }
+    bool IsJumpInputEnabled { get; }
+    bool LockX { get; }
+    bool LockY { get; }
+    bool LockZ { get; }
+    bool IgnoreFallEvents { get; }
+    bool AlwaysNotGrounded { get; }
+    bool ForceGrounded { get; }
+    bool ForceNotGrounded { get; }
+    bool CanPassThrough { get; }
+    bool CanFallOffLedge { get; }
+    bool canFallOfLedgeBothDirection { get; }
+    bool reverseLedgeMovementLogic { get; }
+    bool SetXVelocityToZeroOnEnter { get; }
+    bool SetYVelocityToZeroOnEnter { get; }
+    bool SetXVelocityToZeroOnExit { get; }
+    bool SetYVelocityToZeroOnExit { get; }
+    bool clearRootMotionMultipliersOnExit { get; }
+    bool zeroVelocityY { get; }
+    bool preserveRootMotionVelocityOnExit { get; }
+    bool DecreaseJumpsLeftOnEnter { get; }
+    bool DecreaseDashesLeftOnEnter { get; }
+    bool ResetJumpsOnEnter { get; }
+    bool ResetDashesOnEnter { get; }
+    bool RecordLastDashTimeOnExit { get; }
+    bool JumpDownOnEnter { get; }
+    bool CanFlipFromInput { get; }
+    bool FaceTargetOnEnter { get; }
+    bool FaceTargetOnExit { get; }
+    bool DontFlipToHorizontalInputOnEnter { get; }
+    bool CanFlipCharacterOnHit { get; }
+    bool EnableAIOnEnter { get; }
+    bool DisableAIOnEnter { get; }
+    bool EnableAIOnExit { get; }
+    bool DisableAIOnExit { get; }
+    bool EnableBehaviourTreeOnEnter { get; }
+    bool DisableBehaviourTreeOnEnter { get; }
+    bool EnableBehaviourTreeOnExit { get; }
+    bool DisableBehaviourTreeOnExit { get; }
+    bool AcquireAttackTokenOnExit { get; }
+    bool AcquireAttackRangeTokenOnExit { get; }
+    bool ReleaseAttackTokenOnEnter { get; }
+    bool ReleaseAttackRangeTokenOnEnter { get; }
+    bool TriggerEventOnAnimationComplete { get; }
+    CharacterEvent EventToTriggerOnAnimationComplete { get; }
+    UnityEvent OnEnter { get; }
+    UnityEvent OnExit { get; }
+    bool PlayCollectableParticlesOnEnter { get; }
+    bool PlayCollectableParticlesOnExit { get; }
+    bool HealTtoFullOnExit { get; }
+    bool ShowInvulnerableSprite { get; }
+    bool ApplyCurve { get; }
+    AnimationCurve Curve { get; }
+    float Speed { get; }
+    bool ApplyRootMotion { get; }
+    bool ApplySplineMovement { get; }
+    AnimationCurve SplineCurve { get; }
+    SplineContainer Spline { get; }
+    bool ApplyHorizontalMovementInput { get; }
+    DamageComponentBase Damage { get; }
+    bool CanOnlyHitOnce { get; }
+    bool CanBeStaggered { get; }
+    bool CanBeAirStaggered { get; }
+    bool BlockInterruptible { get; }
+    bool IgnoreHit { get; }
+    bool IgnoreHitFromPreviousState { get; }
+    bool Invulnerable { get; }
+    bool SetTrueCanAttackAirOnEnter { get; }
+    bool SetFalseCanAttackAirOnEnter { get; }
+    bool canBeJuggled { get; }
+    bool ApplyDrag { get; }
+    bool CanPushDynamicRigidbodies { get; }
+    bool ApplyKnockbackMultiplier { get; }
+    bool KeepGripOnEnter { get; }
+    bool FaceGripOnEnter { get; }
+    bool TeleportToGripOnEnter { get; }
+    bool TeleportToBarSpinOnEnter { get; }
+    float attackHoldSuccessDurationSeconds { get; }
+    bool ignoreAttackHoldSuccessAndFailure { get; }
+    bool ignoreAttackInterruptible { get; }
+    List<AbstractProjectileSpawner> ProjectileSpawners { get; }
+    List<CharacterState> ContinueStates { get; }
+    List<AudioClipWithDelay> OnEnterSounds { get; }
+}
