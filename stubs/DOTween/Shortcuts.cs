@@ -1,4 +1,4 @@
-// Stand-in for DOTween's shortcut extensions (DOFade, DOScale, DOLocalRotate, DOLocalMoveY, DOFillAmount, DOColor, DOKill…):
+// Stand-in for DOTween's shortcut extensions (DOFade, DOScale, DOLocalRotate, DOLocalMoveY, DOFillAmount, DOColor, DOIntensity, DOKill…):
 // each is a DOTween.To on the component's value with the component as its target.
 using UnityEngine;
 using UnityEngine.UI;
@@ -12,6 +12,12 @@ namespace DG.Tweening
 
         public static TweenerCore<Color> DOColor(this Graphic target, Color endValue, float duration)
             => DOTween.To(() => target.color, x => target.color = x, endValue, duration).SetTarget(target);
+
+        public static TweenerCore<Color> DOColor(this Light target, Color endValue, float duration)
+            => DOTween.To(() => target.color, x => target.color = x, endValue, duration).SetTarget(target);
+
+        public static TweenerCore<float> DOIntensity(this Light target, float endValue, float duration)
+            => DOTween.To(() => target.intensity, x => target.intensity = x, endValue, duration).SetTarget(target);
 
         public static TweenerCore<float> DOFade(this Graphic target, float endValue, float duration)
             => DOTween.To(() => target.color.a, x => { var c = target.color; c.a = x; target.color = c; }, endValue, duration).SetTarget(target);

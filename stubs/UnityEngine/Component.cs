@@ -110,7 +110,9 @@ namespace UnityEngine
             if (time > 0) yield return new WaitForSeconds(time); else yield return null;
             while (true)
             {
-                m.Invoke(this, null);
+                // As Unity: the invoked method's own exception is the one logged.
+                try { m.Invoke(this, null); }
+                catch (System.Reflection.TargetInvocationException e) { System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e.InnerException).Throw(); }
                 if (repeatRate < 0) yield break;
                 yield return new WaitForSeconds(repeatRate);
             }

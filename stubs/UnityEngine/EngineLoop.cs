@@ -50,6 +50,7 @@ namespace UnityEngine
             Safe(PreLateUpdate);
             ScriptsLateUpdate();
             Safe(PostLateUpdate);
+            ScriptsOnGUI();
             CoroutinesEndOfFrame();
             Safe(EndOfFrame);
             DestroyPending();
@@ -71,6 +72,7 @@ namespace UnityEngine
         static partial void ScriptsUpdate();
         static partial void CoroutinesUpdate();
         static partial void ScriptsLateUpdate();
+        static partial void ScriptsOnGUI();
         static partial void CoroutinesEndOfFrame();
         static partial void DestroyPending();
     }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's script lifecycle: Awake/OnEnable/Start/Update/FixedUpdate/LateUpdate/OnDisable/OnDestroy
+// Stand-in for Unity's script lifecycle: Awake/OnEnable/Start/Update/FixedUpdate/LateUpdate/OnGUI/OnDisable/OnDestroy
 // called by reflection as the engine does, coroutines resumed, [DefaultExecutionOrder] honoured.
 using System;
 using System.Collections.Generic;
@@ -18,7 +18,7 @@ namespace UnityEngine
     {
         sealed class Messages
         {
-            public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnDisable, OnDestroy;
+            public MethodInfo Awake, OnEnable, Start, Update, FixedUpdate, LateUpdate, OnGUI, OnDisable, OnDestroy;
             public int Order;
         }
 
@@ -64,6 +64,7 @@ namespace UnityEngine
             {
                 Awake = FindMessage(t, "Awake"), OnEnable = FindMessage(t, "OnEnable"), Start = FindMessage(t, "Start"),
                 Update = FindMessage(t, "Update"), FixedUpdate = FindMessage(t, "FixedUpdate"), LateUpdate = FindMessage(t, "LateUpdate"),
+                OnGUI = FindMessage(t, "OnGUI"),
                 OnDisable = FindMessage(t, "OnDisable"), OnDestroy = FindMessage(t, "OnDestroy"),
                 Order = t.GetCustomAttribute<DefaultExecutionOrder>(true)?.order ?? 0
             };
@@ -263,6 +264,7 @@ namespace UnityEngine
         internal static void RunUpdate() => Each(m => m.Update);
         internal static void RunFixedUpdate() => Each(m => m.FixedUpdate);
         internal static void RunLateUpdate() => Each(m => m.LateUpdate);
+        internal static void RunOnGUI() => Each(m => m.OnGUI);
 
         internal static void RunCoroutines(Coroutine.Phase phase)
         {
@@ -298,6 +300,7 @@ namespace UnityEngine
         static partial void ScriptsUpdate() => Lifecycle.RunUpdate();
         static partial void CoroutinesUpdate() { Lifecycle.RunCoroutines(Coroutine.Phase.Update); RunTimers(); }
         static partial void ScriptsLateUpdate() => Lifecycle.RunLateUpdate();
+        static partial void ScriptsOnGUI() => Lifecycle.RunOnGUI();
         static partial void CoroutinesEndOfFrame() => Lifecycle.RunCoroutines(Coroutine.Phase.EndOfFrame);
         static partial void DestroyPending() => Object.FlushDestroyed();
     }

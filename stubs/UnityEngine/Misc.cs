@@ -26,6 +26,7 @@ namespace UnityEngine
     public static class Gizmos
     {
         public static Color color { get; set; }
+        public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
         public static void DrawLine(Vector3 a, Vector3 b) { }
         public static void DrawRay(Vector3 a, Vector3 d) { }
         public static void DrawSphere(Vector3 c, float r) { }

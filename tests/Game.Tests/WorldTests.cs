@@ -177,7 +177,7 @@ public class WorldTests : EngineTest
         var fill = button.GetComponent<Image>().fillAmount;
         Assert.InRange(fill, 0.4f, 0.6f);
         Assert.Equal(1f, Time.timeScale);
-        Frames(32);
+        Frames(33); // a frame more: the fade-out may start the frame after the skip (DOTween's frame hook can run before R3's)
         Assert.Equal(10f, Time.timeScale);
         Assert.Equal(0f, canvas.alpha);
         Frames(10);

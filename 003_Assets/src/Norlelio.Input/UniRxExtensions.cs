@@ -83,4 +83,10 @@ public static class UniRxExtensions
             })
             .Switch();
     }
+
+    /// <summary>The stream with each value inverted.</summary>
+    public static Observable<bool> Negate(this Observable<bool> source)
+    {
+        return source.Select(b => !b);
+    }
 }

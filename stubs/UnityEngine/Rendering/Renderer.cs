@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's Renderer, MeshRenderer, Material and MaterialPropertyBlock: nothing is drawn, values are kept.
+// Stand-in for UnityEngine's Renderer, MeshRenderer, SpriteRenderer, Material and MaterialPropertyBlock: nothing is drawn, values are kept.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -46,4 +46,11 @@ namespace UnityEngine
     }
 
     public class MeshRenderer : Renderer { }
+
+    public class SpriteRenderer : Renderer
+    {
+        public Color color { get; set; } = Color.white;
+        /// <summary>The drawn size (sliced or tiled draw mode); kept as set.</summary>
+        public Vector2 size { get; set; }
+    }
 }

@@ -56,7 +56,7 @@ public class SpineSkeletonUtilityBoneFollower : MonoBehaviour
     {
         localRotationTween?.Kill();
         settings.value = Quaternion.Euler(0, 0, 90).eulerAngles;
-        localRotationTween = transform.LocalRotate(settings, gameObject);
+        localRotationTween = UI.LocalRotate(transform, settings, gameObject, false);
     }
 
     void Update()

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using VContainer;
 using VContainer.Unity;
-using _Logger = LoggerManaging.Logger;
 
 public class LightZones : IStartable, System.IDisposable
 {
