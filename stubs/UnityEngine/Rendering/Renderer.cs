@@ -59,5 +59,7 @@ namespace UnityEngine
     {
         public Sprite sprite { get; set; }
         public Color color { get; set; } = Color.white;
+        /// <summary>The drawn size (sliced or tiled draw mode); kept as set.</summary>
+        public Vector2 size { get; set; }
     }
 }
