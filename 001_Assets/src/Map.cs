@@ -407,7 +407,7 @@ public class Map : MonoBehaviour
 
         go.transform.localPosition = mapPosition.Value;
         
-        if (data.Type == MapIconType.TEXT)
+        if (data.Type == MapIconType.LevelText)
         {
             var mapIconText = go.GetComponent<MapIconText>();
 

@@ -12,6 +12,8 @@ namespace UnityEngine
         public int sortingOrder { get; set; }
         public bool overrideSorting { get; set; }
         public float scaleFactor { get; set; } = 1f;
+        /// <summary>Layouts are not deferred here (rects follow their values at once), so there is nothing to bring up to date.</summary>
+        public static void ForceUpdateCanvases() { }
     }
 
     public class CanvasGroup : Behaviour

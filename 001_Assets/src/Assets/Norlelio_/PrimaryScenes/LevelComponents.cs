@@ -19,9 +19,21 @@ public class CombatDirector : MonoBehaviour
     public void ReleaseAttackRangeToken(PlayableCharacterController character) => attackRangeTokens.Remove(character);
 }
 
-/// <summary>Paints the level's revealed areas into the map mask.</summary>
+/// <summary>Paints the level's revealed areas into the map mask; places a level's world points on the map.</summary>
 public class MapMaskUpdater : MonoBehaviour
 {
+    /// <summary>The map position of a world point of the locator's level, in the map image's space (its centre at 0, y up): the point
+    /// lies between the level's pixel corners (y down from the image's top) as it lies between its world corners. Null when the
+    /// world corners span no area.</summary>
+    public static Vector3? WorldPositonToMapPosition(Vector3 world, MiniMapLocatorSO.LevelLocator locator, MiniMapLocatorSO miniMapLocatorSO)
+    {
+        var worldSize = locator.bottomRightWorldCoordinate - locator.topLeftWorldCoordinate;
+        if (worldSize.x == 0f || worldSize.y == 0f) return null;
+        var t = new Vector2((world.x - locator.topLeftWorldCoordinate.x) / worldSize.x, (world.y - locator.topLeftWorldCoordinate.y) / worldSize.y);
+        var pixel = locator.topLeftPixelCoordinate + Vector2.Scale(t, locator.bottomRightPixelCoordinate - locator.topLeftPixelCoordinate);
+        var size = miniMapLocatorSO.textureSize;
+        return new Vector3(pixel.x - size.x * 0.5f, size.y * 0.5f - pixel.y, 0f);
+    }
 }
 
 /// <summary>The rune quest's objects in the level.</summary>
