@@ -56,7 +56,9 @@ public class HostAssets
             Entry(SceneName.GameUIScene, Settings("GameUISettings", SceneLayer.Level, InputMode.Pause, timeScale: 0f)),
             Entry(SceneName._2, demoLevel),
             Entry(SceneName.COLOSSEUM, demoLevel),
+            Entry(SceneName.MapScene, Settings("MapSettings", SceneLayer.Level, InputMode.Menu, timeScale: 0f)),
         };
+        FillMiniMapLocator(a.MiniMapLocator);
         return a;
     }
 
@@ -80,6 +82,33 @@ public class HostAssets
     }
 
     static SceneDatabaseEntry Entry(SceneName scene, SceneSettingsSO settings) => new SceneDatabaseEntry { sceneName = scene, settings = settings };
+
+    // The map's icon prefabs (a text icon for LevelText; the others an icon whose tooltip shows while it is snapped) and the demo
+    // levels' places on the 4096-pixel map image: each level's world square (-50, 50)..(50, -50) on a 1000-pixel square.
+    static void FillMiniMapLocator(MiniMapLocatorSO locator)
+    {
+        locator.MapIconPrefabs = new List<MiniMapLocatorSO.MapIconPrefabsSO>();
+        foreach (MapIconType type in System.Enum.GetValues(typeof(MapIconType)))
+        {
+            var prefab = GameObject.CreatePrefab(type + "Icon", typeof(RectTransform));
+            if (type == MapIconType.LevelText)
+                prefab.AddComponent<MapIconText>().localizedText = prefab.AddComponent<LocalizedTMP>();
+            else
+            {
+                prefab.AddComponent<MapIcon>();
+                var tooltip = GameObject.CreatePrefab("Tooltip", typeof(RectTransform));
+                tooltip.transform.SetParent(prefab.transform);
+                HostScenes.Set(prefab.AddComponent<UITooltip>(), "tooltipObject", tooltip);
+            }
+            locator.MapIconPrefabs.Add(new MiniMapLocatorSO.MapIconPrefabsSO { Type = type, Prefab = prefab });
+        }
+        foreach (var (scene, x) in new[] { (SceneName._2, 1000f), (SceneName.COLOSSEUM, 2200f) })
+            locator.LevelLocators.Add(new MiniMapLocatorSO.LevelLocator
+            {
+                SceneName = scene.ToString(), topLeftPixelCoordinate = new Vector2(x, 1500), bottomRightPixelCoordinate = new Vector2(x + 1000, 2500),
+                topLeftWorldCoordinate = new Vector2(-50, 50), bottomRightWorldCoordinate = new Vector2(50, -50),
+            });
+    }
 
     // Each catalogue field gets a clip of its own name: a short rumble on both motors.
     static void FillHapticClips(GamepadRumblesSO rumbles)

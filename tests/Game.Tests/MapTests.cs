@@ -1,0 +1,147 @@
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using VContainer;
+using VContainer.Unity;
+using Xunit;
+
+// Issue 19: the map, opened from the host's game menu over the demo level. The map's scope sits under the main character's scope;
+// here that parent is a scope holding what the game's holds for the map: the player binding (standing at (10, 20) in _2), the
+// current level and the save.
+public class MapTests : EngineTest
+{
+    public MapTests() => Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "map-tests-" + Guid.NewGuid().ToString("N"))).FullName;
+
+    static IObjectResolver Master => LifetimeScope.Find<MasterSceneLifetimeScope>().Container;
+    static SceneName? Active => Master.Resolve<LevelLoaderData>().ActiveScene.CurrentValue;
+    static T Get<T>(string name) where T : Component => SceneManager.GetSceneByName("MapScene").GetRootGameObjects()
+        .SelectMany(g => g.GetComponentsInChildren<T>(true)).First(c => c.name == name);
+    static Vector3 ViewCentre => Get<RectTransform>("Viewport").TransformPoint(Vector3.zero);
+
+    IObjectResolver gameplay;
+
+    void StartGame()
+    {
+        GameHost.Start();
+        GameHost.Execute("tap Return");
+        Until(() => Active == SceneName._2);
+        Frames(60);
+        var go = new GameObject("MainCharacterScope");
+        go.SetActive(false);
+        var scope = go.AddComponent<ScenesTests.Master>();
+        var binding = new GameObject("MainCharacter");
+        binding.SetActive(false);
+        binding.transform.position = new Vector3(10, 20, 0);
+        scope.config = b =>
+        {
+            b.RegisterInstance(binding.AddComponent<MainCharacterPlayableCharacterController>());
+            b.Register<CurrentLevel>(Lifetime.Singleton).As<CurrentLevel>();
+            b.RegisterFactory<SaveData>(r => () => r.Resolve<SaveSystem>().GetSaveData(), Lifetime.Singleton);
+        };
+        go.SetActive(true);
+        gameplay = scope.Container;
+        gameplay.Resolve<CurrentLevel>().Value = SceneName._2;
+        SceneManager.RegisterSceneBuilder("MapScene", () => HostScenes.MapScene(() => scope));
+    }
+
+    MapIconTarget Target(MapIconType type, Vector3 position, string text = null)
+    {
+        var go = new GameObject(type + "Target");
+        go.transform.position = position;
+        var target = go.AddComponent<MapIconTarget>();
+        var guid = go.AddComponent<GuidComponent>();
+        HostScenes.Set(guid, "guid", Guid.NewGuid().ToString());
+        HostScenes.Set(target, "guidComponent", guid);
+        HostScenes.Set(target, "mapIconType", type);
+        HostScenes.Set(target, "text", text);
+        gameplay.Inject(target);
+        return target;
+    }
+
+    void OpenMap()
+    {
+        GameHost.Execute("tap Tab");
+        Until(() => Active == SceneName.GameUIScene);
+        GameHost.Execute("tap Tab");
+        Until(() => Active == SceneName.MapScene);
+    }
+
+    static GameObject Icon(MapIconType type) => Get<RectTransform>("Icons").Cast<Transform>().Select(t => t.gameObject).Single(g => g.name.StartsWith(type + "Icon"));
+
+    // Jobs 1, 2, 5: icons revealed in the level come from the save at the map position of their world position (a text icon with its
+    // text), one hidden while the map is open hides; the map opens from the game menu with the player's icon at the player's place,
+    // zoomed in from the start zoom to 1 with the player centred; Tab closes it back to the game menu.
+    [Fact]
+    public void The_game_menu_opens_the_map_with_the_saves_icons_and_the_player_centred()
+    {
+        StartGame();
+        Target(MapIconType.LevelText, new Vector3(-50, 50, 0), "Village").Reveal();
+        var shrine = Target(MapIconType.Shrine, new Vector3(50, -50, 0));
+        shrine.Reveal();
+        OpenMap();
+        var content = Get<RectTransform>("Content");
+        Assert.True(content.localScale.x > 1.2f);
+        Assert.Equal(new Vector2(-448, 248), Get<Image>("PlayerIcon").rectTransform.anchoredPosition);
+        Assert.Equal("Village", Icon(MapIconType.LevelText).GetComponent<MapIconText>().localizedText.text);
+        Assert.Equal(new Vector3(-1048, 548, 0), Icon(MapIconType.LevelText).transform.localPosition);
+        Assert.Equal(new Vector3(-48, -452, 0), Icon(MapIconType.Shrine).transform.localPosition);
+        Frames(60);
+        Assert.Equal(1f, content.localScale.x, 3);
+        Assert.True(Vector3.Distance(ViewCentre, Get<Image>("PlayerIcon").transform.position) < 1f);
+        Assert.True(Icon(MapIconType.Shrine).activeSelf);
+        shrine.Hide();
+        Assert.False(Icon(MapIconType.Shrine).activeSelf);
+        GameHost.Execute("tap Tab");
+        Until(() => Active == SceneName.GameUIScene);
+        Assert.False(SceneManager.GetSceneByName("MapScene").IsValid());
+    }
+
+    // Jobs 3, 4: an icon near the player is centred by the snapping (the crosshair snapped) and its tooltip shows after its delay
+    // under the icons; panning with the arrows leaves the icon and unsnaps, R recentres on the player (whose near icon snaps again);
+    // W held zooms in to the maximum, S out to the minimum (the view's centre kept); Return toggles the legend, Escape closes the map.
+    [Fact]
+    public void The_map_snaps_to_a_near_icon_with_its_tooltip_zooms_pans_recentres_and_closes()
+    {
+        StartGame();
+        Target(MapIconType.SavePoint, new Vector3(12, 20, 0)).Reveal();
+        OpenMap();
+        Frames(90);
+        var icon = Icon(MapIconType.SavePoint);
+        var crosshair = Get<Image>("Image");
+        Assert.True(Vector3.Distance(ViewCentre, icon.transform.position) < 1f);
+        Assert.Equal("CrosshairSnapped", crosshair.sprite.name);
+        var tooltip = Get<RectTransform>("Tooltip");
+        Assert.True(tooltip.gameObject.activeSelf);
+        Assert.Equal("Icons", tooltip.parent.name);
+
+        GameHost.Execute("press RightArrow");
+        GameHost.Execute("wait 60");
+        GameHost.Execute("release RightArrow");
+        Assert.True(Vector3.Distance(ViewCentre, icon.transform.position) > 100f);
+        Frames(20);
+        Assert.Equal("Crosshair", crosshair.sprite.name);
+        GameHost.Execute("tap R");
+        Frames(30);
+        Assert.True(Vector3.Distance(ViewCentre, Get<Image>("PlayerIcon").transform.position) < 21f); // or the icon 20 units away, snapped again
+
+        var content = Get<RectTransform>("Content");
+        var centre = content.InverseTransformPoint(ViewCentre);
+        GameHost.Execute("press W");
+        GameHost.Execute("wait 90");
+        GameHost.Execute("release W");
+        Assert.Equal(2f, content.localScale.x, 3);
+        Assert.True(Vector3.Distance(centre, content.InverseTransformPoint(ViewCentre)) < 1f);
+        GameHost.Execute("press S");
+        GameHost.Execute("wait 150");
+        GameHost.Execute("release S");
+        Assert.Equal(0.5f, content.localScale.x, 3);
+        var legend = Get<RectTransform>("Legend").gameObject;
+        GameHost.Execute("tap Return");
+        Assert.True(legend.activeSelf);
+        GameHost.Execute("tap Escape");
+        Until(() => Active == SceneName.GameUIScene);
+    }
+}
