@@ -117,6 +117,7 @@ public class EffectsTests : EngineTest
             Set(t, "torchLight", flame);
         });
         Assert.InRange(torch.GetComponent<AudioSource>().time, 0.001f, 4f);
+        torch.random = -Time.time; // the noise from a fixed point: game time goes on across tests
         var seen = new List<(float, float, float)>();
         for (int i = 0; i < 20; i++) // a second apart: the noise moves a tenth of a lattice cell a second
         {
