@@ -90,6 +90,7 @@ public static class HostCharacter
     /// <summary>A character as its prefab holds it, its CharacterLifetimeScope under the given parent scope.</summary>
     public static GameObject Player(string name, bool isMainCharacter, Vector3 position, LifetimeScope parent)
     {
+        using var wakeTogether = Lifecycle.DeferWake();
         var root = new GameObject(name) { tag = isMainCharacter ? "Player" : "Untagged" };
         root.transform.position = position;
         var scope = root.AddComponent<CharacterLifetimeScope>();
@@ -123,7 +124,7 @@ public static class HostCharacter
         var teleport = c.gameObject.AddComponent<CharacterTeleport>();
         teleport.characterActor = actor;
 
-        var spine = Child(root, "Spine");
+        var spine = Child(c.gameObject, "Spine");
         c.spineGameObjectTransform = spine.transform;
         var skeleton = spine.AddComponent<SkeletonAnimation>();
         skeleton.skeletonDataAsset = Skeleton();

@@ -38,6 +38,14 @@ public class MainCharacterPlayableCharacterController : SceneManagerBase
         
         PlayableCharacterController.energyComponent.currentEnergy.Value = SaveDataFactory().currentEnergy.Value;
         SaveDataFactory().currentEnergy = PlayableCharacterController.energyComponent.currentEnergy;
+
+        var unlockables = SaveDataFactory().saveDataUnlockables;
+        unlockables.extraJumps.Subscribe(OnExtraJumpsChanged).AddTo(this);
+        unlockables.extraDashes.Subscribe(OnExtraDashedChanged).AddTo(this);
+        unlockables.attacksUnlocked.Subscribe(OnAttacksUnlockedChanged).AddTo(this);
+        unlockables.attacksHoldUnlocked.Subscribe(OnAttacksHoldUnlockedChanged).AddTo(this);
+        unlockables.attacksCrouchedUnlocked.Subscribe(OnAttacksCrouchedUnlockedChanged).AddTo(this);
+        unlockables.isAirDashUnlocked.Subscribe(OnAirDashUnlockedChanged).AddTo(this);
     }
 
     public void UpdateDeadMapIcon()
@@ -72,12 +80,12 @@ public class MainCharacterPlayableCharacterController : SceneManagerBase
 
     private void OnExtraDashedChanged(int extraDashes)
     {
-        this.PlayableCharacterController.variables.extraDashes.Value = 0;
+        this.PlayableCharacterController.variables.extraDashes.Value = extraDashes;
     }
 
     private void OnAttacksUnlockedChanged(int unlocked)
     {
-        this.PlayableCharacterController.variables.attacksUnlocked.Value = 0;
+        this.PlayableCharacterController.variables.attacksUnlocked.Value = unlocked;
     }
 
     private void OnAttacksHoldUnlockedChanged(int unlocked)
