@@ -119,4 +119,125 @@ public class CharacterTests : EngineTest
         Assert.Equal(CharacterState.Fall, State);
         Assert.True(Position.y < -1);
     }
+
+    // Job 2: a state's settings apply on enter and revert on exit (each variable to its value outside the state), its animation
+    // plays: Rise sets its upward velocity and plays "Rise"; leaving it halves that velocity (its jump interrupt factor).
+    [Fact]
+    public void Entering_a_state_applies_its_settings_and_animation_and_exiting_reverts_them()
+    {
+        StartPlayer();
+        var log = new List<string>();
+        var machine = player.StateMachine;
+        machine.PostExitState.Subscribe(_ => log.Add($"exit pass={player.variables.canPassThrough.Value} gravity={player.variables.isAffectedByGravity.Value}"));
+        machine.PostEnterState.Subscribe(_ => log.Add($"{machine.CurrentState.CurrentValue} {player.animationHandler.GetCurrentAnimation().Name} " +
+                                                      $"vy={player.characterActor.Velocity.y:0.0} gravity={player.variables.isAffectedByGravity.Value}"));
+        var rise = (CharacterStateSettingsComponent)player.StateSettings.Single(st => st.State == CharacterState.Rise);
+        rise.IsAffectedByGravity = false;
+        GameHost.Execute("tap Space");
+        Frames(3);
+        Assert.Equal(new[]
+        {
+            "exit pass=True gravity=False", "Rise Rise vy=10.0 gravity=False",
+            "exit pass=True gravity=False", "Fall Fall vy=5.0 gravity=True",
+        }, log);
+    }
+
+    // Job 5: the handler flips to the input's side, turns the animation's Spine events into observables and reports its completion.
+    [Fact]
+    public void Animation_handler_flips_reports_spine_events_and_completion()
+    {
+        StartPlayer();
+        var handler = player.animationHandler;
+        int steps = 0, runs = 0;
+        handler.OnAnimationEventUnitObservable(player.spineEvents.footStepTrailEvent).Subscribe(_ => steps++);
+        handler.WhenAnimationComplete(CharacterState.Run).Subscribe(_ => runs++);
+        GameHost.Execute("press A");
+        Frames(62);
+        Assert.Equal(-1, handler.GetFlip());
+        Assert.True(handler.skeletonAnimation.Skeleton.ScaleX < 0);
+        Assert.Equal(2, steps);
+        Assert.Equal(2, runs);
+        Assert.True(Position.x < -5);
+    }
+
+    // Job 6: each state change comes with the previous state's entry, expected duration and exit, and the new state's looping.
+    [Fact]
+    public void Transition_observer_gives_each_change_with_its_metadata()
+    {
+        StartPlayer();
+        var changes = new List<StateChangedEvent<CharacterState>>();
+        Character.Resolve<CharacterStateTransitionObserver>().StateChanged().Subscribe(changes.Add);
+        float start = Time.time;
+        GameHost.Execute("press D");
+        Frames(30);
+        GameHost.Execute("release D");
+        Frames(2);
+        Assert.Equal(new[] { (CharacterState.Idle, CharacterState.Run), (CharacterState.Run, CharacterState.Idle) }, changes.Select(c => (c.FromState, c.ToState)));
+        var run = changes[1].FromStateMetaData;
+        Assert.Equal(changes[0].ToStateMetaData.AnimationStartTime, run.AnimationStartTime);
+        Assert.Equal(0.5f, run.AnimationDuration);
+        Assert.InRange(run.AnimationEndTime.Value - run.AnimationStartTime, 0.45f, 0.55f);
+        Assert.True(run.IsLooping);
+        Assert.Null(changes[1].ToStateMetaData.AnimationEndTime);
+    }
+
+    // Job 7: the save's health and energy become the components' own, its unlocks reach the character's variables, and the
+    // dead-map icon is added and hidden at the character's place in the current level.
+    [Fact]
+    public void Main_character_links_the_save_and_marks_its_dead_icon()
+    {
+        StartPlayer();
+        var binding = UnityEngine.Object.FindObjectOfType<MainCharacterPlayableCharacterController>();
+        Assert.Same(player.healthComponent.currentHealth, Save.currentHealth);
+        Assert.Same(player.energyComponent.currentEnergy, Save.currentEnergy);
+        Save.saveDataUnlockables.extraDashes.Value = 2;
+        Save.saveDataUnlockables.attacksUnlocked.Value = 3;
+        Save.saveDataUnlockables.isAirDashUnlocked.Value = true;
+        Assert.Equal((2, 3, true), (player.variables.extraDashes.Value, player.variables.attacksUnlocked.Value, player.variables.airDashUnlocked.Value));
+        Save.saveDataUnlockables.isAmuletUnlocked.Value = true;
+        Assert.True(binding.amuletAttachmentActivator.activeSelf);
+        Assert.Equal(1f, player.animationHandler.skeletonAnimation.Skeleton.FindSlot("amulet").A);
+
+        gameplay.Container.Resolve<CurrentLevel>().Value = SceneName._2;
+        binding.UpdateDeadMapIcon();
+        var icon = Save.mapIcons[binding.deadIconGuidComponent.GetGuid()];
+        Assert.Equal((MapIconType.MainCharacter, "_2", true), (icon.Type, icon.Level, icon.isVisible));
+        binding.RemoveDeadMapIcon();
+        Assert.False(Save.mapIcons[binding.deadIconGuidComponent.GetGuid()].isVisible);
+    }
+
+    // Jobs 8 and 11: the teleport moves the actor and its extra transforms and says so; telporttoboss moves the main character.
+    [Fact]
+    public void Teleports_move_the_character_and_its_extra_transforms()
+    {
+        StartPlayer();
+        int teleported = 0;
+        player.CharacterEvents.Teleported.Subscribe(_ => teleported++);
+        var extra = new GameObject("Shadow").transform;
+        player.CharacterTeleport.other = new[] { extra };
+        player.CharacterTeleport.Teleport(new Vector3(4, 0, 0));
+        Assert.Equal((new Vector3(4, 0, 0), new Vector3(4, 0, 0), 1), (Position, extra.position, teleported));
+
+        var boss = new GameObject("ToBoss").AddComponent<telporttoboss>();
+        boss.targetPosition = new Vector3(-6, 0, 0);
+        LifetimeScope.Find<MainCharacterSceneLifetimeScope>().Container.InjectGameObject(boss.gameObject);
+        boss.Teleport();
+        Frames(2);
+        Assert.Equal((new Vector3(-6, 0, 0), 2), (Position, teleported));
+        Assert.Equal(CharacterState.Idle, State);
+    }
+
+    // Job 9: an external force pushes the character over its duration and is dropped when expired.
+    [Fact]
+    public void External_forces_push_over_their_duration_then_drop()
+    {
+        StartPlayer();
+        player.externalForcesSystem.AddExternalForce(new ExternalForce { force = new Vector3(4, 0, 0), durationSeconds = 0.5f });
+        Frames(30);
+        Assert.InRange(Position.x, 1.8f, 2.1f);
+        Frames(30);
+        Assert.Empty(player.externalForcesSystemData.externalForces);
+        Assert.InRange(Position.x, 1.8f, 2.1f);
+        Assert.Equal(Vector3.zero, player.variables.externalForce.Value);
+    }
 }
