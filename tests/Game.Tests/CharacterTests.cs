@@ -42,7 +42,7 @@ public class CharacterTests : EngineTest
     Vector3 Position => player.characterActor.Position;
 
     /// <summary>The host, new game on the first slot (the demo level, gameplay input on), then GamePlayScene with a floor from
-    /// x -10 to 10 (top at y 0) and MainCharacterScene with the player at (0, y).</summary>
+    /// x -10 to 10 (top at y 0, layer 8: ground for the ledge rays) and MainCharacterScene with the player at (0, y).</summary>
     void StartPlayer(float y = 0)
     {
         GameHost.Start();
@@ -51,7 +51,7 @@ public class CharacterTests : EngineTest
         Until(() => LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<LevelLoaderData>().ActiveScene.CurrentValue == SceneName._2);
         SceneManager.RegisterSceneBuilder(nameof(SceneName.GamePlayScene), () =>
         {
-            var floor = new GameObject("Floor").AddComponent<BoxCollider>();
+            var floor = new GameObject("Floor") { layer = 8 }.AddComponent<BoxCollider>();
             floor.center = new Vector3(0, -0.5f, 0);
             floor.size = new Vector3(20, 1, 4);
             var manager = new GameObject("GamePlaySceneManager").AddComponent<GamePlaySceneManager>();
@@ -239,5 +239,84 @@ public class CharacterTests : EngineTest
         Assert.Empty(player.externalForcesSystemData.externalForces);
         Assert.InRange(Position.x, 1.8f, 2.1f);
         Assert.Equal(Vector3.zero, player.variables.externalForce.Value);
+    }
+
+    // Job 10: the ledge rays find the floor's edge, the bone override holds its bone, AddMaterial puts its material first once,
+    // SetCharacterState and CharacterEventsComponent join designer events to the character, the constants reach Character
+    // Controller Pro.
+    [Fact]
+    public void Character_glue_components_work_on_the_character()
+    {
+        StartPlayer();
+        Assert.False(player.variables.isRightFootOnEdge.Value);
+        player.CharacterTeleport.Teleport(new Vector3(9.8f, 0, 0));
+        Frames(2);
+        Assert.True(player.variables.isRightFootOnEdge.Value);
+        Assert.False(player.variables.isLeftFootOnEdge.Value);
+
+        player.animationHandler.referenceOverride.localPosition = new Vector2(0.5f, 1);
+        Frames();
+        var root = player.animationHandler.skeletonAnimation.Skeleton.FindBone("root");
+        Assert.Equal((0.5f, 1f), (root.X, root.Y));
+
+        var spine = player.spineGameObjectTransform.gameObject;
+        Character.AddMaterial add;
+        Components.CharacterEventsComponent events;
+        SetCharacterState setState;
+        CharacterConstantsMonoBehaviour constants;
+        using (Lifecycle.DeferWake())
+        {
+            add = spine.AddComponent<Character.AddMaterial>();
+            add.skeletonRenderer = player.animationHandler.skeletonAnimation;
+            add.meshRenderer = spine.AddComponent<MeshRenderer>();
+            add.material = new Material("Outline");
+            events = spine.AddComponent<Components.CharacterEventsComponent>();
+            Character.Inject(events);
+            setState = spine.AddComponent<SetCharacterState>();
+            setState.characterController = player;
+            setState.@event = CharacterEvent.StartJump;
+            constants = spine.AddComponent<CharacterConstantsMonoBehaviour>();
+            constants.SkinWidth = 0.02f;
+        }
+        int teleported = 0;
+        events.TeleportedEvent.AddListener(() => teleported++);
+        var skin = Lightbug.CharacterControllerPro.Core.CharacterConstants.SkinWidth;
+        Frames(2);
+        try { Assert.Equal(0.02f, Lightbug.CharacterControllerPro.Core.CharacterConstants.SkinWidth); }
+        finally { Lightbug.CharacterControllerPro.Core.CharacterConstants.SkinWidth = skin; }
+        Assert.Equal(new[] { "Outline", "Material" }, add.meshRenderer.materials.Select(m => m.name));
+        player.CharacterTeleport.Teleport(Vector3.zero);
+        Assert.Equal(1, teleported);
+        setState.TriggerEvent();
+        Assert.Equal(CharacterState.Rise, State);
+    }
+
+    // Jobs 11 and 4: the camera target (Follow) follows the character data's target, says once when it is reached, and snaps
+    // when farther than its snap distance; holding the look-up key past its delay looks up and raises the target's offset.
+    [Fact]
+    public void Follow_target_follows_and_snaps_and_looking_up_raises_its_offset()
+    {
+        StartPlayer();
+        var follow = player.followCamera;
+        int reached = 0;
+        follow.onTargetReached.AddListener(() => reached++);
+        var target = new GameObject("Target").transform;
+        target.position = new Vector3(3, 0, 0);
+        player.target.Value = target;
+        Frames(120);
+        Assert.True(Vector3.Distance(target.position, follow.transform.position) < 0.05f);
+        Assert.Equal(1, reached);
+
+        HostScenes.Set(follow, "snapDistance", 10f);
+        target.position = new Vector3(30, 0, 0);
+        Frames();
+        Assert.Equal(target.position, follow.transform.position);
+
+        GameHost.Execute("press UpArrow");
+        Frames(30);
+        Assert.Equal(CharacterStateData.LookingDirection.Up, player.variables.lookingDirection.Value);
+        Assert.Equal(player.followCameraOffsetUp, follow.offset.y);
+        Frames(60);
+        Assert.True(Vector3.Distance(new Vector3(30, 2.5f, 0), follow.transform.position) < 0.05f);
     }
 }
