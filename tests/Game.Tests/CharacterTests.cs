@@ -227,23 +227,24 @@ public class CharacterTests : EngineTest
         Assert.Equal(CharacterState.Idle, State);
     }
 
-    // Job 9: an external force pushes the character over its duration and is dropped when expired.
+    // Job 9: an external force pushes the character over its duration (the speed clamped by its constants) and is dropped when expired.
     [Fact]
     public void External_forces_push_over_their_duration_then_drop()
     {
         StartPlayer();
+        player.constants.maxHorizontalVelocity.Value = 3;
         player.externalForcesSystem.AddExternalForce(new ExternalForce { force = new Vector3(4, 0, 0), durationSeconds = 0.5f });
         Frames(30);
-        Assert.InRange(Position.x, 1.8f, 2.1f);
+        Assert.InRange(Position.x, 1.4f, 1.6f);
         Frames(30);
         Assert.Empty(player.externalForcesSystemData.externalForces);
-        Assert.InRange(Position.x, 1.8f, 2.1f);
+        Assert.InRange(Position.x, 1.4f, 1.6f);
         Assert.Equal(Vector3.zero, player.variables.externalForce.Value);
     }
 
     // Job 10: the ledge rays find the floor's edge, the bone override holds its bone, AddMaterial puts its material first once,
     // SetCharacterState and CharacterEventsComponent join designer events to the character, the constants reach Character
-    // Controller Pro.
+    // Controller Pro, landing reaches CharacterEvents.
     [Fact]
     public void Character_glue_components_work_on_the_character()
     {
@@ -278,8 +279,9 @@ public class CharacterTests : EngineTest
             constants = spine.AddComponent<CharacterConstantsMonoBehaviour>();
             constants.SkinWidth = 0.02f;
         }
-        int teleported = 0;
+        int teleported = 0, landed = 0;
         events.TeleportedEvent.AddListener(() => teleported++);
+        events.LandEvent.AddListener(() => landed++);
         var skin = Lightbug.CharacterControllerPro.Core.CharacterConstants.SkinWidth;
         Frames(2);
         try { Assert.Equal(0.02f, Lightbug.CharacterControllerPro.Core.CharacterConstants.SkinWidth); }
@@ -289,6 +291,8 @@ public class CharacterTests : EngineTest
         Assert.Equal(1, teleported);
         setState.TriggerEvent();
         Assert.Equal(CharacterState.Rise, State);
+        Frames(90);
+        Assert.Equal(1, landed);
     }
 
     // Jobs 11 and 4: the camera target (Follow) follows the character data's target, says once when it is reached, and snaps

@@ -741,7 +741,7 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
         state.variables.externalForce.Value = state.externalForcesSystem.Run(Time.time, state.characterActor.Position);
         var combinedVelocity = unclampledVelocity + state.variables.externalForce.Value;
         combinedVelocity.x = Mathf.Clamp(combinedVelocity.x, state.constants.minHorizontalVelocity.Value, state.constants.maxHorizontalVelocity.Value);
-        state.characterActor.Velocity = unclampledVelocity + state.variables.externalForce.Value;
+        state.characterActor.Velocity = combinedVelocity;
 
         if (stateSettings.zeroVelocityY)
         {

@@ -471,7 +471,7 @@ public partial class PlayableCharacterController : CharacterStateData
 
     public void InitializeStateEventTriggers()
     {
-        landEventTrigger = variables.isGrounded.Where(isGrounded => isGrounded).Select(_ => CharacterEvent.Land);
+        landEventTrigger = variables.isGrounded.Where(isGrounded => isGrounded).Do(_ => CharacterEvents.Land.OnNext(Unit.Default)).Select(_ => CharacterEvent.Land);
 
         Observable<CharacterEvent> fallEventTriggerApex = Observable.EveryUpdate(UnityFrameProvider.FixedUpdate)
             .Select(_ => characterActor.VerticalVelocity.y)
