@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Lightbug.CharacterControllerPro.Core;
 using Spine;
 using Spine.Unity;
@@ -197,6 +198,16 @@ public static class HostCharacter
         s.VerticalVelocity = 10;
         s.ApplyJumpInterruptFactorOnExit = state == CharacterState.Rise;
         s.JumpInterruptFactorOnExit = 0.5f;
+        // A one-shot state ends with its animation: GroundDash with EndGroundDash, Attack1 with EndAttack_1, the blocks with EndBlock.
+        var end = state switch
+        {
+            CharacterState.GroundBlock or CharacterState.AirBlock => "EndBlock",
+            CharacterState.BlockGroundSuccess or CharacterState.BlockAirSuccess => "EndBlockSuccess",
+            CharacterState.AirHit => "EndHit",
+            _ => "End" + Regex.Replace(state.ToString(), @"(\d)$", "_$1"),
+        };
+        s.TriggerEventOnAnimationComplete = Enum.TryParse(end, out CharacterEvent endEvent) && !s.IsLooping;
+        s.EventToTriggerOnAnimationComplete = endEvent;
     }
 
     static GameObject Child(GameObject parent, string name)

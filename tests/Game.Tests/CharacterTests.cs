@@ -323,4 +323,36 @@ public class CharacterTests : EngineTest
         Frames(60);
         Assert.True(Vector3.Distance(new Vector3(30, 2.5f, 0), follow.transform.position) < 0.05f);
     }
+
+    // Job 4: the dash (backwards without a direction), block, attack and heal (held) keys reach the state machine, each state
+    // ending with its animation; the interact key presses and releases the
+    // Interactable under the character's activator.
+    [Fact]
+    public void Action_keys_dash_block_attack_heal_and_interact()
+    {
+        StartPlayer();
+        var states = new List<CharacterState>();
+        player.StateMachine.CurrentState.Subscribe(states.Add);
+        void Tap(string key, int frames) { GameHost.Execute("press " + key); Frames(frames); GameHost.Execute("release " + key); Frames(40); }
+        Tap("LeftShift", 2);
+        Tap("K", 2);
+        player.variables.attacksUnlocked.Value = 1;
+        Tap("J", 2);
+        player.energyComponent.currentEnergy.Value = 100;
+        player.healthComponent.currentHealth.Value = 50;
+        Tap("H", 40);
+        Assert.Equal(new[] { CharacterState.Idle, CharacterState.GroundDashBackwards, CharacterState.Idle, CharacterState.GroundBlock, CharacterState.Idle,
+            CharacterState.Attack1, CharacterState.Idle, CharacterState.Healing, CharacterState.Idle }, states);
+
+        var interactable = new GameObject("Lever").AddComponent<Interactable>();
+        interactable.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        gameplay.Container.InjectGameObject(interactable.gameObject);
+        var log = new List<string>();
+        interactable.onInteract.AddListener(() => log.Add("interact"));
+        interactable.onInteractRelease.AddListener(() => log.Add("release"));
+        gameplay.Container.Resolve<GlobalEvents>().Interact.Subscribe(n => log.Add("global " + n));
+        GameHost.Execute("tap E");
+        Frames(2);
+        Assert.Equal(new[] { "global Lever", "interact", "release" }, log);
+    }
 }
