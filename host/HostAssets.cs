@@ -47,6 +47,10 @@ public class HostAssets
         // The demo levels (new game) take the gameplay and the UI actions, so that ToggleMenu opens the game menu.
         var demoLevel = Settings("DemoLevelSettings", SceneLayer.Level, InputMode.Custom, SceneName.DefaultLevelLoadingScene);
         demoLevel.inputSettings = new InputGroupSettings { enableGamePlayActions = true, enableUIActions = true, enableSystemActions = true, enableDebugActions = true };
+        // A demo level loads under the main character's scene (a level-layer scene: it goes with the level), which loads under the gameplay scene.
+        var mainCharacter = Settings("MainCharacterSceneSettings", SceneLayer.Level, InputMode.None);
+        mainCharacter.dependencies = new List<SceneName> { SceneName.GamePlayScene };
+        demoLevel.dependencies = new List<SceneName> { SceneName.MainCharacterScene };
         a.SceneDatabase.scenes = new List<SceneDatabaseEntry>
         {
             Entry(SceneName.MasterScene, Settings("MasterSceneSettings", SceneLayer.Persistent, InputMode.None)),
@@ -54,6 +58,8 @@ public class HostAssets
             Entry(SceneName.DefaultLevelLoadingScene, Settings("LoadingSettings", SceneLayer.None, InputMode.None)),
             Entry(SceneName.BlackScene, Settings("BlackSceneSettings", SceneLayer.None, InputMode.None)),
             Entry(SceneName.GameUIScene, Settings("GameUISettings", SceneLayer.Level, InputMode.Pause, timeScale: 0f)),
+            Entry(SceneName.GamePlayScene, Settings("GamePlaySceneSettings", SceneLayer.None, InputMode.None)),
+            Entry(SceneName.MainCharacterScene, mainCharacter),
             Entry(SceneName._2, demoLevel),
             Entry(SceneName.COLOSSEUM, demoLevel),
         };

@@ -114,6 +114,7 @@ public static class HostCharacter
         c.spineEvents = c.gameObject.AddComponent<CharacterSpineEvents>();
         c.ledgeDetection = c.gameObject.AddComponent<LedgeDetection>();
         c.debugInfo = c.gameObject.AddComponent<CharacterDebugInfo>();
+        c.debugInfo.logStateMachine.Value = isMainCharacter;
         c.movementSpeed.Value = new Vector2(6, 0);
         c.gravityScale.Value = 1;
         c.startHealingDelaySeconds.Value = 0.5f;

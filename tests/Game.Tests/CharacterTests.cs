@@ -9,61 +9,28 @@ using VContainer;
 using VContainer.Unity;
 using Xunit;
 
-// Issue 15: the playable character. The host's MainCharacterScene (HostCharacter) under a gameplay scope with
-// GamePlaySceneLifetimeScope's registrations (that scope itself is not in the build yet: its camera and vibration parts), on a floor.
+// Issue 15: the playable character, as the host runs it: new game on the first slot loads the demo level (a floor from x -20
+// to 20, top at y 0, on layer 8) under the main character's scene (the player at the origin) and the gameplay scene.
 public class CharacterTests : EngineTest
 {
     public CharacterTests() => Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "character-tests-" + Guid.NewGuid().ToString("N"))).FullName;
 
-    public class GamePlayScope : SceneLifetimeScope
-    {
-        protected override void Config(IContainerBuilder builder)
-        {
-            builder.Register<GlobalEvents>(Lifetime.Singleton).As<GlobalEvents>();
-            builder.Register<EnemiesRegistry>(Lifetime.Singleton).As<EnemiesRegistry>();
-            builder.Register<CurrentLevel>(Lifetime.Singleton).As<CurrentLevel>();
-            builder.RegisterFactory<SaveData>(resolver => () => resolver.Resolve<SaveSystem>().GetSaveData(), Lifetime.Singleton);
-            builder.Register<TransitionsTableFactory>(Lifetime.Singleton);
-            builder.RegisterFactory<TransitionsTable<CharacterState, CharacterEvent, CharacterStateData>>(resolver =>
-            {
-                var factory = resolver.Resolve<TransitionsTableFactory>();
-                var saveData = resolver.Resolve<Func<SaveData>>()();
-                return () => factory.Build(new CharacterConditions(), saveData.saveDataUnlockables.maxAttackChain.CurrentValue,
-                    saveData.saveDataUnlockables.maxAttackCrouchChain.CurrentValue);
-            }, Lifetime.Singleton);
-        }
-    }
-
     PlayableCharacterController player;
-    GamePlayScope gameplay;
+    LifetimeScope gameplay;
     SaveData Save => LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<SaveSystem>().GetSaveData();
     IObjectResolver Character => player.GetComponentInParent<CharacterLifetimeScope>().Container;
     CharacterState State => player.StateMachine.CurrentState.CurrentValue;
     Vector3 Position => player.characterActor.Position;
 
-    /// <summary>The host, new game on the first slot (the demo level, gameplay input on), then GamePlayScene with a floor from
-    /// x -10 to 10 (top at y 0, layer 8: ground for the ledge rays) and MainCharacterScene with the player at (0, y).</summary>
-    void StartPlayer(float y = 0)
+    void StartPlayer()
     {
         GameHost.Start();
         Frames(30);
         GameHost.Execute("tap Return");
         Until(() => LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<LevelLoaderData>().ActiveScene.CurrentValue == SceneName._2);
-        SceneManager.RegisterSceneBuilder(nameof(SceneName.GamePlayScene), () =>
-        {
-            var floor = new GameObject("Floor") { layer = 8 }.AddComponent<BoxCollider>();
-            floor.center = new Vector3(0, -0.5f, 0);
-            floor.size = new Vector3(20, 1, 4);
-            var manager = new GameObject("GamePlaySceneManager").AddComponent<GamePlaySceneManager>();
-            gameplay = new GameObject("GamePlayScope").AddComponent<GamePlayScope>();
-            HostScenes.Set(gameplay, "sceneManagerBase", manager);
-        });
-        SceneManager.LoadScene(nameof(SceneName.GamePlayScene), LoadSceneMode.Additive);
-        Frames(2);
-        SceneManager.RegisterSceneBuilder(nameof(SceneName.MainCharacterScene), () => HostCharacter.MainCharacterScene(() => gameplay, new Vector3(0, y, 0)));
-        SceneManager.LoadScene(nameof(SceneName.MainCharacterScene), LoadSceneMode.Additive);
-        Frames(3);
+        gameplay = LifetimeScope.Find<GamePlaySceneLifetimeScope>();
         player = UnityEngine.Object.FindObjectOfType<PlayableCharacterController>();
+        Frames(5);
     }
 
     // Job 1: the scope builds the character's container: its settings, damage components, input, machine over the gameplay
@@ -87,7 +54,7 @@ public class CharacterTests : EngineTest
         Assert.NotSame(enemy.StateMachine, player.StateMachine);
     }
 
-    // Jobs 3 and 4: holding D runs right along the floor and letting go stops; a jump tap rises (a jump used) and, released,
+    // Jobs 3 and 4: holding D runs right along the floor (the log says so) and letting go stops; a jump tap rises (a jump used) and, released,
     // falls and lands;
     // running off the floor's edge falls.
     [Fact]
@@ -96,8 +63,13 @@ public class CharacterTests : EngineTest
         StartPlayer();
         var states = new List<CharacterState>();
         player.StateMachine.CurrentState.Subscribe(states.Add);
+        var changes = new List<string>();
+        Application.LogCallback onLog = (message, _, _) => { if (message.Contains("Changing state")) changes.Add(message); };
+        Application.logMessageReceived += onLog;
         GameHost.Execute("press D");
         Frames(30);
+        Application.logMessageReceived -= onLog;
+        Assert.Contains("Changing state from <b>Idle</b> to <b>Run</b> because of event <b>StartRunning</b>", changes.Single());
         Assert.Equal(CharacterState.Run, State);
         Assert.InRange(Position.x, 2.5f, 3.5f);
         Assert.Equal(0, Position.y, 3);
@@ -115,7 +87,7 @@ public class CharacterTests : EngineTest
         Assert.Equal(0, Position.y, 3);
 
         GameHost.Execute("press D");
-        Frames(150);
+        Frames(220);
         Assert.Equal(CharacterState.Fall, State);
         Assert.True(Position.y < -1);
     }
@@ -250,7 +222,7 @@ public class CharacterTests : EngineTest
     {
         StartPlayer();
         Assert.False(player.variables.isRightFootOnEdge.Value);
-        player.CharacterTeleport.Teleport(new Vector3(9.8f, 0, 0));
+        player.CharacterTeleport.Teleport(new Vector3(19.8f, 0, 0));
         Frames(2);
         Assert.True(player.variables.isRightFootOnEdge.Value);
         Assert.False(player.variables.isLeftFootOnEdge.Value);

@@ -23,4 +23,7 @@ public class CharacterDebugInfo : MonoBehaviour
     public SerializableReactiveProperty<bool> playbackInput = new SerializableReactiveProperty<bool>(false);
     
     public CombatDirector combatDirector;
+
+    // The character's log (its state machine's changes among them) goes to the console while logStateMachine is on.
+    private void Awake() => logStateMachine.Subscribe(on => logger.WriteToConsole = on).AddTo(this);
 }

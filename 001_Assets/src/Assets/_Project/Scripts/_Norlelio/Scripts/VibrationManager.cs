@@ -14,32 +14,32 @@ public class VibrationManager : IInitializable, IDisposable
     public void Initialize()
     {
         GlobalEvents.MainCharacterDeath
-            .Select(GamepadRumblesSO.Nature.Rain1)
+            .Select(_ => GamepadRumblesSO.Nature.Rain1)
             .Subscribe(PlayHapticClip)
             .AddTo(compositeDisposable);
 
         GlobalEvents.MainCharacterInstantKill
-            .Select(GamepadRumblesSO.Footsteps.FootstepGrass1)
+            .Select(_ => GamepadRumblesSO.Footsteps.FootstepGrass1)
             .Subscribe(PlayHapticClip)
             .AddTo(compositeDisposable);
 
         GlobalEvents.MainCharacterAttack
-            .Select(GamepadRumblesSO.Impacts.Body1)
+            .Select(_ => GamepadRumblesSO.Impacts.Body1)
             .Subscribe(PlayHapticClip)
             .AddTo(compositeDisposable);
 
         GlobalEvents.MainCharacterHit
-            .Select(GamepadRumblesSO.ApplicationUX.Alert1)
+            .Select(_ => GamepadRumblesSO.ApplicationUX.Alert1)
             .Subscribe(PlayHapticClip)
             .AddTo(compositeDisposable);
 
         GlobalEvents.LevelLoaded
-            .Select(GamepadRumblesSO.Objects.Book1)
+            .Select(_ => GamepadRumblesSO.Objects.Book1)
             .Subscribe(PlayHapticClip)
             .AddTo(compositeDisposable);
 
         GlobalEvents.Interact
-            .Select(GamepadRumblesSO.Objects.Fireplace1)
+            .Select(_ => GamepadRumblesSO.Objects.Fireplace1)
             .Subscribe(PlayHapticClip)
             .AddTo(compositeDisposable);
     }

@@ -96,7 +96,7 @@ public class CharacterLifetimeScope : LifetimeScope
                         transitionTable.Invoke(),
                         characterStateFactory.Create
                     )
-                );
+                ) { _logger = resolver.Resolve<LoggerWithCategory>() };
             }, Lifetime.Scoped)
             .As<CharacterStateMachine, System.IDisposable, IStartable, ITickable, IFixedTickable>();
 
