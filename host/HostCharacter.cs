@@ -148,6 +148,10 @@ public static class HostCharacter
 
         c.hitBox = Child(root, "HitBox").AddComponent<HitBox>();
         Trigger(c.hitBox.gameObject, new Vector3(0, 1, 0), new Vector3(0.8f, 2, 1));
+        c.gripCollider = Child(c.gameObject, "GripCollider").AddComponent<GripCollider>();
+        Trigger(c.gripCollider.gameObject, c.gripPoint, new Vector3(0.4f, 0.4f, 1));
+        c.barSpinCollider = Child(c.gameObject, "BarSpinCollider").AddComponent<BarSpinCollider>();
+        Trigger(c.barSpinCollider.gameObject, c.barSpinPoint, new Vector3(0.4f, 0.4f, 1));
         var activator = Child(root, "Activator");
         c.activatorCollider = Trigger(activator, new Vector3(0, 1, 0), new Vector3(1.2f, 2, 1));
         activator.AddComponent<OnTriggerEventTrigger>();
@@ -197,6 +201,16 @@ public static class HostCharacter
         s.DecreaseJumpsLeftOnEnter = state is CharacterState.Rise or CharacterState.Fall;
         s.ApplyVerticalVelocity = state == CharacterState.Rise;
         s.VerticalVelocity = 10;
+        // Grips and bars hold the character at their point, facing the grip, without gravity.
+        s.KeepGripOnEnter = s.FaceGripOnEnter = s.TeleportToGripOnEnter = state is CharacterState.WallGrip or CharacterState.WallSideLook;
+        s.TeleportToBarSpinOnEnter = state == CharacterState.BarSpin;
+        if (s.KeepGripOnEnter || s.TeleportToBarSpinOnEnter)
+        {
+            s.IsAffectedByGravity = false;
+            s.SetYVelocityToZeroOnEnter = true;
+            s.AlwaysNotGrounded = true;
+        }
+
         s.ApplyJumpInterruptFactorOnExit = state == CharacterState.Rise;
         s.JumpInterruptFactorOnExit = 0.5f;
         // A one-shot state ends with its animation: GroundDash with EndGroundDash, Attack1 with EndAttack_1, the blocks with EndBlock.

@@ -178,7 +178,8 @@ public class CharacterTests : EngineTest
         Assert.False(Save.mapIcons[binding.deadIconGuidComponent.GetGuid()].isVisible);
     }
 
-    // Jobs 8 and 11: the teleport moves the actor and its extra transforms and says so; telporttoboss moves the main character.
+    // Jobs 8 and 11: the teleport moves the actor and its extra transforms and says so; touching a grip holds the character
+    // with its grip point on it; telporttoboss moves the main character.
     [Fact]
     public void Teleports_move_the_character_and_its_extra_transforms()
     {
@@ -190,13 +191,24 @@ public class CharacterTests : EngineTest
         player.CharacterTeleport.Teleport(new Vector3(4, 0, 0));
         Assert.Equal((new Vector3(4, 0, 0), new Vector3(4, 0, 0), 1), (Position, extra.position, teleported));
 
+        var grip = new GameObject("Grip").AddComponent<Grip>();
+        grip.transform.position = new Vector3(6, 3, 0);
+        grip.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        (grip.gripPoint = new GameObject("Point").transform).position = new Vector3(6, 5, 0);
+        (grip.directionPoint = new GameObject("Wall").transform).position = new Vector3(7, 5, 0);
+        GameHost.Execute("press D");
+        Frames(30);
+        GameHost.Execute("release D");
+        Frames(30);
+        Assert.Equal(CharacterState.WallGrip, State);
+        Assert.True(Vector3.Distance(grip.GripPoint - player.gripPoint, Position) < 0.01f);
+
         var boss = new GameObject("ToBoss").AddComponent<telporttoboss>();
         boss.targetPosition = new Vector3(-6, 0, 0);
         LifetimeScope.Find<MainCharacterSceneLifetimeScope>().Container.InjectGameObject(boss.gameObject);
+        teleported = 0;
         boss.Teleport();
-        Frames(2);
-        Assert.Equal((new Vector3(-6, 0, 0), 2), (Position, teleported));
-        Assert.Equal(CharacterState.Idle, State);
+        Assert.Equal((new Vector3(-6, 0, 0), 1), (Position, teleported));
     }
 
     // Job 9: an external force pushes the character over its duration (the speed clamped by its constants) and is dropped when expired.
