@@ -199,7 +199,7 @@ public static class HostCharacter
         s.SetXVelocityToZeroOnEnter = !s.ApplyHorizontalMovementInput;
         s.ResetJumpsOnEnter = s.ResetDashesOnEnter = state is CharacterState.Idle or CharacterState.Run;
         s.DecreaseJumpsLeftOnEnter = state is CharacterState.Rise or CharacterState.Fall;
-        s.ApplyVerticalVelocity = state == CharacterState.Rise;
+        s.ApplyVerticalVelocity = s.IgnoreFallEvents = state == CharacterState.Rise;
         s.VerticalVelocity = 10;
         // Grips and bars hold the character at their point, facing the grip, without gravity.
         s.KeepGripOnEnter = s.FaceGripOnEnter = s.TeleportToGripOnEnter = state is CharacterState.WallGrip or CharacterState.WallSideLook;

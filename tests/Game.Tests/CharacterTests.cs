@@ -54,9 +54,10 @@ public class CharacterTests : EngineTest
         Assert.NotSame(enemy.StateMachine, player.StateMachine);
     }
 
-    // Jobs 3 and 4: holding D runs right along the floor (the log says so) and letting go stops; a jump tap rises (a jump used) and, released,
+    // Jobs 3 and 4: holding D runs right along the floor (the log says so) and letting go stops; a jump tap rises (one of its two jumps used: the save gives
+    // an extra jump) and, released,
     // falls and lands;
-    // running off the floor's edge falls.
+    // running off the floor's edge falls, the ground jump kept for the coyote time.
     [Fact]
     public void Input_runs_jumps_and_lands_on_the_floor_and_falls_off_its_edge()
     {
@@ -81,13 +82,17 @@ public class CharacterTests : EngineTest
         Frames(10);
         Assert.Equal(CharacterState.Fall, State);
         Assert.True(Position.y > 0.3f);
-        Assert.Equal(0, player.variables.jumpsLeft.Value);
+        Assert.Equal(1, player.variables.jumpsLeft.Value);
         Frames(60);
         Assert.Equal(new[] { CharacterState.Idle, CharacterState.Run, CharacterState.Idle, CharacterState.Rise, CharacterState.Fall, CharacterState.Idle }, states);
         Assert.Equal(0, Position.y, 3);
 
         GameHost.Execute("press D");
-        Frames(220);
+        for (int i = 0; i < 300 && State != CharacterState.Fall; i++) Frames();
+        Assert.Equal(2, player.variables.jumpsLeft.Value);
+        Frames(12);
+        Assert.Equal(1, player.variables.jumpsLeft.Value);
+        Frames(30);
         Assert.Equal(CharacterState.Fall, State);
         Assert.True(Position.y < -1);
     }
@@ -226,7 +231,7 @@ public class CharacterTests : EngineTest
         Assert.Equal(Vector3.zero, player.variables.externalForce.Value);
     }
 
-    // Job 10: the ledge rays find the floor's edge, the bone override holds its bone, AddMaterial puts its material first once,
+    // Job 10: the main character's scope holds its tags and controller; the ledge rays find the floor's edge, the bone override holds its bone, AddMaterial puts its material first once,
     // SetCharacterState and CharacterEventsComponent join designer events to the character, the constants reach Character
     // Controller Pro, landing reaches CharacterEvents.
     [Fact]
@@ -243,6 +248,13 @@ public class CharacterTests : EngineTest
         Frames();
         var root = player.animationHandler.skeletonAnimation.Skeleton.FindBone("root");
         Assert.Equal((0.5f, 1f), (root.X, root.Y));
+
+        var scene = LifetimeScope.Find<MainCharacterSceneLifetimeScope>().Container;
+        Assert.Same(player.hitBox.gameObject, scene.Resolve<MainCharacterHitBoxTag>().gameObject);
+        Assert.Same(player.spineGameObjectTransform.gameObject, scene.Resolve<MainCharacterSpineTag>().gameObject);
+        Assert.Same(player.followCamera.gameObject, scene.Resolve<MainCharacterCameraTargetTag>().gameObject);
+        Assert.Same(player, scene.Resolve<MainCharacterPlayableCharacterController>().PlayableCharacterController);
+        Assert.Empty(Character.Resolve<PatrolPoints>());
 
         var spine = player.spineGameObjectTransform.gameObject;
         Character.AddMaterial add;

@@ -149,11 +149,15 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
             this.state.playableCharacterController.ResetJumps();
         }
 
-        if (stateSettings.DecreaseJumpsLeftOnEnter)
+        // A jump is used when the state jumps, and (after the coyote time) when it starts a fall from the ground (not a jump's).
+        if (stateSettings.DecreaseJumpsLeftOnEnter && stateSettings.ApplyVerticalVelocity && stateSettings.VerticalVelocity > 0)
         {
-            this.state.playableCharacterController.DecreaseJumps(stateSettings.ApplyVerticalVelocity && stateSettings.VerticalVelocity > 0
-                ? PlayableCharacterController.JumpMoment.Rise
-                : PlayableCharacterController.JumpMoment.FallStart);
+            this.state.playableCharacterController.DecreaseJumps(PlayableCharacterController.JumpMoment.Rise);
+        }
+        else if (stateSettings.DecreaseJumpsLeftOnEnter && this.state.characterActor.PreviousState != CharacterActorState.NotGrounded &&
+                 this.state.characterActor.Velocity.y <= 0)
+        {
+            this.state.playableCharacterController.DecreaseJumps(PlayableCharacterController.JumpMoment.FallStart);
         }
 
         StateBaseExtensions.AddTo(this.state.hitBox.EffectToApply.Subscribe(ApplyEffect), this);
