@@ -351,4 +351,27 @@ public class CharacterTests : EngineTest
         Frames(2);
         Assert.Equal(new[] { "global Lever", "interact", "release" }, log);
     }
+
+    // Job 10: on a slope (layer 10) the spine tilts by a share of the slope's angle; in a juggle fall it rolls against its
+    // horizontal speed, up to its limit.
+    [Fact]
+    public void Spine_tilts_on_slopes_and_rolls_in_a_juggle_fall()
+    {
+        StartPlayer();
+        var spine = player.spineGameObjectTransform;
+        var slope = new GameObject("Slope") { layer = 10 }.AddComponent<BoxCollider>();
+        slope.size = new Vector3(4, 1, 4);
+        slope.transform.position = new Vector3(0, -0.5f, 0);
+        slope.transform.rotation = Quaternion.Euler(0, 0, 20);
+        player.spineSlopeRotation.enabled = true;
+        Frames(60);
+        Assert.Equal(10f, Quaternion.Angle(Quaternion.identity, spine.rotation), 1);
+
+        player.CharacterTeleport.Teleport(new Vector3(0, 10, 0));
+        player.StartState(CharacterState.JuggleFall);
+        player.variables.velocity.Value = new Vector3(6, 0, 0);
+        Frames(30);
+        Assert.Equal(CharacterState.JuggleFall, State);
+        Assert.Equal(-player.spineJuggleFallRotate.rollMax, Mathf.DeltaAngle(0, spine.localEulerAngles.z), 1);
+    }
 }
