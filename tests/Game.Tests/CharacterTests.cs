@@ -44,6 +44,8 @@ public class CharacterTests : EngineTest
         Assert.IsType<CharacterInput>(Character.Resolve<ICharacterInput>());
         Assert.Same(Character.Resolve<CharacterStateMachine>(), player.StateMachine);
         Assert.Equal(Enum.GetValues(typeof(CharacterState)).Length, player.StateSettings.Count);
+        var attack = player.StateSettings.Single(s => s.State == CharacterState.Attack1).Damage;
+        Assert.Equal(new[] { attack }, player.damageComponents);
         Assert.Same(player.input, Character.Resolve<ICharacterInput>());
         Assert.NotNull(player.debugInfo.logger);
 
