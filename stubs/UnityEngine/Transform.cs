@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine.Transform and RectTransform: hierarchy, local and world position/rotation/scale.
+// Stand-in for UnityEngine.Transform, RectTransform and RectTransformUtility: hierarchy, local and world position/rotation/scale,
+// screen points over rects.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -109,6 +110,8 @@ namespace UnityEngine
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
         public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
+        public Matrix4x4 localToWorldMatrix => new(TransformVector(Vector3.right), TransformVector(Vector3.up), TransformVector(Vector3.forward),
+            new Vector4(position.x, position.y, position.z, 1));
 
         public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
         public void SetLocalPositionAndRotation(Vector3 p, Quaternion r) { localPosition = p; localRotation = r; }
@@ -186,5 +189,19 @@ namespace UnityEngine
             corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
             corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
         }
+    }
+
+    /// <summary>Screen points over UI: a screen-space canvas's world units are the screen's pixels, so the point is taken on
+    /// the rect's plane at its screen position (the stand-in camera projects nothing, so a camera canvas is taken alike).</summary>
+    public static class RectTransformUtility
+    {
+        public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
+        {
+            localPoint = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
+            return true;
+        }
+
+        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
+            => ScreenPointToLocalPointInRectangle(rect, screenPoint, cam, out var local) && rect.rect.Contains(local);
     }
 }

@@ -1,12 +1,25 @@
 using UnityEngine;
 
-/// <summary>Plays a state of its animator by name (the hint's show and hide animations).</summary>
+// Plays an Animator state by name. A state asked for while the animator is not active and enabled (Unity drops it, or the
+// animator's own start-up overrides it: the race) is kept and played on the first frame the animator is.
+[RequireComponent(typeof(Animator))]
 public class AnimatorPlayWithFixedRaceCondition : MonoBehaviour
 {
-    [SerializeField] private Animator animator;
+    private string pendingState;
 
     public void Play(string stateName)
     {
-        animator.Play(stateName);
+        pendingState = stateName;
+        PlayPending();
+    }
+
+    private void Update() => PlayPending();
+
+    private void PlayPending()
+    {
+        var animator = GetComponent<Animator>();
+        if (pendingState == null || !animator.isActiveAndEnabled) return;
+        animator.Play(pendingState);
+        pendingState = null;
     }
 }
