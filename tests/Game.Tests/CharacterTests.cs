@@ -100,7 +100,7 @@ public class CharacterTests : EngineTest
     }
 
     // Job 2: a state's settings apply on enter and revert on exit (each variable to its value outside the state), its animation
-    // plays: Rise sets its upward velocity and plays "Rise"; leaving it halves that velocity (its jump interrupt factor).
+    // and enter sound play (the sound stops on exit when marked so): Rise sets its upward velocity and plays "Rise"; leaving it halves that velocity (its jump interrupt factor).
     [Fact]
     public void Entering_a_state_applies_its_settings_and_animation_and_exiting_reverts_them()
     {
@@ -112,16 +112,20 @@ public class CharacterTests : EngineTest
                                                       $"vy={player.characterActor.Velocity.y:0.0} gravity={player.variables.isAffectedByGravity.Value}"));
         var rise = (CharacterStateSettingsComponent)player.StateSettings.Single(st => st.State == CharacterState.Rise);
         rise.IsAffectedByGravity = false;
+        rise.OnEnterSounds.Add(new AudioClipWithDelay { clip = AudioClip.Create("Whoosh", 44100, 1, 44100, false), stopOnExit = true });
+        var sources = player.GetComponentInParent<CharacterLifetimeScope>().GetComponentsInChildren<AudioSource>(true);
+        machine.PostEnterState.Subscribe(_ => log.Add("playing " + sources.Count(a => a.isPlaying && a.clip?.name == "Whoosh")));
         GameHost.Execute("tap Space");
         Frames(3);
         Assert.Equal(new[]
         {
-            "exit pass=True gravity=False", "Rise Rise vy=10.0 gravity=False",
-            "exit pass=True gravity=False", "Fall Fall vy=5.0 gravity=True",
+            "exit pass=True gravity=False", "Rise Rise vy=10.0 gravity=False", "playing 1",
+            "exit pass=True gravity=False", "Fall Fall vy=5.0 gravity=True", "playing 0",
         }, log);
     }
 
-    // Job 5: the handler flips to the input's side, turns the animation's Spine events into observables and reports its completion.
+    // Job 5 (and 2's continuing animation): the handler flips to the input's side, turns the animation's Spine events into
+    // observables and reports its completion; a state set to continue from the previous one keeps its animation time.
     [Fact]
     public void Animation_handler_flips_reports_spine_events_and_completion()
     {
@@ -137,6 +141,12 @@ public class CharacterTests : EngineTest
         Assert.Equal(2, steps);
         Assert.Equal(2, runs);
         Assert.True(Position.x < -5);
+
+        ((CharacterStateSettingsComponent)player.StateSettings.Single(st => st.State == CharacterState.Idle)).ContinueStates.Add(CharacterState.Run);
+        GameHost.Execute("release A");
+        Frames(2);
+        Assert.Equal("Idle", handler.GetCurrentAnimation().Name);
+        Assert.True(handler.GetCurrentTrackEntry().TrackTime > 1);
     }
 
     // Job 6: each state change comes with the previous state's entry, expected duration and exit, and the new state's looping.
