@@ -38,6 +38,7 @@ public class HostAssets
             Localizations = Asset<LocalizationsSO>(),
         };
         DefaultBindings.Apply(a.KeyboardMapper, a.JoystickMapper);
+        a.LevelTransitions.transitions = new List<LevelTransition> { new LevelTransition { sceneA = SceneName._2, pointA = "East", sceneB = SceneName.COLOSSEUM, pointB = "West" } };
         a.MapMaskRenderTextures.renderTextures = new[] { new RenderTexture(256, 256, 0) };
         FillHapticClips(a.GamepadRumbles);
         a.DefaultScene.defaultSceneName = SceneName.MainMenu;
