@@ -8,9 +8,8 @@ using VContainer;
 using VContainer.Unity;
 using Xunit;
 
-// Issue 19: the map, opened from the host's game menu over the demo level. The map's scope sits under the main character's scope;
-// here that parent is a scope holding what the game's holds for the map: the player binding (standing at (10, 20) in _2), the
-// current level and the save.
+// Issue 19: the map, opened from the host's game menu over the demo level _2; its scope sits under the main character's scope
+// (MainCharacterScene), the player's icon at the main character binding's position.
 public class MapTests : EngineTest
 {
     public MapTests() => Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "map-tests-" + Guid.NewGuid().ToString("N"))).FullName;
@@ -22,6 +21,7 @@ public class MapTests : EngineTest
     static Vector3 ViewCentre => Get<RectTransform>("Viewport").TransformPoint(Vector3.zero);
 
     IObjectResolver gameplay;
+    Vector3 player;
 
     void StartGame()
     {
@@ -29,22 +29,8 @@ public class MapTests : EngineTest
         GameHost.Execute("tap Return");
         Until(() => Active == SceneName._2);
         Frames(60);
-        var go = new GameObject("MainCharacterScope");
-        go.SetActive(false);
-        var scope = go.AddComponent<ScenesTests.Master>();
-        var binding = new GameObject("MainCharacter");
-        binding.SetActive(false);
-        binding.transform.position = new Vector3(10, 20, 0);
-        scope.config = b =>
-        {
-            b.RegisterInstance(binding.AddComponent<MainCharacterPlayableCharacterController>());
-            b.Register<CurrentLevel>(Lifetime.Singleton).As<CurrentLevel>();
-            b.RegisterFactory<SaveData>(r => () => r.Resolve<SaveSystem>().GetSaveData(), Lifetime.Singleton);
-        };
-        go.SetActive(true);
-        gameplay = scope.Container;
-        gameplay.Resolve<CurrentLevel>().Value = SceneName._2;
-        SceneManager.RegisterSceneBuilder("MapScene", () => HostScenes.MapScene(() => scope));
+        gameplay = LifetimeScope.Find<MainCharacterSceneLifetimeScope>().Container;
+        player = gameplay.Resolve<MainCharacterPlayableCharacterController>().transform.position;
     }
 
     MapIconTarget Target(MapIconType type, Vector3 position, string text = null)
@@ -72,7 +58,7 @@ public class MapTests : EngineTest
     static GameObject Icon(MapIconType type) => Get<RectTransform>("Icons").Cast<Transform>().Select(t => t.gameObject).Single(g => g.name.StartsWith(type + "Icon"));
 
     // Jobs 1, 2, 5: icons revealed in the level come from the save at the map position of their world position (a text icon with its
-    // text), one hidden while the map is open hides; the map opens from the game menu with the player's icon at the player's place,
+    // text), one hidden while the map is open hides; the map opens from the game menu with the player's icon at the main character binding's place,
     // zoomed in from the start zoom to 1 with the player centred; Tab closes it back to the game menu.
     [Fact]
     public void The_game_menu_opens_the_map_with_the_saves_icons_and_the_player_centred()
@@ -84,7 +70,8 @@ public class MapTests : EngineTest
         OpenMap();
         var content = Get<RectTransform>("Content");
         Assert.True(content.localScale.x > 1.2f);
-        Assert.Equal(new Vector2(-448, 248), Get<Image>("PlayerIcon").rectTransform.anchoredPosition);
+        var locator = GameHost.Assets.MiniMapLocator;
+        Assert.Equal((Vector2)MapMaskUpdater.WorldPositonToMapPosition(player, locator.LevelLocators[0], locator).Value, Get<Image>("PlayerIcon").rectTransform.anchoredPosition);
         Assert.Equal("Village", Icon(MapIconType.LevelText).GetComponent<MapIconText>().localizedText.text);
         Assert.Equal(new Vector3(-1048, 548, 0), Icon(MapIconType.LevelText).transform.localPosition);
         Assert.Equal(new Vector3(-48, -452, 0), Icon(MapIconType.Shrine).transform.localPosition);
@@ -106,7 +93,7 @@ public class MapTests : EngineTest
     public void The_map_snaps_to_a_near_icon_with_its_tooltip_zooms_pans_recentres_and_closes()
     {
         StartGame();
-        Target(MapIconType.SavePoint, new Vector3(12, 20, 0)).Reveal();
+        Target(MapIconType.SavePoint, player + new Vector3(2, 0, 0)).Reveal();
         OpenMap();
         Frames(90);
         var icon = Icon(MapIconType.SavePoint);
