@@ -87,7 +87,8 @@ public class MapTests : EngineTest
     }
 
     // Jobs 3, 4: an icon near the player is centred by the snapping (the crosshair snapped) and its tooltip shows after its delay
-    // under the icons; panning with the arrows leaves the icon and unsnaps, R recentres on the player (whose near icon snaps again);
+    // under the icons; panning with the arrows leaves the icon and unsnaps; a drag on the scroll pans (the pan fade and the crosshair
+    // shrink, back after it); R recentres on the player (whose near icon snaps again);
     // W held zooms in to the maximum, S out to the minimum (the view's centre kept); Return toggles the legend, Escape closes the map.
     [Fact]
     public void The_map_snaps_to_a_near_icon_with_its_tooltip_zooms_pans_recentres_and_closes()
@@ -110,6 +111,17 @@ public class MapTests : EngineTest
         Assert.True(Vector3.Distance(ViewCentre, icon.transform.position) > 100f);
         Frames(20);
         Assert.Equal("Crosshair", crosshair.sprite.name);
+        var drag = Get<MapScrollDragDetector>("Scroll");
+        var pointer = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+        drag.OnBeginDrag(pointer);
+        Frames(20);
+        Assert.True(Get<Map>("Map").IsPanning);
+        Assert.Equal(0f, Get<CanvasGroup>("PanFade").alpha);
+        Assert.Equal(0f, crosshair.transform.localScale.x);
+        drag.OnEndDrag(pointer);
+        Frames(20);
+        Assert.False(Get<Map>("Map").IsPanning);
+        Assert.Equal(1f, crosshair.transform.localScale.x, 3);
         GameHost.Execute("tap R");
         Frames(30);
         Assert.True(Vector3.Distance(ViewCentre, Get<Image>("PlayerIcon").transform.position) < 21f); // or the icon 20 units away, snapped again
