@@ -20,7 +20,7 @@ public class MapTests : EngineTest
         .SelectMany(g => g.GetComponentsInChildren<T>(true)).First(c => c.name == name);
     static Vector3 ViewCentre => Get<RectTransform>("Viewport").TransformPoint(Vector3.zero);
 
-    IObjectResolver gameplay;
+    IObjectResolver characterScope;
     Vector3 player;
 
     void StartGame()
@@ -28,9 +28,9 @@ public class MapTests : EngineTest
         GameHost.Start();
         GameHost.Execute("tap Return");
         Until(() => Active == SceneName._2);
-        Frames(60);
-        gameplay = LifetimeScope.Find<MainCharacterSceneLifetimeScope>().Container;
-        player = gameplay.Resolve<MainCharacterPlayableCharacterController>().transform.position;
+        Frames(60); // until the UI actions, on in the level, have seen the new game's Return released (else the menu's Confirm fires)
+        characterScope = LifetimeScope.Find<MainCharacterSceneLifetimeScope>().Container;
+        player = characterScope.Resolve<MainCharacterPlayableCharacterController>().transform.position;
     }
 
     MapIconTarget Target(MapIconType type, Vector3 position, string text = null)
@@ -43,7 +43,7 @@ public class MapTests : EngineTest
         HostScenes.Set(target, "guidComponent", guid);
         HostScenes.Set(target, "mapIconType", type);
         HostScenes.Set(target, "text", text);
-        gameplay.Inject(target);
+        characterScope.Inject(target);
         return target;
     }
 
@@ -89,7 +89,7 @@ public class MapTests : EngineTest
     // Jobs 3, 4: an icon near the player is centred by the snapping (the crosshair snapped) and its tooltip shows after its delay
     // under the icons; panning with the arrows leaves the icon and unsnaps; a drag on the scroll pans (the pan fade and the crosshair
     // shrink, back after it); R recentres on the player (whose near icon snaps again);
-    // W held zooms in to the maximum, S out to the minimum (the view's centre kept); Return toggles the legend, Escape closes the map.
+    // W held zooms in to the maximum, S out to the minimum (the view's centre kept; the tooltip grows against the zoom out); Return toggles the legend, Escape closes the map.
     [Fact]
     public void The_map_snaps_to_a_near_icon_with_its_tooltip_zooms_pans_recentres_and_closes()
     {
@@ -134,7 +134,10 @@ public class MapTests : EngineTest
         Assert.Equal(2f, content.localScale.x, 3);
         Assert.True(Vector3.Distance(centre, content.InverseTransformPoint(ViewCentre)) < 1f);
         GameHost.Execute("press S");
-        GameHost.Execute("wait 150");
+        GameHost.Execute("wait 75");
+        Assert.True(tooltip.gameObject.activeSelf);
+        Assert.Equal(1f / content.localScale.x, tooltip.localScale.x, 2);
+        GameHost.Execute("wait 75");
         GameHost.Execute("release S");
         Assert.Equal(0.5f, content.localScale.x, 3);
         var legend = Get<RectTransform>("Legend").gameObject;
