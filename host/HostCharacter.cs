@@ -157,6 +157,9 @@ public static class HostCharacter
         activator.AddComponent<OnTriggerEventTrigger>();
         c.followCamera = new GameObject(name + "CameraTarget").AddComponent<Follow>();
         c.collectableParticleCollector = Child(root, "Collector").AddComponent<CollectableParticleCollector>();
+        c.collectableParticleCollector.Collider = Trigger(c.collectableParticleCollector.gameObject, new Vector3(0, 1, 0), new Vector3(1.6f, 2.4f, 1));
+        c.collectableParticleCollector.ForceField = c.collectableParticleCollector.gameObject.AddComponent<ParticleSystemForceField>();
+        (c.collectableParticleCollector.ForceField.gravity, c.collectableParticleCollector.ForceField.endRange) = (30, 10);
         c.healingEffectParticleSystem = Child(root, "HealingEffect").AddComponent<ParticleSystem>();
         var audio = Child(root, "Audio").AddComponent<CharacterAudioManager>();
         var audioSourcePrefab = new GameObject("AudioSourcePrefab");

@@ -13,8 +13,6 @@ using Xunit;
 // to 20, top at y 0, on layer 8) under the main character's scene (the player at the origin) and the gameplay scene.
 public class CharacterTests : EngineTest
 {
-    public CharacterTests() => Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "character-tests-" + Guid.NewGuid().ToString("N"))).FullName;
-
     PlayableCharacterController player;
     LifetimeScope gameplay;
     SaveData Save => LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<SaveSystem>().GetSaveData();
@@ -22,15 +20,19 @@ public class CharacterTests : EngineTest
     CharacterState State => player.StateMachine.CurrentState.CurrentValue;
     Vector3 Position => player.characterActor.Position;
 
-    void StartPlayer()
+    void StartPlayer() => (player, gameplay) = StartGame();
+
+    /// <summary>New game on the first slot (in a fresh save folder), as the host runs it: the player and the gameplay scope, once `_2` is loaded.</summary>
+    internal static (PlayableCharacterController, LifetimeScope) StartGame()
     {
+        Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "character-tests-" + Guid.NewGuid().ToString("N"))).FullName;
         GameHost.Start();
         Frames(30);
         GameHost.Execute("tap Return");
         Until(() => LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<LevelLoaderData>().ActiveScene.CurrentValue == SceneName._2);
-        gameplay = LifetimeScope.Find<GamePlaySceneLifetimeScope>();
-        player = UnityEngine.Object.FindObjectOfType<PlayableCharacterController>();
+        var game = (UnityEngine.Object.FindObjectOfType<PlayableCharacterController>(), LifetimeScope.Find<GamePlaySceneLifetimeScope>());
         Frames(5);
+        return game;
     }
 
     // Job 1: the scope builds the character's container: its settings, damage components, input, machine over the gameplay

@@ -11,6 +11,7 @@ public class GamePlaySceneLifetimeScope : SceneLifetimeScope
     protected override void Config(IContainerBuilder builder)
     {
         builder.RegisterInstance(cinemachineBrain).As<CinemachineBrain>();
+        builder.Register<CinemachineBrainWrapper>(Lifetime.Singleton).As<CinemachineBrainWrapper, IStartable, ITickable, System.IDisposable>();
         builder.RegisterInstance(new MainCamera(mainCamera)).As<MainCamera>();
         builder.Register<VibrationManager>(Lifetime.Singleton).As<IInitializable, System.IDisposable>();
         builder.Register<GlobalEvents>(Lifetime.Singleton).As<GlobalEvents>();
