@@ -106,7 +106,7 @@ public class MapTests : EngineTest
         Assert.Equal("Icons", tooltip.parent.name);
 
         GameHost.Execute("press RightArrow");
-        GameHost.Execute("wait 60");
+        GameHost.Execute("wait 120"); // the snapping pulls back to the icon for about a second of panning
         GameHost.Execute("release RightArrow");
         Assert.True(Vector3.Distance(ViewCentre, icon.transform.position) > 100f);
         Frames(20);
