@@ -1,0 +1,243 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using R3;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using VContainer;
+using VContainer.Unity;
+using Xunit;
+
+// Issue 15: the playable character. The host's MainCharacterScene (HostCharacter) under a gameplay scope with
+// GamePlaySceneLifetimeScope's registrations (that scope itself is not in the build yet: its camera and vibration parts), on a floor.
+public class CharacterTests : EngineTest
+{
+    public CharacterTests() => Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "character-tests-" + Guid.NewGuid().ToString("N"))).FullName;
+
+    public class GamePlayScope : SceneLifetimeScope
+    {
+        protected override void Config(IContainerBuilder builder)
+        {
+            builder.Register<GlobalEvents>(Lifetime.Singleton).As<GlobalEvents>();
+            builder.Register<EnemiesRegistry>(Lifetime.Singleton).As<EnemiesRegistry>();
+            builder.Register<CurrentLevel>(Lifetime.Singleton).As<CurrentLevel>();
+            builder.RegisterFactory<SaveData>(resolver => () => resolver.Resolve<SaveSystem>().GetSaveData(), Lifetime.Singleton);
+            builder.Register<TransitionsTableFactory>(Lifetime.Singleton);
+            builder.RegisterFactory<TransitionsTable<CharacterState, CharacterEvent, CharacterStateData>>(resolver =>
+            {
+                var factory = resolver.Resolve<TransitionsTableFactory>();
+                var saveData = resolver.Resolve<Func<SaveData>>()();
+                return () => factory.Build(new CharacterConditions(), saveData.saveDataUnlockables.maxAttackChain.CurrentValue,
+                    saveData.saveDataUnlockables.maxAttackCrouchChain.CurrentValue);
+            }, Lifetime.Singleton);
+        }
+    }
+
+    PlayableCharacterController player;
+    GamePlayScope gameplay;
+    SaveData Save => LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<SaveSystem>().GetSaveData();
+    IObjectResolver Character => player.GetComponentInParent<CharacterLifetimeScope>().Container;
+    CharacterState State => player.StateMachine.CurrentState.CurrentValue;
+    Vector3 Position => player.characterActor.Position;
+
+    /// <summary>The host, new game on the first slot (the demo level, gameplay input on), then GamePlayScene with a floor from
+    /// x -10 to 10 (top at y 0) and MainCharacterScene with the player at (0, y).</summary>
+    void StartPlayer(float y = 0)
+    {
+        GameHost.Start();
+        Frames(30);
+        GameHost.Execute("tap Return");
+        Until(() => LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<LevelLoaderData>().ActiveScene.CurrentValue == SceneName._2);
+        SceneManager.RegisterSceneBuilder(nameof(SceneName.GamePlayScene), () =>
+        {
+            var floor = new GameObject("Floor").AddComponent<BoxCollider>();
+            floor.center = new Vector3(0, -0.5f, 0);
+            floor.size = new Vector3(20, 1, 4);
+            var manager = new GameObject("GamePlaySceneManager").AddComponent<GamePlaySceneManager>();
+            gameplay = new GameObject("GamePlayScope").AddComponent<GamePlayScope>();
+            HostScenes.Set(gameplay, "sceneManagerBase", manager);
+        });
+        SceneManager.LoadScene(nameof(SceneName.GamePlayScene), LoadSceneMode.Additive);
+        Frames(2);
+        SceneManager.RegisterSceneBuilder(nameof(SceneName.MainCharacterScene), () => HostCharacter.MainCharacterScene(() => gameplay, new Vector3(0, y, 0)));
+        SceneManager.LoadScene(nameof(SceneName.MainCharacterScene), LoadSceneMode.Additive);
+        Frames(3);
+        player = UnityEngine.Object.FindObjectOfType<PlayableCharacterController>();
+    }
+
+    // Job 1: the scope builds the character's container: its settings, damage components, input, machine over the gameplay
+    // scope's table; the controller and the followers got their injections; Idle is entered; another character gets the mock
+    // input and is registered as an enemy.
+    [Fact]
+    public void Character_scope_assembles_the_character_and_enters_Idle()
+    {
+        StartPlayer();
+        Assert.Equal(CharacterState.Idle, State);
+        Assert.IsType<CharacterInput>(Character.Resolve<ICharacterInput>());
+        Assert.Same(Character.Resolve<CharacterStateMachine>(), player.StateMachine);
+        Assert.Equal(Enum.GetValues(typeof(CharacterState)).Length, player.StateSettings.Count);
+        Assert.Same(player.input, Character.Resolve<ICharacterInput>());
+        Assert.NotNull(player.debugInfo.logger);
+
+        var enemy = HostCharacter.Player("Enemy", false, new Vector3(5, 0, 0), gameplay).GetComponentInChildren<PlayableCharacterController>();
+        Frames(2);
+        Assert.IsType<MockCharacterInput>(enemy.input);
+        Assert.Contains(enemy, gameplay.Container.Resolve<EnemiesRegistry>().List);
+        Assert.NotSame(enemy.StateMachine, player.StateMachine);
+    }
+
+    // Jobs 3 and 4: holding D runs right along the floor and letting go stops; a jump tap rises (a jump used) and, released,
+    // falls and lands;
+    // running off the floor's edge falls.
+    [Fact]
+    public void Input_runs_jumps_and_lands_on_the_floor_and_falls_off_its_edge()
+    {
+        StartPlayer();
+        var states = new List<CharacterState>();
+        player.StateMachine.CurrentState.Subscribe(states.Add);
+        GameHost.Execute("press D");
+        Frames(30);
+        Assert.Equal(CharacterState.Run, State);
+        Assert.InRange(Position.x, 2.5f, 3.5f);
+        Assert.Equal(0, Position.y, 3);
+        GameHost.Execute("release D");
+        Frames(2);
+        Assert.Equal(CharacterState.Idle, State);
+
+        GameHost.Execute("tap Space");
+        Frames(10);
+        Assert.Equal(CharacterState.Fall, State);
+        Assert.True(Position.y > 0.3f);
+        Assert.Equal(0, player.variables.jumpsLeft.Value);
+        Frames(60);
+        Assert.Equal(new[] { CharacterState.Idle, CharacterState.Run, CharacterState.Idle, CharacterState.Rise, CharacterState.Fall, CharacterState.Idle }, states);
+        Assert.Equal(0, Position.y, 3);
+
+        GameHost.Execute("press D");
+        Frames(150);
+        Assert.Equal(CharacterState.Fall, State);
+        Assert.True(Position.y < -1);
+    }
+
+    // Job 2: a state's settings apply on enter and revert on exit (each variable to its value outside the state), its animation
+    // plays: Rise sets its upward velocity and plays "Rise"; leaving it halves that velocity (its jump interrupt factor).
+    [Fact]
+    public void Entering_a_state_applies_its_settings_and_animation_and_exiting_reverts_them()
+    {
+        StartPlayer();
+        var log = new List<string>();
+        var machine = player.StateMachine;
+        machine.PostExitState.Subscribe(_ => log.Add($"exit pass={player.variables.canPassThrough.Value} gravity={player.variables.isAffectedByGravity.Value}"));
+        machine.PostEnterState.Subscribe(_ => log.Add($"{machine.CurrentState.CurrentValue} {player.animationHandler.GetCurrentAnimation().Name} " +
+                                                      $"vy={player.characterActor.Velocity.y:0.0} gravity={player.variables.isAffectedByGravity.Value}"));
+        var rise = (CharacterStateSettingsComponent)player.StateSettings.Single(st => st.State == CharacterState.Rise);
+        rise.IsAffectedByGravity = false;
+        GameHost.Execute("tap Space");
+        Frames(3);
+        Assert.Equal(new[]
+        {
+            "exit pass=True gravity=False", "Rise Rise vy=10.0 gravity=False",
+            "exit pass=True gravity=False", "Fall Fall vy=5.0 gravity=True",
+        }, log);
+    }
+
+    // Job 5: the handler flips to the input's side, turns the animation's Spine events into observables and reports its completion.
+    [Fact]
+    public void Animation_handler_flips_reports_spine_events_and_completion()
+    {
+        StartPlayer();
+        var handler = player.animationHandler;
+        int steps = 0, runs = 0;
+        handler.OnAnimationEventUnitObservable(player.spineEvents.footStepTrailEvent).Subscribe(_ => steps++);
+        handler.WhenAnimationComplete(CharacterState.Run).Subscribe(_ => runs++);
+        GameHost.Execute("press A");
+        Frames(62);
+        Assert.Equal(-1, handler.GetFlip());
+        Assert.True(handler.skeletonAnimation.Skeleton.ScaleX < 0);
+        Assert.Equal(2, steps);
+        Assert.Equal(2, runs);
+        Assert.True(Position.x < -5);
+    }
+
+    // Job 6: each state change comes with the previous state's entry, expected duration and exit, and the new state's looping.
+    [Fact]
+    public void Transition_observer_gives_each_change_with_its_metadata()
+    {
+        StartPlayer();
+        var changes = new List<StateChangedEvent<CharacterState>>();
+        Character.Resolve<CharacterStateTransitionObserver>().StateChanged().Subscribe(changes.Add);
+        float start = Time.time;
+        GameHost.Execute("press D");
+        Frames(30);
+        GameHost.Execute("release D");
+        Frames(2);
+        Assert.Equal(new[] { (CharacterState.Idle, CharacterState.Run), (CharacterState.Run, CharacterState.Idle) }, changes.Select(c => (c.FromState, c.ToState)));
+        var run = changes[1].FromStateMetaData;
+        Assert.Equal(changes[0].ToStateMetaData.AnimationStartTime, run.AnimationStartTime);
+        Assert.Equal(0.5f, run.AnimationDuration);
+        Assert.InRange(run.AnimationEndTime.Value - run.AnimationStartTime, 0.45f, 0.55f);
+        Assert.True(run.IsLooping);
+        Assert.Null(changes[1].ToStateMetaData.AnimationEndTime);
+    }
+
+    // Job 7: the save's health and energy become the components' own, its unlocks reach the character's variables, and the
+    // dead-map icon is added and hidden at the character's place in the current level.
+    [Fact]
+    public void Main_character_links_the_save_and_marks_its_dead_icon()
+    {
+        StartPlayer();
+        var binding = UnityEngine.Object.FindObjectOfType<MainCharacterPlayableCharacterController>();
+        Assert.Same(player.healthComponent.currentHealth, Save.currentHealth);
+        Assert.Same(player.energyComponent.currentEnergy, Save.currentEnergy);
+        Save.saveDataUnlockables.extraDashes.Value = 2;
+        Save.saveDataUnlockables.attacksUnlocked.Value = 3;
+        Save.saveDataUnlockables.isAirDashUnlocked.Value = true;
+        Assert.Equal((2, 3, true), (player.variables.extraDashes.Value, player.variables.attacksUnlocked.Value, player.variables.airDashUnlocked.Value));
+        Save.saveDataUnlockables.isAmuletUnlocked.Value = true;
+        Assert.True(binding.amuletAttachmentActivator.activeSelf);
+        Assert.Equal(1f, player.animationHandler.skeletonAnimation.Skeleton.FindSlot("amulet").A);
+
+        gameplay.Container.Resolve<CurrentLevel>().Value = SceneName._2;
+        binding.UpdateDeadMapIcon();
+        var icon = Save.mapIcons[binding.deadIconGuidComponent.GetGuid()];
+        Assert.Equal((MapIconType.MainCharacter, "_2", true), (icon.Type, icon.Level, icon.isVisible));
+        binding.RemoveDeadMapIcon();
+        Assert.False(Save.mapIcons[binding.deadIconGuidComponent.GetGuid()].isVisible);
+    }
+
+    // Jobs 8 and 11: the teleport moves the actor and its extra transforms and says so; telporttoboss moves the main character.
+    [Fact]
+    public void Teleports_move_the_character_and_its_extra_transforms()
+    {
+        StartPlayer();
+        int teleported = 0;
+        player.CharacterEvents.Teleported.Subscribe(_ => teleported++);
+        var extra = new GameObject("Shadow").transform;
+        player.CharacterTeleport.other = new[] { extra };
+        player.CharacterTeleport.Teleport(new Vector3(4, 0, 0));
+        Assert.Equal((new Vector3(4, 0, 0), new Vector3(4, 0, 0), 1), (Position, extra.position, teleported));
+
+        var boss = new GameObject("ToBoss").AddComponent<telporttoboss>();
+        boss.targetPosition = new Vector3(-6, 0, 0);
+        LifetimeScope.Find<MainCharacterSceneLifetimeScope>().Container.InjectGameObject(boss.gameObject);
+        boss.Teleport();
+        Frames(2);
+        Assert.Equal((new Vector3(-6, 0, 0), 2), (Position, teleported));
+        Assert.Equal(CharacterState.Idle, State);
+    }
+
+    // Job 9: an external force pushes the character over its duration and is dropped when expired.
+    [Fact]
+    public void External_forces_push_over_their_duration_then_drop()
+    {
+        StartPlayer();
+        player.externalForcesSystem.AddExternalForce(new ExternalForce { force = new Vector3(4, 0, 0), durationSeconds = 0.5f });
+        Frames(30);
+        Assert.InRange(Position.x, 1.8f, 2.1f);
+        Frames(30);
+        Assert.Empty(player.externalForcesSystemData.externalForces);
+        Assert.InRange(Position.x, 1.8f, 2.1f);
+        Assert.Equal(Vector3.zero, player.variables.externalForce.Value);
+    }
+}
