@@ -13,6 +13,12 @@ namespace DG.Tweening
         public static TweenerCore<Color> DOColor(this Graphic target, Color endValue, float duration)
             => DOTween.To(() => target.color, x => target.color = x, endValue, duration).SetTarget(target);
 
+        public static TweenerCore<Color> DOColor(this Light target, Color endValue, float duration)
+            => DOTween.To(() => target.color, x => target.color = x, endValue, duration).SetTarget(target);
+
+        public static TweenerCore<float> DOIntensity(this Light target, float endValue, float duration)
+            => DOTween.To(() => target.intensity, x => target.intensity = x, endValue, duration).SetTarget(target);
+
         public static TweenerCore<float> DOFade(this Graphic target, float endValue, float duration)
             => DOTween.To(() => target.color.a, x => { var c = target.color; c.a = x; target.color = c; }, endValue, duration).SetTarget(target);
 
@@ -50,10 +56,5 @@ namespace DG.Tweening
 
         public static int DOKill(this Component target, bool complete = false) => DOTween.Kill(target, complete);
 
-        public static TweenerCore<Color> DOColor(this Light target, Color endValue, float duration)
-            => DOTween.To(() => target.color, x => target.color = x, endValue, duration).SetTarget(target);
-
-        public static TweenerCore<float> DOIntensity(this Light target, float endValue, float duration)
-            => DOTween.To(() => target.intensity, x => target.intensity = x, endValue, duration).SetTarget(target);
     }
 }
