@@ -19,11 +19,19 @@ namespace UnityEngine
     public sealed class MaterialPropertyBlock
     {
         readonly Dictionary<string, float> _floats = new Dictionary<string, float>();
+        readonly Dictionary<string, Color> _colors = new Dictionary<string, Color>();
         public float GetFloat(string property) => _floats.TryGetValue(property, out var v) ? v : 0f;
         public void SetFloat(string property, float value) => _floats[property] = value;
-        public bool isEmpty => _floats.Count == 0;
-        public void Clear() => _floats.Clear();
-        internal void CopyTo(MaterialPropertyBlock other) { other._floats.Clear(); foreach (var kv in _floats) other._floats[kv.Key] = kv.Value; }
+        public Color GetColor(string property) => _colors.TryGetValue(property, out var v) ? v : default;
+        public void SetColor(string property, Color value) => _colors[property] = value;
+        public bool isEmpty => _floats.Count == 0 && _colors.Count == 0;
+        public void Clear() { _floats.Clear(); _colors.Clear(); }
+        internal void CopyTo(MaterialPropertyBlock other)
+        {
+            other.Clear();
+            foreach (var kv in _floats) other._floats[kv.Key] = kv.Value;
+            foreach (var kv in _colors) other._colors[kv.Key] = kv.Value;
+        }
     }
 
     public class Renderer : Component

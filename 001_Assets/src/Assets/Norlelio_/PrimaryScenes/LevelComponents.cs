@@ -6,8 +6,18 @@ using UnityEngine;
 /// <summary>Hands out the attack tokens, so that only so many enemies attack at once.</summary>
 public class CombatDirector : MonoBehaviour
 {
+    [SerializeField] private int maxAttackTokens = 1;
+    [SerializeField] private int maxAttackRangeTokens = 1;
+
     private readonly System.Collections.Generic.HashSet<PlayableCharacterController> attackTokens = new();
     private readonly System.Collections.Generic.HashSet<PlayableCharacterController> attackRangeTokens = new();
+
+    public bool HasAttackToken(PlayableCharacterController character) => attackTokens.Contains(character);
+
+    /// <summary>Gives the character an attack token while fewer than the limit are out (true when it holds one).</summary>
+    public bool AcquireAttackToken(PlayableCharacterController character) => Acquire(attackTokens, maxAttackTokens, character);
+
+    public bool AcquireAttackRangeToken(PlayableCharacterController character) => Acquire(attackRangeTokens, maxAttackRangeTokens, character);
 
     /// <summary>Gives the character an attack token whatever the limit (a state's exit asks for it).</summary>
     public void ForceAcquireAttackToken(PlayableCharacterController character) => attackTokens.Add(character);
@@ -17,6 +27,12 @@ public class CombatDirector : MonoBehaviour
     public void ReleaseAttackToken(PlayableCharacterController character) => attackTokens.Remove(character);
 
     public void ReleaseAttackRangeToken(PlayableCharacterController character) => attackRangeTokens.Remove(character);
+
+    private static bool Acquire(System.Collections.Generic.HashSet<PlayableCharacterController> tokens, int max, PlayableCharacterController character)
+    {
+        if (!tokens.Contains(character) && tokens.Count < max) tokens.Add(character);
+        return tokens.Contains(character);
+    }
 }
 
 /// <summary>Paints the level's revealed areas into the map mask.</summary>

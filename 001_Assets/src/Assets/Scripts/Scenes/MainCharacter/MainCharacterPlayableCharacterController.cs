@@ -39,6 +39,12 @@ public class MainCharacterPlayableCharacterController : SceneManagerBase
         PlayableCharacterController.energyComponent.currentEnergy.Value = SaveDataFactory().currentEnergy.Value;
         SaveDataFactory().currentEnergy = PlayableCharacterController.energyComponent.currentEnergy;
 
+        var characterEvents = PlayableCharacterController.CharacterEvents;
+        characterEvents.Death.Subscribe(GlobalEvents.MainCharacterDeath.OnNext).AddTo(this);
+        characterEvents.InstantKill.Subscribe(GlobalEvents.MainCharacterInstantKill.OnNext).AddTo(this);
+        characterEvents.Attack.AsUnitObservable().Subscribe(GlobalEvents.MainCharacterAttack.OnNext).AddTo(this);
+        characterEvents.Hit.AsUnitObservable().Subscribe(GlobalEvents.MainCharacterHit.OnNext).AddTo(this);
+
         var unlockables = SaveDataFactory().saveDataUnlockables;
         unlockables.extraJumps.Subscribe(OnExtraJumpsChanged).AddTo(this);
         unlockables.extraDashes.Subscribe(OnExtraDashedChanged).AddTo(this);

@@ -42,9 +42,9 @@ public class CharacterHitDetectionService
         return PerformOverlap(settings.Damage, owner, back);
     }
 
-    public bool CheckOverlap(CharacterState state, Transform target, Transform owner, bool back)
+    public bool CheckOverlap(CharacterState state, Transform target, Transform owner, bool checkBack = false)
     {
-        return CheckOverlap(state, owner, back).Any(hit =>
+        return CheckOverlap(state, owner, checkBack).Any(hit =>
         {
             var root = hit.attachedRigidbody ? hit.attachedRigidbody.transform : hit.transform;
             return root == target || root.IsChildOf(target);

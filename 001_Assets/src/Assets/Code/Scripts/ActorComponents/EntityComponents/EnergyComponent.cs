@@ -53,13 +53,13 @@ public class EnergyComponent : MonoBehaviour
             .AddTo(this);
         
         currentEnergy
-            .Distinct()
+            .DistinctUntilChanged()
             .Where(energy => energy >= 0)
             .Subscribe(OnEnergyChanged.Invoke)
             .AddTo(this);
 
         currentEnergy
-            .Distinct()
+            .DistinctUntilChanged()
             .Where(energy => energy == 0)
             .AsUnitObservable()
             .Subscribe(OnOutOfEnergy.Invoke)
