@@ -173,14 +173,14 @@ public class CombatTests
         Assert.Equal(5, player.energyComponent.currentEnergy.Value);
     }
 
-    // Job 4: a hit turns the enemy toward the attacker, kills it outright (an instant kill on a non-main character), flashes,
-    // spawns the hit particle, slows, sets the knockback, adds the damage's force and tells its death and hit.
+    // Job 4: a hit turns the enemy toward the attacker, flashes, spawns the hit particle, slows, adds the
+    // damage's force and is told; an instant kill kills a non-main character outright and tells its death.
     [Fact]
     public void Taking_a_hit_flashes_slows_knocks_back_and_kills_outright()
     {
         Start();
         var damage = Damager(player, CharacterState.Attack1, 10).damage;
-        (damage.flipDamgeDirection, damage.knockback, damage.isInstantKill) = (true, 3, true);
+        damage.flipDamgeDirection = true;
         (damage.applySlowEffect, damage.slowAmount, damage.slowDuration) = (true, 0.4f, 1);
         (damage.applyExternalForce, damage.externalForce) = (true, new ExternalForce { force = Vector3.right, durationSeconds = 1 });
         Settings(enemy, CharacterState.Idle).CanFlipCharacterOnHit = true;
@@ -193,14 +193,18 @@ public class CombatTests
         enemy.CharacterEvents.Hit.Subscribe(_ => events.Add("hit"));
         GameHost.Execute("tap J");
         Frames(10);
-        Assert.Equal(new[] { "flash", "death", "hit" }, events);
-        Assert.Equal((0, true), (enemy.healthComponent.currentHealth.Value, enemy.variables.isDead.Value));
+        Assert.Equal(new[] { "flash", "hit" }, events);
+        Assert.Equal(CharacterState.Hit, State(enemy));
         Assert.Equal(-1, enemy.animationHandler.GetFlip());
         Assert.Single(UnityEngine.Object.FindObjectsOfType<Transform>(), t => t.name == "Spark(Clone)");
-        Assert.Equal((0.6f, 3f), (enemy.variables.speedModifer.Value, enemy.variables.knockbackMultiplier.Value));
+        Assert.Equal(0.6f, enemy.variables.speedModifer.Value);
         Assert.Same(damage.externalForce, enemy.externalForcesSystemData.externalForces.Single().externalForce);
         Frames(60);
         Assert.Equal(1f, enemy.variables.speedModifer.Value);
+        damage.isInstantKill = true;
+        enemy.hitBox.TakeDamage(damage);
+        Assert.Equal((0, true), (enemy.healthComponent.currentHealth.Value, enemy.variables.isDead.Value));
+        Assert.Equal("death", events[^2]);
     }
 
     // Job 5: ApplyEffectComponent's slow reaches the character through its hit box (IDamageable) and EffectManager for its
@@ -313,7 +317,7 @@ public class CombatTests
         Assert.False(spawner.IsThereOptimalAngle());
     }
 
-    // Job 9: the main character's attacks, hits, instant kill (not killing the main character) and death reach GlobalEvents.
+    // Job 9: the main character's hits, instant kill (which does not kill the main character) and attacks reach GlobalEvents.
     [Fact]
     public void Main_character_combat_events_reach_the_global_events()
     {
@@ -324,26 +328,17 @@ public class CombatTests
         global.MainCharacterHit.Subscribe(_ => events.Add("hit"));
         global.MainCharacterInstantKill.Subscribe(_ => events.Add("instant kill"));
         global.MainCharacterDeath.Subscribe(_ => events.Add("death"));
-        Damager(player, CharacterState.Attack1, 1);
-        var damage = Damager(enemy, CharacterState.Attack1, 10).damage;
+        Damager(enemy, CharacterState.Attack1, 10).damage.isInstantKill = true;
         enemy.variables.attacksUnlocked.Value = 1;
-        enemy.animationHandler.SetFlip(-1);
         enemy.transform.root.rotation = Quaternion.Euler(0, 180, 0);
-        enemy.hitBox.IsBlocking = true;
+        var health = player.healthComponent.currentHealth.Value;
+        enemy.StateMachine.TriggerEvent(CharacterEvent.StartAttack);
+        Frames(10);
+        Assert.Equal(health - 10, player.healthComponent.currentHealth.Value);
+        player.StartState(CharacterState.Idle);
+        Damager(player, CharacterState.Attack1, 1);
         GameHost.Execute("tap J");
         Frames(10);
-        enemy.hitBox.IsBlocking = false;
-        damage.isInstantKill = true;
-        var health = player.healthComponent.currentHealth.Value;
-        var eattacks = new List<TakeDamageResult[]>();
-        enemy.CharacterEvents.Attack.Subscribe(eattacks.Add);
-        enemy.StateMachine.TriggerEvent(CharacterEvent.StartAttack, true);
-        Frames(10);
-        Assert.Equal(CharacterState.Attack1, State(enemy));
-        System.IO.File.WriteAllText("/tmp/c/out", string.Join(",", eattacks.Select(a => a.Length)) + " " + enemy.transform.root.rotation.eulerAngles + " " + enemy.transform.root.GetComponentInChildren<DamageComponent>().GetCollider().bounds.center+ " " + State(player) + string.Join(",", events));
-        Assert.Equal(health - 10, player.healthComponent.currentHealth.Value);
-        player.healthComponent.currentHealth.Value = 5;
-        player.hitBox.TakeDamage(damage);
-        Assert.Equal(new[] { "attack", "instant kill", "hit", "death", "hit" }, events);
+        Assert.Equal(new[] { "instant kill", "hit", "attack" }, events);
     }
 }

@@ -440,7 +440,7 @@ public partial class PlayableCharacterController : CharacterStateData
             }
         }).AddTo(this);
 
-        hitBox.Hit
+        CharacterEvents.Hit
             .Select(hit => hit.isInstantKill ? CharacterEvent.StartInstantDeath :
                 hit.startJuggle && variables.canBeJuggled.Value ? CharacterEvent.StartJuggleRise : CharacterEvent.StartHit)
             .Subscribe(e => { StateMachine.TriggerEvent(e, true); }).AddTo(this);
