@@ -131,7 +131,7 @@ public class CombatTests
 
     // Job 3: the attack opens its damage on enter; at the Spine event the box hits the enemy's hit box (once, with CanOnlyHitOnce,
     // though the event comes twice), the attacker gets the dealt damage, the attack event and energy, and the damage closes on
-    // exit; a blocking enemy blocks (its blocked damage and block success), the attacker gets AttackBlocked.
+    // exit; a blocking enemy blocks (its blocked damage, then its block success), and no energy comes of it.
     [Fact]
     public void Melee_attack_hits_the_enemy_once_gains_energy_and_is_blocked_when_blocking()
     {
@@ -164,13 +164,37 @@ public class CombatTests
         enemy.blockedDamageReactiveProperty.Subscribe(blocked.Add);
         var playerStates = new List<CharacterState>();
         player.StateMachine.CurrentState.Subscribe(playerStates.Add);
+        enemy.StartState(CharacterState.GroundBlock);
         enemy.hitBox.IsBlocking = true;
         GameHost.Execute("tap J");
         Frames(12);
+        Assert.Equal(CharacterState.BlockGroundSuccess, State(enemy));
         Assert.Equal(90, enemy.healthComponent.currentHealth.Value);
         Assert.Same(damager.damage, blocked.Single());
         Assert.Equal(TakeDamageResultType.Blocked, attacks[2].Single().type);
         Assert.Equal(5, player.energyComponent.currentEnergy.Value);
+    }
+
+    // The damage reaches each hit box once however many of its colliders are in the box, and none that ignores the damage component.
+    [Fact]
+    public void Damage_counts_a_hit_box_once_and_skips_one_that_ignores_it()
+    {
+        Start();
+        var damager = Damager(player, CharacterState.Attack1, 10);
+        Settings(player, CharacterState.Attack1).TriggerEventOnAnimationComplete = true;
+        Settings(player, CharacterState.Attack1).EventToTriggerOnAnimationComplete = CharacterEvent.EndAttack_1;
+        var second = enemy.hitBox.gameObject.AddComponent<BoxCollider>();
+        (second.isTrigger, second.center, second.size) = (true, new Vector3(0, 0.5f, 0), Vector3.one);
+        var attacks = new List<TakeDamageResult[]>();
+        player.CharacterEvents.Attack.Subscribe(attacks.Add);
+        GameHost.Execute("tap J");
+        Frames(40);
+        Assert.Equal(90, enemy.healthComponent.currentHealth.Value);
+        enemy.hitBox.ignoreDamaDamageComponents.Add(damager);
+        GameHost.Execute("tap J");
+        Frames(12);
+        Assert.Equal(new[] { 1, 0 }, attacks.Select(a => a.Length));
+        Assert.Equal(90, enemy.healthComponent.currentHealth.Value);
     }
 
     // Job 4: a hit turns the enemy toward the attacker, flashes, spawns the hit particle, slows, adds the

@@ -445,7 +445,7 @@ public partial class PlayableCharacterController : CharacterStateData
                 hit.startJuggle && variables.canBeJuggled.Value ? CharacterEvent.StartJuggleRise : CharacterEvent.StartHit)
             .Subscribe(e => { StateMachine.TriggerEvent(e, true); }).AddTo(this);
 
-        hitBox.Block
+        blockedDamageReactiveProperty
             .Do(_ => variables.successfulBlocks.Value++)
             .Subscribe(_ => { StateMachine.TriggerEvent(CharacterEvent.StartBlockSuccess); })
             .AddTo(this);
