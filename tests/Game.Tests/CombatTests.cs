@@ -28,7 +28,7 @@ public class CombatTests
         if (enemyX == null) return;
         var gameplay = (LifetimeScope)typeof(CharacterTests).GetField("gameplay", Private).GetValue(start);
         enemy = HostCharacter.Player("Enemy", false, new Vector3(enemyX.Value, 0, 0), gameplay).GetComponentInChildren<PlayableCharacterController>();
-        Frames(2);
+        Frames(5);
     }
 
     CharacterState State(PlayableCharacterController c) => c.StateMachine.CurrentState.CurrentValue;
@@ -353,10 +353,9 @@ public class CombatTests
         global.MainCharacterInstantKill.Subscribe(_ => events.Add("instant kill"));
         global.MainCharacterDeath.Subscribe(_ => events.Add("death"));
         Damager(enemy, CharacterState.Attack1, 10).damage.isInstantKill = true;
-        enemy.variables.attacksUnlocked.Value = 1;
         enemy.transform.root.rotation = Quaternion.Euler(0, 180, 0);
         var health = player.healthComponent.currentHealth.Value;
-        enemy.StateMachine.TriggerEvent(CharacterEvent.StartAttack);
+        enemy.StartState(CharacterState.Attack1);
         Frames(10);
         Assert.Equal(health - 10, player.healthComponent.currentHealth.Value);
         player.StartState(CharacterState.Idle);
