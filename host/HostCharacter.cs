@@ -176,6 +176,7 @@ public static class HostCharacter
         foreach (CharacterState state in Enum.GetValues(typeof(CharacterState)))
             Settings(Child(states, state.ToString()).AddComponent<CharacterStateSettingsComponent>(), state);
         states.transform.Find(nameof(CharacterState.Attack1)).GetComponent<CharacterStateSettingsComponent>().Damage = attack;
+        states.transform.Find(nameof(CharacterState.AttackCrouch1)).GetComponent<CharacterStateSettingsComponent>().Damage = attack; // the attack a new game's player has (its attacks are not unlocked yet)
 
         HostScenes.Set(scope, "characterHealthComponent", c.healthComponent);
         HostScenes.Set(scope, "characterEnergyComponent", c.energyComponent);

@@ -61,6 +61,17 @@ public class CombatTests
         return damage;
     }
 
+    // The running game: a new game's attack (J: AttackCrouch1 while the attacks are locked) lands with the host's damage.
+    [Fact]
+    public void A_new_game_player_hits_the_enemy_in_front()
+    {
+        Start();
+        player.variables.attacksUnlocked.Value = 0;
+        GameHost.Execute("tap J");
+        Frames(20);
+        Assert.Equal(90, enemy.healthComponent.currentHealth.Value);
+    }
+
     // Job 1: damage is scaled by the random factor when set and clamped to the min/max damage, health stays in [0, max], each
     // change is told and the death once; HealComponent heals the main character (injected by the main character's scope).
     [Fact]
