@@ -8,8 +8,8 @@ using VContainer;
 using VContainer.Unity;
 using Xunit;
 
-// Issue 16: combat, between the host's player (CharacterTests' start: the new game, gameplay scope, MainCharacterScene on a
-// floor) and an enemy character (HostCharacter.Player) or a damager beside it.
+// Issue 16: combat, between the running game's player (CharacterTests' own start, reached by reflection: the host's new game
+// in the demo level) and an enemy character (HostCharacter.Player, under the gameplay scope) or a damager beside it.
 public class CombatTests
 {
     const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
@@ -18,7 +18,7 @@ public class CombatTests
 
     static void Frames(int n = 1) => EngineLoop.RunFrames(n);
 
-    /// <summary>The player at 0 and an enemy at x (none when null), both on the floor.</summary>
+    /// <summary>The player at 0 (its first attack unlocked) and an enemy at x (none when null), both on the floor.</summary>
     void Start(float? enemyX = 1.5f)
     {
         var startPlayer = typeof(CharacterTests).GetMethod("StartPlayer", Private);
