@@ -71,6 +71,7 @@ public static class HostCharacter
         scope.parentReference = new VContainer.Unity.ParentReference { Object = parent() };
         var binding = new GameObject("MainCharacter").AddComponent<MainCharacterPlayableCharacterController>();
         var player = Player("Player", true, position, scope);
+        binding.transform.SetParent(player.transform, false); // it stands where the player stands (the map and the dead icon read its position)
         var controller = player.GetComponentInChildren<PlayableCharacterController>();
         binding.PlayableCharacterController = controller;
         binding.amuletAttachmentActivator = Child(binding.gameObject, "AmuletActivator");
