@@ -14,5 +14,16 @@ public abstract class EngineTest
         Xunit.Assert.True(done());
     }
 
+    /// <summary>A component on a new object, set up before the object wakes (as a scene's serialized fields are).</summary>
+    protected static T Placed<T>(System.Action<T> setup) where T : Component
+    {
+        var go = new GameObject(typeof(T).Name);
+        go.SetActive(false);
+        var c = go.AddComponent<T>();
+        setup(c);
+        go.SetActive(true);
+        return c;
+    }
+
     protected static T Add<T>(string name = null) where T : Component => new GameObject(name ?? typeof(T).Name).AddComponent<T>();
 }

@@ -108,7 +108,7 @@ public class MapTests : EngineTest
         GameHost.Execute("press RightArrow");
         GameHost.Execute("wait 120"); // the snapping pulls back to the icon for about a second of panning
         GameHost.Execute("release RightArrow");
-        Assert.True(Vector3.Distance(ViewCentre, icon.transform.position) > 100f);
+        Assert.InRange(Vector3.Distance(ViewCentre, icon.transform.position), 100f, float.MaxValue);
         Frames(20);
         Assert.Equal("Crosshair", crosshair.sprite.name);
         var drag = Get<MapScrollDragDetector>("Scroll");
