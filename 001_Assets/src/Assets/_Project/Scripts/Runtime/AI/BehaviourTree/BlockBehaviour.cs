@@ -1,6 +1,5 @@
 using System;
 using BehaviorDesigner.Runtime.Tasks;
-using GameUi;
 using R3;
 using UnityEngine;
 

@@ -35,7 +35,7 @@ public class AttackCondition : Conditional
             result |= CharacterHitDetectionService.CheckOverlap(
                 state,
                 target,
-                transform);
+                transform, false);
         }
 
         if (checkBack)
@@ -44,7 +44,7 @@ public class AttackCondition : Conditional
                 state,
                 target,
                 transform,
-                checkBack: true);
+                back: true);
         }
 
         return result ? TaskStatus.Success : TaskStatus.Failure;
