@@ -42,7 +42,7 @@ public class CharacterTests : EngineTest
     Vector3 Position => player.characterActor.Position;
 
     /// <summary>The host, new game on the first slot (the demo level, gameplay input on), then GamePlayScene with a floor from
-    /// x -10 to 10 (top at y 0) and MainCharacterScene with the player at (0, y).</summary>
+    /// x -10 to 10 (top at y 0, layer 8: ground for the ledge rays) and MainCharacterScene with the player at (0, y).</summary>
     void StartPlayer(float y = 0)
     {
         GameHost.Start();
@@ -51,7 +51,7 @@ public class CharacterTests : EngineTest
         Until(() => LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<LevelLoaderData>().ActiveScene.CurrentValue == SceneName._2);
         SceneManager.RegisterSceneBuilder(nameof(SceneName.GamePlayScene), () =>
         {
-            var floor = new GameObject("Floor").AddComponent<BoxCollider>();
+            var floor = new GameObject("Floor") { layer = 8 }.AddComponent<BoxCollider>();
             floor.center = new Vector3(0, -0.5f, 0);
             floor.size = new Vector3(20, 1, 4);
             var manager = new GameObject("GamePlaySceneManager").AddComponent<GamePlaySceneManager>();
@@ -118,5 +118,241 @@ public class CharacterTests : EngineTest
         Frames(150);
         Assert.Equal(CharacterState.Fall, State);
         Assert.True(Position.y < -1);
+    }
+
+    // Job 2: a state's settings apply on enter and revert on exit (each variable to its value outside the state), its animation
+    // plays: Rise sets its upward velocity and plays "Rise"; leaving it halves that velocity (its jump interrupt factor).
+    [Fact]
+    public void Entering_a_state_applies_its_settings_and_animation_and_exiting_reverts_them()
+    {
+        StartPlayer();
+        var log = new List<string>();
+        var machine = player.StateMachine;
+        machine.PostExitState.Subscribe(_ => log.Add($"exit pass={player.variables.canPassThrough.Value} gravity={player.variables.isAffectedByGravity.Value}"));
+        machine.PostEnterState.Subscribe(_ => log.Add($"{machine.CurrentState.CurrentValue} {player.animationHandler.GetCurrentAnimation().Name} " +
+                                                      $"vy={player.characterActor.Velocity.y:0.0} gravity={player.variables.isAffectedByGravity.Value}"));
+        var rise = (CharacterStateSettingsComponent)player.StateSettings.Single(st => st.State == CharacterState.Rise);
+        rise.IsAffectedByGravity = false;
+        GameHost.Execute("tap Space");
+        Frames(3);
+        Assert.Equal(new[]
+        {
+            "exit pass=True gravity=False", "Rise Rise vy=10.0 gravity=False",
+            "exit pass=True gravity=False", "Fall Fall vy=5.0 gravity=True",
+        }, log);
+    }
+
+    // Job 5: the handler flips to the input's side, turns the animation's Spine events into observables and reports its completion.
+    [Fact]
+    public void Animation_handler_flips_reports_spine_events_and_completion()
+    {
+        StartPlayer();
+        var handler = player.animationHandler;
+        int steps = 0, runs = 0;
+        handler.OnAnimationEventUnitObservable(player.spineEvents.footStepTrailEvent).Subscribe(_ => steps++);
+        handler.WhenAnimationComplete(CharacterState.Run).Subscribe(_ => runs++);
+        GameHost.Execute("press A");
+        Frames(62);
+        Assert.Equal(-1, handler.GetFlip());
+        Assert.True(handler.skeletonAnimation.Skeleton.ScaleX < 0);
+        Assert.Equal(2, steps);
+        Assert.Equal(2, runs);
+        Assert.True(Position.x < -5);
+    }
+
+    // Job 6: each state change comes with the previous state's entry, expected duration and exit, and the new state's looping.
+    [Fact]
+    public void Transition_observer_gives_each_change_with_its_metadata()
+    {
+        StartPlayer();
+        var changes = new List<StateChangedEvent<CharacterState>>();
+        Character.Resolve<CharacterStateTransitionObserver>().StateChanged().Subscribe(changes.Add);
+        float start = Time.time;
+        GameHost.Execute("press D");
+        Frames(30);
+        GameHost.Execute("release D");
+        Frames(2);
+        Assert.Equal(new[] { (CharacterState.Idle, CharacterState.Run), (CharacterState.Run, CharacterState.Idle) }, changes.Select(c => (c.FromState, c.ToState)));
+        var run = changes[1].FromStateMetaData;
+        Assert.Equal(changes[0].ToStateMetaData.AnimationStartTime, run.AnimationStartTime);
+        Assert.Equal(0.5f, run.AnimationDuration);
+        Assert.InRange(run.AnimationEndTime.Value - run.AnimationStartTime, 0.45f, 0.55f);
+        Assert.True(run.IsLooping);
+        Assert.Null(changes[1].ToStateMetaData.AnimationEndTime);
+    }
+
+    // Job 7: the save's health and energy become the components' own, its unlocks reach the character's variables, and the
+    // dead-map icon is added and hidden at the character's place in the current level.
+    [Fact]
+    public void Main_character_links_the_save_and_marks_its_dead_icon()
+    {
+        StartPlayer();
+        var binding = UnityEngine.Object.FindObjectOfType<MainCharacterPlayableCharacterController>();
+        Assert.Same(player.healthComponent.currentHealth, Save.currentHealth);
+        Assert.Same(player.energyComponent.currentEnergy, Save.currentEnergy);
+        Save.saveDataUnlockables.extraDashes.Value = 2;
+        Save.saveDataUnlockables.attacksUnlocked.Value = 3;
+        Save.saveDataUnlockables.isAirDashUnlocked.Value = true;
+        Assert.Equal((2, 3, true), (player.variables.extraDashes.Value, player.variables.attacksUnlocked.Value, player.variables.airDashUnlocked.Value));
+        Save.saveDataUnlockables.isAmuletUnlocked.Value = true;
+        Assert.True(binding.amuletAttachmentActivator.activeSelf);
+        Assert.Equal(1f, player.animationHandler.skeletonAnimation.Skeleton.FindSlot("amulet").A);
+
+        gameplay.Container.Resolve<CurrentLevel>().Value = SceneName._2;
+        binding.UpdateDeadMapIcon();
+        var icon = Save.mapIcons[binding.deadIconGuidComponent.GetGuid()];
+        Assert.Equal((MapIconType.MainCharacter, "_2", true), (icon.Type, icon.Level, icon.isVisible));
+        binding.RemoveDeadMapIcon();
+        Assert.False(Save.mapIcons[binding.deadIconGuidComponent.GetGuid()].isVisible);
+    }
+
+    // Jobs 8 and 11: the teleport moves the actor and its extra transforms and says so; telporttoboss moves the main character.
+    [Fact]
+    public void Teleports_move_the_character_and_its_extra_transforms()
+    {
+        StartPlayer();
+        int teleported = 0;
+        player.CharacterEvents.Teleported.Subscribe(_ => teleported++);
+        var extra = new GameObject("Shadow").transform;
+        player.CharacterTeleport.other = new[] { extra };
+        player.CharacterTeleport.Teleport(new Vector3(4, 0, 0));
+        Assert.Equal((new Vector3(4, 0, 0), new Vector3(4, 0, 0), 1), (Position, extra.position, teleported));
+
+        var boss = new GameObject("ToBoss").AddComponent<telporttoboss>();
+        boss.targetPosition = new Vector3(-6, 0, 0);
+        LifetimeScope.Find<MainCharacterSceneLifetimeScope>().Container.InjectGameObject(boss.gameObject);
+        boss.Teleport();
+        Frames(2);
+        Assert.Equal((new Vector3(-6, 0, 0), 2), (Position, teleported));
+        Assert.Equal(CharacterState.Idle, State);
+    }
+
+    // Job 9: an external force pushes the character over its duration (the speed clamped by its constants) and is dropped when expired.
+    [Fact]
+    public void External_forces_push_over_their_duration_then_drop()
+    {
+        StartPlayer();
+        player.constants.maxHorizontalVelocity.Value = 3;
+        player.externalForcesSystem.AddExternalForce(new ExternalForce { force = new Vector3(4, 0, 0), durationSeconds = 0.5f });
+        Frames(30);
+        Assert.InRange(Position.x, 1.4f, 1.6f);
+        Frames(30);
+        Assert.Empty(player.externalForcesSystemData.externalForces);
+        Assert.InRange(Position.x, 1.4f, 1.6f);
+        Assert.Equal(Vector3.zero, player.variables.externalForce.Value);
+    }
+
+    // Job 10: the ledge rays find the floor's edge, the bone override holds its bone, AddMaterial puts its material first once,
+    // SetCharacterState and CharacterEventsComponent join designer events to the character, the constants reach Character
+    // Controller Pro, landing reaches CharacterEvents.
+    [Fact]
+    public void Character_glue_components_work_on_the_character()
+    {
+        StartPlayer();
+        Assert.False(player.variables.isRightFootOnEdge.Value);
+        player.CharacterTeleport.Teleport(new Vector3(9.8f, 0, 0));
+        Frames(2);
+        Assert.True(player.variables.isRightFootOnEdge.Value);
+        Assert.False(player.variables.isLeftFootOnEdge.Value);
+
+        player.animationHandler.referenceOverride.localPosition = new Vector2(0.5f, 1);
+        Frames();
+        var root = player.animationHandler.skeletonAnimation.Skeleton.FindBone("root");
+        Assert.Equal((0.5f, 1f), (root.X, root.Y));
+
+        var spine = player.spineGameObjectTransform.gameObject;
+        Character.AddMaterial add;
+        Components.CharacterEventsComponent events;
+        SetCharacterState setState;
+        CharacterConstantsMonoBehaviour constants;
+        using (Lifecycle.DeferWake())
+        {
+            add = spine.AddComponent<Character.AddMaterial>();
+            add.skeletonRenderer = player.animationHandler.skeletonAnimation;
+            add.meshRenderer = spine.AddComponent<MeshRenderer>();
+            add.material = new Material("Outline");
+            events = spine.AddComponent<Components.CharacterEventsComponent>();
+            Character.Inject(events);
+            setState = spine.AddComponent<SetCharacterState>();
+            setState.characterController = player;
+            setState.@event = CharacterEvent.StartJump;
+            constants = spine.AddComponent<CharacterConstantsMonoBehaviour>();
+            constants.SkinWidth = 0.02f;
+        }
+        int teleported = 0, landed = 0;
+        events.TeleportedEvent.AddListener(() => teleported++);
+        events.LandEvent.AddListener(() => landed++);
+        var skin = Lightbug.CharacterControllerPro.Core.CharacterConstants.SkinWidth;
+        Frames(2);
+        try { Assert.Equal(0.02f, Lightbug.CharacterControllerPro.Core.CharacterConstants.SkinWidth); }
+        finally { Lightbug.CharacterControllerPro.Core.CharacterConstants.SkinWidth = skin; }
+        Assert.Equal(new[] { "Outline", "Material" }, add.meshRenderer.materials.Select(m => m.name));
+        player.CharacterTeleport.Teleport(Vector3.zero);
+        Assert.Equal(1, teleported);
+        setState.TriggerEvent();
+        Assert.Equal(CharacterState.Rise, State);
+        Frames(90);
+        Assert.Equal(1, landed);
+    }
+
+    // Jobs 11 and 4: the camera target (Follow) follows the character data's target, says once when it is reached, and snaps
+    // when farther than its snap distance; holding the look-up key past its delay looks up and raises the target's offset.
+    [Fact]
+    public void Follow_target_follows_and_snaps_and_looking_up_raises_its_offset()
+    {
+        StartPlayer();
+        var follow = player.followCamera;
+        int reached = 0;
+        follow.onTargetReached.AddListener(() => reached++);
+        var target = new GameObject("Target").transform;
+        target.position = new Vector3(3, 0, 0);
+        player.target.Value = target;
+        Frames(120);
+        Assert.True(Vector3.Distance(target.position, follow.transform.position) < 0.05f);
+        Assert.Equal(1, reached);
+
+        HostScenes.Set(follow, "snapDistance", 10f);
+        target.position = new Vector3(30, 0, 0);
+        Frames();
+        Assert.Equal(target.position, follow.transform.position);
+
+        GameHost.Execute("press UpArrow");
+        Frames(30);
+        Assert.Equal(CharacterStateData.LookingDirection.Up, player.variables.lookingDirection.Value);
+        Assert.Equal(player.followCameraOffsetUp, follow.offset.y);
+        Frames(60);
+        Assert.True(Vector3.Distance(new Vector3(30, 2.5f, 0), follow.transform.position) < 0.05f);
+    }
+
+    // Job 4: the dash (backwards without a direction), block, attack and heal (held) keys reach the state machine, each state
+    // ending with its animation; the interact key presses and releases the
+    // Interactable under the character's activator.
+    [Fact]
+    public void Action_keys_dash_block_attack_heal_and_interact()
+    {
+        StartPlayer();
+        var states = new List<CharacterState>();
+        player.StateMachine.CurrentState.Subscribe(states.Add);
+        void Tap(string key, int frames) { GameHost.Execute("press " + key); Frames(frames); GameHost.Execute("release " + key); Frames(40); }
+        Tap("LeftShift", 2);
+        Tap("K", 2);
+        player.variables.attacksUnlocked.Value = 1;
+        Tap("J", 2);
+        player.energyComponent.currentEnergy.Value = 100;
+        player.healthComponent.currentHealth.Value = 50;
+        Tap("H", 40);
+        Assert.Equal(new[] { CharacterState.Idle, CharacterState.GroundDashBackwards, CharacterState.Idle, CharacterState.GroundBlock, CharacterState.Idle,
+            CharacterState.Attack1, CharacterState.Idle, CharacterState.Healing, CharacterState.Idle }, states);
+
+        var interactable = new GameObject("Lever").AddComponent<Interactable>();
+        interactable.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        gameplay.Container.InjectGameObject(interactable.gameObject);
+        var log = new List<string>();
+        interactable.onInteract.AddListener(() => log.Add("interact"));
+        interactable.onInteractRelease.AddListener(() => log.Add("release"));
+        gameplay.Container.Resolve<GlobalEvents>().Interact.Subscribe(n => log.Add("global " + n));
+        GameHost.Execute("tap E");
+        Frames(2);
+        Assert.Equal(new[] { "global Lever", "interact", "release" }, log);
     }
 }
