@@ -193,9 +193,10 @@ namespace VContainer.Unity
             foreach (var mb in gameObject.GetComponentsInChildren<MonoBehaviour>(true)) resolver.Inject(mb);
         }
 
-        // The clone is injected before it wakes, so its Awake sees the injected fields.
+        // The clone is injected before it wakes, so its Awake sees the injected fields; scopes in it go under the resolver's scope.
         static T Spawn<T>(IObjectResolver resolver, Func<T> instantiate) where T : UnityEngine.Object
         {
+            using (resolver.ApplicationOrigin is LifetimeScope scope ? LifetimeScope.EnqueueParent(scope) : null)
             using (Lifecycle.DeferWake())
             {
                 var clone = instantiate();

@@ -35,8 +35,17 @@ public abstract class BaseBehaviour : Action
         status.Value = TaskStatus.Running;
     }
 
-    /// <summary>Where a task watches the character's state changes while it runs.</summary>
-    protected virtual void HandleProcessStateChange() { }
+    /// <summary>Where a task watches the character's state changes while it runs: by default the task is done when the
+    /// state it changed to is left (the first change is its own, the second ends it).</summary>
+    protected virtual void HandleProcessStateChange()
+    {
+        StateTransitionObserver
+            .StateChanged()
+            .Skip(1)
+            .Take(1)
+            .Subscribe(_ => status.Value = TaskStatus.Success)
+            .AddTo(this);
+    }
 }
 
 public static class BaseBehaviourExtensions
