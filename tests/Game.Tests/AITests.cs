@@ -341,4 +341,65 @@ public class AITests : EngineTest
         Assert.Equal(new[] { CharacterState.Idle, CharacterState.Run, CharacterState.Idle, CharacterState.Attack1, CharacterState.Idle,
             CharacterState.Run, CharacterState.Idle }, states.Where((s, i) => i == 0 || s != states[i - 1]));
     }
+
+    // Job 5: patrol walks to its points and waits there, and fails on its timeout (a wall in the way); teleport picks a point
+    // other than the last; block succeeds when its block state turns into a successful block; wait-for-block on a hit coming.
+    [Fact]
+    public void Patrol_teleport_and_block_behaviours()
+    {
+        var patrol = new PatrolBehaviour { minReachDistance = 0.5f, timeout = 1 };
+        var enemy = Enemy(0, patrol, setup: go =>
+        {
+            foreach (var (name, x) in new[] { ("PatrolPoints", 3f), ("PatrolPoints", -3f), ("TeleportPoints", 10f), ("TeleportPoints", -10f) })
+            {
+                var point = new GameObject(name + x);
+                point.transform.position = new Vector3(x, 0, 0);
+                if (name == "PatrolPoints") point.AddComponent<PatrolPoint>().waitTime = 0.5f;
+                else point.AddComponent<TeleportPoint>();
+                point.transform.SetParent(go.transform.Find(name), true);
+            }
+            go.transform.Find("PatrolPoints").SetParent(null, true);
+            go.transform.Find("TeleportPoints").SetParent(null, true);
+        });
+        Wall(-1.5f);
+        Until(() => X(enemy) > 2.5f && State(enemy) == CharacterState.Idle);
+        Frames(20);
+        Assert.Equal(CharacterState.Idle, State(enemy));
+        Until(() => State(enemy) == CharacterState.Run);
+        Assert.Equal(-1, enemy.HorizontalMovementInput.Value);
+        Frames(120);
+        Assert.Equal(CharacterState.Idle, State(enemy));
+        Assert.Equal(0, enemy.HorizontalMovementInput.Value);
+        Assert.InRange(X(enemy), -1.5f, 0);
+
+        var teleport = Container(enemy).Resolve<TeleportBehaviour>();
+        var visited = new List<float>();
+        for (int i = 0; i < 4; i++)
+        {
+            Assert.Equal(S.Success, Run(enemy, teleport));
+            Frames(2);
+            visited.Add(Mathf.Round(X(enemy)));
+        }
+        Assert.All(visited, x => Assert.Equal(10, Mathf.Abs(x)));
+        Assert.All(visited.Skip(1), (x, i) => Assert.NotEqual(visited[i], x));
+
+        var after = new Probe();
+        var blocker = Enemy(5, Task(new Sequence(), new BlockBehaviour(), after), true, go => go.GetComponent<BehaviorTree>().enabled = false);
+        Frames(5);
+        blocker.behaviourTree.enabled = true;
+        Until(() => State(blocker) == CharacterState.GroundBlock);
+        Until(() => State(blocker) == CharacterState.Idle);
+        Until(() => State(blocker) == CharacterState.GroundBlock);
+        Assert.Single(after.log);
+        blocker.StateMachine.ChangeState(CharacterState.BlockGroundSuccess);
+        Until(() => after.log.Count > 1);
+
+        var hit = new Probe();
+        var waiting = Enemy(-5, Task(new Sequence(), new WaitForBlockBehaviour { timeoutSeconds = 0.5f }, hit), restart: true);
+        Frames(40);
+        Assert.Single(hit.log);
+        waiting.hitBox.TakeDamage(new Damage());
+        Frames();
+        Assert.Equal(new[] { "awake", "start", "update", "end" }, hit.log);
+    }
 }
