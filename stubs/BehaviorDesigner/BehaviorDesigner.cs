@@ -4,7 +4,8 @@
 // entered gets OnStart, a leaf gets OnUpdate until it returns other than Running, then OnEnd; a parent task runs the child it
 // names (CurrentChildIndex) while it CanExecute, hears each child's result (OnChildExecuted) and gives its own (OverrideStatus).
 // A Running task is resumed on the next frame. A finished tree starts again from its root when RestartWhenComplete is set.
-// Disabling the component ends the running tasks (OnEnd); enabling it again starts the tree from its root.
+// Disabling the component ends the running tasks (OnEnd); enabling it again starts the tree from its root. Instantiating the
+// object copies the tree with its own tasks (their serialized fields).
 // Tasks: Task, Action, Conditional, ParentTask, Composite, the Sequence composite; TaskStatus; the attributes used.
 using System;
 using System.Collections.Generic;
@@ -13,14 +14,17 @@ using UnityEngine;
 
 namespace BehaviorDesigner.Runtime
 {
+    [Serializable]
     public class BehaviorSource
     {
-        public Task RootTask { get; set; }
+        [SerializeField] Task rootTask;
+
+        public Task RootTask { get => rootTask; set => rootTask = value; }
     }
 
     public abstract class Behavior : MonoBehaviour
     {
-        readonly BehaviorSource _source = new BehaviorSource();
+        [SerializeField] BehaviorSource _source = new BehaviorSource(); // copied with its tasks when the object is instantiated
         bool _started, _awoken, _running;
 
         /// <summary>Starts the tree again from its root once it has finished.</summary>

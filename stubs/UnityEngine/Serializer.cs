@@ -141,7 +141,7 @@ namespace UnityEngine
                 foreach (var f in SerializedFields(t)) f.SetValue(boxed, CopyValue(f.GetValue(v), map, depth + 1));
                 return boxed;
             }
-            if (IsSerializableClass(t))
+            if (IsSerializableClass(t) || v is BehaviorDesigner.Runtime.Tasks.Task) // Behavior Designer serializes its tasks itself
             {
                 var n = Activator.CreateInstance(t, true);
                 CopyFields(v, n, map);

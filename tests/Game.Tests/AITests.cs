@@ -270,6 +270,8 @@ public class AITests : EngineTest
         {
             var minion = HostCharacter.Player("Minion", false, Vector3.zero, null);
             minion.transform.SetParent(prefab.transform);
+            minion.AddComponent<BehaviorTree>().GetBehaviorSource().RootTask = new Probe();
+            minion.AddComponent<BehaviourTreeInjector>();
             minion.GetComponentInChildren<PlayableCharacterController>().followCamera.transform.SetParent(prefab.transform);
         }
 
@@ -292,6 +294,9 @@ public class AITests : EngineTest
         var minions = spawner.enemies.ToList();
         Assert.All(minions, m => Assert.Contains(m, registry.List));
         Assert.NotSame(keeper.StateMachine, minions[0].StateMachine);
+        var probes = minions.Select(m => (Probe)m.GetComponentInParent<BehaviorTree>().GetBehaviorSource().RootTask).ToList();
+        Assert.Same(minions[1], probes[1].Data);
+        Assert.Equal(new[] { "awake", "start", "update", "end" }, probes[0].log);
         Assert.Equal(-2, X(minions[0]), 3);
         Assert.Equal(S.Failure, Run(keeper, max));
         minions[0].StateMachine.ChangeState(CharacterState.Dead);
