@@ -44,7 +44,7 @@ public class AttackCondition : Conditional
                 state,
                 target,
                 transform,
-                back: true);
+                true);
         }
 
         return result ? TaskStatus.Success : TaskStatus.Failure;
