@@ -9,61 +9,28 @@ using VContainer;
 using VContainer.Unity;
 using Xunit;
 
-// Issue 15: the playable character. The host's MainCharacterScene (HostCharacter) under a gameplay scope with
-// GamePlaySceneLifetimeScope's registrations (that scope itself is not in the build yet: its camera and vibration parts), on a floor.
+// Issue 15: the playable character, as the host runs it: new game on the first slot loads the demo level (a floor from x -20
+// to 20, top at y 0, on layer 8) under the main character's scene (the player at the origin) and the gameplay scene.
 public class CharacterTests : EngineTest
 {
     public CharacterTests() => Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "character-tests-" + Guid.NewGuid().ToString("N"))).FullName;
 
-    public class GamePlayScope : SceneLifetimeScope
-    {
-        protected override void Config(IContainerBuilder builder)
-        {
-            builder.Register<GlobalEvents>(Lifetime.Singleton).As<GlobalEvents>();
-            builder.Register<EnemiesRegistry>(Lifetime.Singleton).As<EnemiesRegistry>();
-            builder.Register<CurrentLevel>(Lifetime.Singleton).As<CurrentLevel>();
-            builder.RegisterFactory<SaveData>(resolver => () => resolver.Resolve<SaveSystem>().GetSaveData(), Lifetime.Singleton);
-            builder.Register<TransitionsTableFactory>(Lifetime.Singleton);
-            builder.RegisterFactory<TransitionsTable<CharacterState, CharacterEvent, CharacterStateData>>(resolver =>
-            {
-                var factory = resolver.Resolve<TransitionsTableFactory>();
-                var saveData = resolver.Resolve<Func<SaveData>>()();
-                return () => factory.Build(new CharacterConditions(), saveData.saveDataUnlockables.maxAttackChain.CurrentValue,
-                    saveData.saveDataUnlockables.maxAttackCrouchChain.CurrentValue);
-            }, Lifetime.Singleton);
-        }
-    }
-
     PlayableCharacterController player;
-    GamePlayScope gameplay;
+    LifetimeScope gameplay;
     SaveData Save => LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<SaveSystem>().GetSaveData();
     IObjectResolver Character => player.GetComponentInParent<CharacterLifetimeScope>().Container;
     CharacterState State => player.StateMachine.CurrentState.CurrentValue;
     Vector3 Position => player.characterActor.Position;
 
-    /// <summary>The host, new game on the first slot (the demo level, gameplay input on), then GamePlayScene with a floor from
-    /// x -10 to 10 (top at y 0, layer 8: ground for the ledge rays) and MainCharacterScene with the player at (0, y).</summary>
-    void StartPlayer(float y = 0)
+    void StartPlayer()
     {
         GameHost.Start();
         Frames(30);
         GameHost.Execute("tap Return");
         Until(() => LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<LevelLoaderData>().ActiveScene.CurrentValue == SceneName._2);
-        SceneManager.RegisterSceneBuilder(nameof(SceneName.GamePlayScene), () =>
-        {
-            var floor = new GameObject("Floor") { layer = 8 }.AddComponent<BoxCollider>();
-            floor.center = new Vector3(0, -0.5f, 0);
-            floor.size = new Vector3(20, 1, 4);
-            var manager = new GameObject("GamePlaySceneManager").AddComponent<GamePlaySceneManager>();
-            gameplay = new GameObject("GamePlayScope").AddComponent<GamePlayScope>();
-            HostScenes.Set(gameplay, "sceneManagerBase", manager);
-        });
-        SceneManager.LoadScene(nameof(SceneName.GamePlayScene), LoadSceneMode.Additive);
-        Frames(2);
-        SceneManager.RegisterSceneBuilder(nameof(SceneName.MainCharacterScene), () => HostCharacter.MainCharacterScene(() => gameplay, new Vector3(0, y, 0)));
-        SceneManager.LoadScene(nameof(SceneName.MainCharacterScene), LoadSceneMode.Additive);
-        Frames(3);
+        gameplay = LifetimeScope.Find<GamePlaySceneLifetimeScope>();
         player = UnityEngine.Object.FindObjectOfType<PlayableCharacterController>();
+        Frames(5);
     }
 
     // Job 1: the scope builds the character's container: its settings, damage components, input, machine over the gameplay
@@ -77,6 +44,8 @@ public class CharacterTests : EngineTest
         Assert.IsType<CharacterInput>(Character.Resolve<ICharacterInput>());
         Assert.Same(Character.Resolve<CharacterStateMachine>(), player.StateMachine);
         Assert.Equal(Enum.GetValues(typeof(CharacterState)).Length, player.StateSettings.Count);
+        var attack = player.StateSettings.Single(s => s.State == CharacterState.Attack1).Damage;
+        Assert.Equal(new[] { attack }, player.damageComponents);
         Assert.Same(player.input, Character.Resolve<ICharacterInput>());
         Assert.NotNull(player.debugInfo.logger);
 
@@ -87,17 +56,23 @@ public class CharacterTests : EngineTest
         Assert.NotSame(enemy.StateMachine, player.StateMachine);
     }
 
-    // Jobs 3 and 4: holding D runs right along the floor and letting go stops; a jump tap rises (a jump used) and, released,
+    // Jobs 3 and 4: holding D runs right along the floor (the log says so) and letting go stops; a jump tap rises (one of its two jumps used: the save gives
+    // an extra jump) and, released,
     // falls and lands;
-    // running off the floor's edge falls.
+    // running off the floor's edge falls, the ground jump kept for the coyote time.
     [Fact]
     public void Input_runs_jumps_and_lands_on_the_floor_and_falls_off_its_edge()
     {
         StartPlayer();
         var states = new List<CharacterState>();
         player.StateMachine.CurrentState.Subscribe(states.Add);
+        var changes = new List<string>();
+        Application.LogCallback onLog = (message, _, _) => { if (message.Contains("Changing state")) changes.Add(message); };
+        Application.logMessageReceived += onLog;
         GameHost.Execute("press D");
         Frames(30);
+        Application.logMessageReceived -= onLog;
+        Assert.Contains("Changing state from <b>Idle</b> to <b>Run</b> because of event <b>StartRunning</b>", changes.Single());
         Assert.Equal(CharacterState.Run, State);
         Assert.InRange(Position.x, 2.5f, 3.5f);
         Assert.Equal(0, Position.y, 3);
@@ -109,13 +84,17 @@ public class CharacterTests : EngineTest
         Frames(10);
         Assert.Equal(CharacterState.Fall, State);
         Assert.True(Position.y > 0.3f);
-        Assert.Equal(0, player.variables.jumpsLeft.Value);
+        Assert.Equal(1, player.variables.jumpsLeft.Value);
         Frames(60);
         Assert.Equal(new[] { CharacterState.Idle, CharacterState.Run, CharacterState.Idle, CharacterState.Rise, CharacterState.Fall, CharacterState.Idle }, states);
         Assert.Equal(0, Position.y, 3);
 
         GameHost.Execute("press D");
-        Frames(150);
+        for (int i = 0; i < 300 && State != CharacterState.Fall; i++) Frames();
+        Assert.Equal(2, player.variables.jumpsLeft.Value);
+        Frames(12);
+        Assert.Equal(1, player.variables.jumpsLeft.Value);
+        Frames(30);
         Assert.Equal(CharacterState.Fall, State);
         Assert.True(Position.y < -1);
     }
@@ -206,7 +185,8 @@ public class CharacterTests : EngineTest
         Assert.False(Save.mapIcons[binding.deadIconGuidComponent.GetGuid()].isVisible);
     }
 
-    // Jobs 8 and 11: the teleport moves the actor and its extra transforms and says so; telporttoboss moves the main character.
+    // Jobs 8 and 11: the teleport moves the actor and its extra transforms and says so; touching a grip holds the character
+    // with its grip point on it; telporttoboss moves the main character.
     [Fact]
     public void Teleports_move_the_character_and_its_extra_transforms()
     {
@@ -218,13 +198,24 @@ public class CharacterTests : EngineTest
         player.CharacterTeleport.Teleport(new Vector3(4, 0, 0));
         Assert.Equal((new Vector3(4, 0, 0), new Vector3(4, 0, 0), 1), (Position, extra.position, teleported));
 
+        var grip = new GameObject("Grip").AddComponent<Grip>();
+        grip.transform.position = new Vector3(6, 3, 0);
+        grip.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        (grip.gripPoint = new GameObject("Point").transform).position = new Vector3(6, 5, 0);
+        (grip.directionPoint = new GameObject("Wall").transform).position = new Vector3(7, 5, 0);
+        GameHost.Execute("press D");
+        Frames(30);
+        GameHost.Execute("release D");
+        Frames(30);
+        Assert.Equal(CharacterState.WallGrip, State);
+        Assert.True(Vector3.Distance(grip.GripPoint - player.gripPoint, Position) < 0.01f);
+
         var boss = new GameObject("ToBoss").AddComponent<telporttoboss>();
         boss.targetPosition = new Vector3(-6, 0, 0);
         LifetimeScope.Find<MainCharacterSceneLifetimeScope>().Container.InjectGameObject(boss.gameObject);
+        teleported = 0;
         boss.Teleport();
-        Frames(2);
-        Assert.Equal((new Vector3(-6, 0, 0), 2), (Position, teleported));
-        Assert.Equal(CharacterState.Idle, State);
+        Assert.Equal((new Vector3(-6, 0, 0), 1), (Position, teleported));
     }
 
     // Job 9: an external force pushes the character over its duration (the speed clamped by its constants) and is dropped when expired.
@@ -242,7 +233,7 @@ public class CharacterTests : EngineTest
         Assert.Equal(Vector3.zero, player.variables.externalForce.Value);
     }
 
-    // Job 10: the ledge rays find the floor's edge, the bone override holds its bone, AddMaterial puts its material first once,
+    // Job 10: the main character's scope holds its tags and controller; the ledge rays find the floor's edge, the bone override holds its bone, AddMaterial puts its material first once,
     // SetCharacterState and CharacterEventsComponent join designer events to the character, the constants reach Character
     // Controller Pro, landing reaches CharacterEvents.
     [Fact]
@@ -250,7 +241,7 @@ public class CharacterTests : EngineTest
     {
         StartPlayer();
         Assert.False(player.variables.isRightFootOnEdge.Value);
-        player.CharacterTeleport.Teleport(new Vector3(9.8f, 0, 0));
+        player.CharacterTeleport.Teleport(new Vector3(19.8f, 0, 0));
         Frames(2);
         Assert.True(player.variables.isRightFootOnEdge.Value);
         Assert.False(player.variables.isLeftFootOnEdge.Value);
@@ -259,6 +250,13 @@ public class CharacterTests : EngineTest
         Frames();
         var root = player.animationHandler.skeletonAnimation.Skeleton.FindBone("root");
         Assert.Equal((0.5f, 1f), (root.X, root.Y));
+
+        var scene = LifetimeScope.Find<MainCharacterSceneLifetimeScope>().Container;
+        Assert.Same(player.hitBox.gameObject, scene.Resolve<MainCharacterHitBoxTag>().gameObject);
+        Assert.Same(player.spineGameObjectTransform.gameObject, scene.Resolve<MainCharacterSpineTag>().gameObject);
+        Assert.Same(player.followCamera.gameObject, scene.Resolve<MainCharacterCameraTargetTag>().gameObject);
+        Assert.Same(player, scene.Resolve<MainCharacterPlayableCharacterController>().PlayableCharacterController);
+        Assert.Empty(Character.Resolve<PatrolPoints>());
 
         var spine = player.spineGameObjectTransform.gameObject;
         Character.AddMaterial add;
@@ -354,5 +352,28 @@ public class CharacterTests : EngineTest
         GameHost.Execute("tap E");
         Frames(2);
         Assert.Equal(new[] { "global Lever", "interact", "release" }, log);
+    }
+
+    // Job 10: on a slope (layer 10) the spine tilts by a share of the slope's angle; in a juggle fall it rolls against its
+    // horizontal speed, up to its limit.
+    [Fact]
+    public void Spine_tilts_on_slopes_and_rolls_in_a_juggle_fall()
+    {
+        StartPlayer();
+        var spine = player.spineGameObjectTransform;
+        var slope = new GameObject("Slope") { layer = 10 }.AddComponent<BoxCollider>();
+        slope.size = new Vector3(4, 1, 4);
+        slope.transform.position = new Vector3(0, -0.5f, 0);
+        slope.transform.rotation = Quaternion.Euler(0, 0, 20);
+        player.spineSlopeRotation.enabled = true;
+        Frames(60);
+        Assert.Equal(10f, Quaternion.Angle(Quaternion.identity, spine.rotation), 1);
+
+        player.CharacterTeleport.Teleport(new Vector3(0, 10, 0));
+        player.StartState(CharacterState.JuggleFall);
+        player.variables.velocity.Value = new Vector3(6, 0, 0);
+        Frames(30);
+        Assert.Equal(CharacterState.JuggleFall, State);
+        Assert.Equal(-player.spineJuggleFallRotate.rollMax, Mathf.DeltaAngle(0, spine.localEulerAngles.z), 1);
     }
 }
