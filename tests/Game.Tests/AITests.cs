@@ -11,9 +11,8 @@ using Xunit;
 using static ComponentsTests;
 using S = BehaviorDesigner.Runtime.Tasks.TaskStatus;
 
-// Issue 17: enemy AI. Enemies are the host's characters (HostCharacter, mock input) under a level scope with the gameplay
-// registrations and the CombatDirector, on a floor from x -20 to 20; their trees are BehaviorTree components with a
-// BehaviourTreeInjector, as an enemy prefab holds them.
+// Issue 17: enemy AI. Enemies are the host's characters (mock input) under a level scope with the gameplay registrations and
+// the CombatDirector, on a floor; their trees are BehaviorTree components with a BehaviourTreeInjector, as a prefab holds them.
 public class AITests : EngineTest
 {
     public class LevelScope : LifetimeScope
@@ -162,9 +161,10 @@ public class AITests : EngineTest
         Assert.Single(first.log, "awake");
     }
 
-    // Job 2: the perception conditions read the world as it is.
+    // Job 2: the perception conditions read the world as it is; AttackCondition Attack1's damage volume (the host's, in front)
+    // on the target in front or behind.
     [Fact]
-    public void Perception_conditions_answer_from_the_world()
+    public void Perception_and_attack_conditions_answer_from_the_world()
     {
         var enemy = Enemy(0);
         Frames(3);
@@ -221,26 +221,7 @@ public class AITests : EngineTest
         Assert.Equal(S.Success, Run(enemy, new CanBlock()));
         enemy.variables.successfulBlocks.Value = 6;
         Assert.Equal(S.Failure, Run(enemy, new CanBlock()));
-    }
 
-    // Job 2: attack conditions: the state's damage volume on the target in front (or behind), and the current state attacking.
-    [Fact]
-    public void Attack_conditions_read_the_states_damage_volume()
-    {
-        DamageComponent sword = null;
-        var enemy = Enemy(0, setup: go =>
-        {
-            var box = new GameObject("Sword");
-            box.transform.SetParent(go.transform, false);
-            var trigger = box.AddComponent<BoxCollider>();
-            trigger.isTrigger = true;
-            trigger.center = new Vector3(1, 1, 0);
-            sword = box.AddComponent<DamageComponent>();
-            Set(sword, "triggerCollider", trigger);
-            Set(sword, "boxCollider", trigger);
-        });
-        Frames(3);
-        ((CharacterStateSettingsComponent)enemy.StateSettings.First(s => s.State == CharacterState.Attack1)).Damage = sword;
         target.gameObject.AddComponent<BoxCollider>().center = Vector3.up;
         target.position = new Vector3(1.2f, 0, 0);
         enemy.target.Value = target;
@@ -406,5 +387,28 @@ public class AITests : EngineTest
         waiting.hitBox.TakeDamage(new Damage());
         Frames();
         Assert.Equal(new[] { "awake", "start", "update", "end" }, hit.log);
+    }
+
+    // The running game: new game; the demo level's enemy waits until the player comes near, then comes to it and hits it.
+    [Fact]
+    public void Demo_level_enemy_comes_to_the_player_and_hits_it()
+    {
+        Application.persistentDataPath = System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ai-" + Guid.NewGuid())).FullName;
+        GameHost.Start();
+        Frames(30);
+        GameHost.Execute("tap Return");
+        Until(() => UnityEngine.Object.FindObjectsOfType<PlayableCharacterController>().Length == 2);
+        var player = UnityEngine.Object.FindObjectOfType<MainCharacterPlayableCharacterController>().PlayableCharacterController;
+        var enemy = UnityEngine.Object.FindObjectsOfType<PlayableCharacterController>().Single(c => c != player);
+        var hit = false;
+        player.hitBox.Hit.Subscribe(_ => hit = true);
+        Frames(120);
+        Assert.Equal(CharacterState.Idle, State(enemy));
+        GameHost.Execute("press A");
+        Frames(45);
+        GameHost.Execute("release A");
+        Until(() => hit);
+        Assert.InRange(X(enemy), X(player) - 1.5f, X(player));
+        Assert.Equal(CharacterState.Attack1, State(enemy));
     }
 }
