@@ -284,6 +284,30 @@ public class AITests : EngineTest
         Assert.Equal(S.Success, Run(keeper, should));
     }
 
+    // Job 4: tokens taken one at a time and given back; a hit character holding one is not "hit".
+    [Fact]
+    public void Attack_tokens_are_taken_one_at_a_time_and_given_back()
+    {
+        var a = Enemy(0);
+        var b = Enemy(3);
+        Frames(2);
+        foreach (var (take, release) in new (Func<Task>, Func<Task>)[] {
+            (() => new AttackTokenAvailableCondition(), () => new ReleaseAttackTokenBehaviour()),
+            (() => new AttackRangeTokenAvailableCondition(), () => new ReleaseAttackRangeTokenBehaviour()) })
+        {
+            Assert.Equal(S.Success, Run(a, take()));
+            Assert.Equal(S.Success, Run(a, take()));
+            Assert.Equal(S.Failure, Run(b, take()));
+            Assert.Equal(S.Success, Run(a, release()));
+            Assert.Equal(S.Success, Run(b, take()));
+        }
+
+        a.StateMachine.ChangeState(CharacterState.Hit);
+        b.StateMachine.ChangeState(CharacterState.Hit);
+        Assert.Equal(S.Success, Run(a, new HitCondition()));
+        Assert.Equal(S.Failure, Run(b, new HitCondition()));
+    }
+
     // Job 5: face, follow, attack (done when its state is left), idle, flee, through the state machine.
     [Fact]
     public void Behaviours_follow_attack_idle_and_flee_through_the_state_machine()
