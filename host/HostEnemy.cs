@@ -1,6 +1,7 @@
-// The demo level's enemy, as the level's prefab instance would hold it: a character (mock input) under the gameplay scene's
-// scope with its behaviour tree (idle, then while the player is in range: follow it, face it, attack) and the tree's injector.
-// Its target is the player (a reference the level designer sets). The host logs what a player would see of the fight.
+// The demo level's enemy, as the level's prefab instance would hold it: a character (mock input) under the level's scope with
+// its behaviour tree (idle, then while the player is in range: follow it, face it and, holding the CombatDirector's attack
+// token, attack, then give the token back) and the tree's injector. Its target is the player (a reference the level designer
+// sets). The host logs what a player would see of the fight.
 using System.Linq;
 using BehaviorDesigner.Runtime;
 using BehaviorDesigner.Runtime.Tasks;
@@ -10,14 +11,13 @@ using VContainer.Unity;
 
 public static class HostEnemy
 {
-    public static PlayableCharacterController Enemy(Vector3 position)
+    public static void Enemy(LifetimeScope level, Vector3 position)
     {
-        var gamePlay = Object.FindObjectsOfType<GamePlaySceneLifetimeScope>().First();
         var player = Object.FindObjectsOfType<MainCharacterPlayableCharacterController>().First().PlayableCharacterController;
         PlayableCharacterController enemy;
         using (Lifecycle.DeferWake())
         {
-            var root = HostCharacter.Player("Enemy", false, position, gamePlay);
+            var root = HostCharacter.Player("Enemy", false, position, level);
             enemy = root.GetComponentInChildren<PlayableCharacterController>();
             enemy.skeletonAnimationSpineBoy = enemy.animationHandler.skeletonAnimation;
             enemy.movementSpeed.Value = new Vector2(3, 0);
@@ -27,7 +27,8 @@ public static class HostEnemy
             sequence.Children.AddRange(new Task[]
             {
                 new IdleBehaviour { waitTime = 1 }, new HasTargetCondition(), new IsTargetInRangeCondition { range = 8 },
-                new FollowBehaviour { test = 1.5f }, new FlipToTargetBehaviour(), attack
+                new FollowBehaviour { test = 1.5f }, new FlipToTargetBehaviour(), new AttackTokenAvailableCondition(), attack,
+                new ReleaseAttackTokenBehaviour()
             });
             enemy.behaviourTree = root.AddComponent<BehaviorTree>();
             enemy.behaviourTree.GetBehaviorSource().RootTask = sequence;
@@ -38,7 +39,7 @@ public static class HostEnemy
 
         Report("enemy", enemy);
         Report("player", player);
-        return enemy;
+
     }
 
     static void Report(string who, PlayableCharacterController c)
