@@ -44,7 +44,6 @@ public static class HostEnemy
 
     static void Report(string who, PlayableCharacterController c)
     {
-        c.healthComponent.currentHealth.Skip(1).Subscribe(h => Debug.Log($"[host] {who} health: {h}")).AddTo(c);
         c.hitBox.Hit.Subscribe(_ => Debug.Log($"[host] {who} hit")).AddTo(c);
         if (who == "enemy") // once the scene's objects woke and the enemy got its state machine
             Observable.EveryUpdate().Where(_ => c.StateMachine != null).Take(1)

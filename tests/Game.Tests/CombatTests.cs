@@ -8,8 +8,8 @@ using VContainer;
 using VContainer.Unity;
 using Xunit;
 
-// Issue 16: combat, between the host's player (CharacterTests' start: the new game, gameplay scope, MainCharacterScene on a
-// floor) and an enemy character (HostCharacter.Player) or a damager beside it.
+// Issue 16: combat, between the running game's player (CharacterTests' own start, reached by reflection: the host's new game
+// in the demo level) and an enemy character (HostCharacter.Player, under the gameplay scope) or a damager beside it.
 public class CombatTests
 {
     const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
@@ -18,7 +18,7 @@ public class CombatTests
 
     static void Frames(int n = 1) => EngineLoop.RunFrames(n);
 
-    /// <summary>The player at 0 and an enemy at x (none when null), both on the floor.</summary>
+    /// <summary>The player at 0 (its first attack unlocked) and an enemy at x (none when null), both on the floor.</summary>
     void Start(float? enemyX = 1.5f)
     {
         var startPlayer = typeof(CharacterTests).GetMethod("StartPlayer", Private);
@@ -28,7 +28,7 @@ public class CombatTests
         if (enemyX == null) return;
         var gameplay = (LifetimeScope)typeof(CharacterTests).GetField("gameplay", Private).GetValue(start);
         enemy = HostCharacter.Player("Enemy", false, new Vector3(enemyX.Value, 0, 0), gameplay).GetComponentInChildren<PlayableCharacterController>();
-        Frames(2);
+        Frames(5);
     }
 
     CharacterState State(PlayableCharacterController c) => c.StateMachine.CurrentState.CurrentValue;
@@ -59,6 +59,17 @@ public class CombatTests
         go.SetActive(true);
         Settings(c, state).Damage = damage;
         return damage;
+    }
+
+    // The running game: a new game's attack (J: AttackCrouch1 while the attacks are locked) lands with the host's damage.
+    [Fact]
+    public void A_new_game_player_hits_the_enemy_in_front()
+    {
+        Start();
+        player.variables.attacksUnlocked.Value = 0;
+        GameHost.Execute("tap J");
+        Frames(20);
+        Assert.Equal(90, enemy.healthComponent.currentHealth.Value);
     }
 
     // Job 1: damage is scaled by the random factor when set and clamped to the min/max damage, health stays in [0, max], each
@@ -353,10 +364,9 @@ public class CombatTests
         global.MainCharacterInstantKill.Subscribe(_ => events.Add("instant kill"));
         global.MainCharacterDeath.Subscribe(_ => events.Add("death"));
         Damager(enemy, CharacterState.Attack1, 10).damage.isInstantKill = true;
-        enemy.variables.attacksUnlocked.Value = 1;
         enemy.transform.root.rotation = Quaternion.Euler(0, 180, 0);
         var health = player.healthComponent.currentHealth.Value;
-        enemy.StateMachine.TriggerEvent(CharacterEvent.StartAttack);
+        enemy.StartState(CharacterState.Attack1);
         Frames(10);
         Assert.Equal(health - 10, player.healthComponent.currentHealth.Value);
         player.StartState(CharacterState.Idle);
