@@ -39,7 +39,6 @@ public static class HostEnemy
 
         Report("enemy", enemy);
         Report("player", player);
-
     }
 
     static void Report(string who, PlayableCharacterController c)
