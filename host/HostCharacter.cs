@@ -168,8 +168,9 @@ public static class HostCharacter
         audioSourcePrefab.SetActive(false);
         HostScenes.Set(audio, "audioSourcePrefab", audioSourcePrefab);
 
-        // The first attack's damage: a box in front of the character, its trigger on while the attack lasts.
-        var damageComponents = Child(root, "DamageComponents");
+        // The first attack's damage: a box in front of the character (turning with it), its trigger on while the attack lasts.
+        var damageComponents = Child(spine, "DamageComponents"); // on a bone: it turns with the skeleton's facing
+        damageComponents.AddComponent<SkeletonUtilityBone>();
         var attack = Child(damageComponents, "Attack1Damage").AddComponent<DamageComponent>();
         HostScenes.Set(attack, "boxCollider", Box(attack.gameObject, false));
         HostScenes.Set(attack, "triggerCollider", Box(attack.gameObject, true));

@@ -133,9 +133,20 @@ namespace Spine.Unity
         }
     }
 
-    /// <summary>A GameObject standing for a skeleton bone; the scripts move and turn its transform (nothing is drawn).</summary>
+    /// <summary>A GameObject standing for a skeleton bone; the scripts move and turn its transform (nothing is drawn). As the bones
+    /// under Spine's SkeletonUtility root do, it mirrors with the skeleton's ScaleX, so what hangs under it turns with the facing.</summary>
     public class SkeletonUtilityBone : MonoBehaviour
     {
+        SkeletonRenderer _skeleton;
+
+        void Update()
+        {
+            _skeleton ??= GetComponentInParent<SkeletonRenderer>();
+            if (_skeleton == null || _skeleton.Skeleton == null) return;
+            var scale = transform.localScale;
+            scale.x = Mathf.Abs(scale.x) * (_skeleton.Skeleton.ScaleX < 0 ? -1 : 1);
+            transform.localScale = scale;
+        }
     }
 
     public static class SkeletonExtensions

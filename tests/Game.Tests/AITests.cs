@@ -422,5 +422,8 @@ public class AITests : EngineTest
         GameHost.Execute("release A");
         Until(() => hit);
         Assert.InRange(X(enemy), X(player) - 1.5f, X(player));
+        var health = enemy.healthComponent.currentHealth.Value; // the player, facing left, hits it back
+        for (int i = 0; i < 20 && enemy.healthComponent.currentHealth.Value == health; i++) { GameHost.Execute("tap J"); Frames(30); }
+        Assert.True(enemy.healthComponent.currentHealth.Value < health);
     }
 }

@@ -44,7 +44,7 @@ public class CombatTests
     {
         var go = new GameObject(state + "Damage");
         go.SetActive(false);
-        go.transform.SetParent(c.transform.parent.Find("DamageComponents"), false);
+        go.transform.SetParent(c.spineGameObjectTransform.Find("DamageComponents"), false);
         var damage = go.AddComponent<DamageComponent>();
         foreach (var field in new[] { "boxCollider", "triggerCollider" })
         {
