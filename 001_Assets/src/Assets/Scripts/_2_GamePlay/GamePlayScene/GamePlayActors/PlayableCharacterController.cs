@@ -440,12 +440,12 @@ public partial class PlayableCharacterController : CharacterStateData
             }
         }).AddTo(this);
 
-        hitBox.Hit
+        CharacterEvents.Hit
             .Select(hit => hit.isInstantKill ? CharacterEvent.StartInstantDeath :
                 hit.startJuggle && variables.canBeJuggled.Value ? CharacterEvent.StartJuggleRise : CharacterEvent.StartHit)
             .Subscribe(e => { StateMachine.TriggerEvent(e, true); }).AddTo(this);
 
-        hitBox.Block
+        blockedDamageReactiveProperty
             .Do(_ => variables.successfulBlocks.Value++)
             .Subscribe(_ => { StateMachine.TriggerEvent(CharacterEvent.StartBlockSuccess); })
             .AddTo(this);
