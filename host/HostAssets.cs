@@ -51,7 +51,10 @@ public class HostAssets
         // A demo level loads under the main character's scene (a level-layer scene: it goes with the level), which loads under the gameplay scene.
         var mainCharacter = Settings("MainCharacterSceneSettings", SceneLayer.Level, InputMode.None);
         mainCharacter.dependencies = new List<SceneName> { SceneName.GamePlayScene };
-        demoLevel.dependencies = new List<SceneName> { SceneName.MainCharacterScene };
+        // The HUD (a level-layer scene too) loads between them: level → HUDScene → MainCharacterScene → GamePlayScene.
+        var hud = Settings("HUDSceneSettings", SceneLayer.Level, InputMode.None);
+        hud.dependencies = new List<SceneName> { SceneName.MainCharacterScene };
+        demoLevel.dependencies = new List<SceneName> { SceneName.HUDScene };
         a.SceneDatabase.scenes = new List<SceneDatabaseEntry>
         {
             Entry(SceneName.MasterScene, Settings("MasterSceneSettings", SceneLayer.Persistent, InputMode.None)),
@@ -61,6 +64,7 @@ public class HostAssets
             Entry(SceneName.GameUIScene, Settings("GameUISettings", SceneLayer.Level, InputMode.Pause, timeScale: 0f)),
             Entry(SceneName.GamePlayScene, Settings("GamePlaySceneSettings", SceneLayer.None, InputMode.None)),
             Entry(SceneName.MainCharacterScene, mainCharacter),
+            Entry(SceneName.HUDScene, hud),
             Entry(SceneName._2, demoLevel),
             Entry(SceneName.COLOSSEUM, demoLevel),
         };

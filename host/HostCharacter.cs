@@ -43,9 +43,12 @@ public static class HostCharacter
             }
 
             if (state == CharacterState.Run) animation.Events.Add(new Event(0.25f, Event("spawnRunEffect")));
+            // Each loop of Healing drains the energy a heal needs, then heals.
+            if (state == CharacterState.Healing) animation.Events.AddRange(new[] { new Event(0.2f, Event("drainEnergy")), new Event(0.4f, Event("startHeal")) });
             data.Animations.Add(animation);
         }
 
+        Event("drainEnergy").Int = 33;
         return SkeletonDataAsset.CreateRuntimeInstance(data);
     }
 
@@ -176,6 +179,9 @@ public static class HostCharacter
         foreach (CharacterState state in Enum.GetValues(typeof(CharacterState)))
             Settings(Child(states, state.ToString()).AddComponent<CharacterStateSettingsComponent>(), state);
         states.transform.Find(nameof(CharacterState.Attack1)).GetComponent<CharacterStateSettingsComponent>().Damage = attack;
+
+        // The debug labels over the character naming its state (they hide themselves on the main character).
+        Child(root, "StateLabel").AddComponent<CharacterStateDisplay>().gameObject.AddComponent<CharacterStateDisplaySimple>();
 
         HostScenes.Set(scope, "characterHealthComponent", c.healthComponent);
         HostScenes.Set(scope, "characterEnergyComponent", c.energyComponent);

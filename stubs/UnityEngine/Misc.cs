@@ -27,6 +27,12 @@ namespace UnityEngine
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => current = (texture, hotspot, cursorMode);
     }
 
+    public static class Resources
+    {
+        /// <summary>The engine's built-in asset of that name (a font here: one that only keeps its name).</summary>
+        public static T GetBuiltinResource<T>(string path) where T : Object => (T)Activator.CreateInstance(typeof(T), path);
+    }
+
     public static class Gizmos
     {
         public static Color color { get; set; }

@@ -24,13 +24,8 @@ public class CharacterTests : EngineTest
 
     void StartPlayer()
     {
-        GameHost.Start();
-        Frames(30);
-        GameHost.Execute("tap Return");
-        Until(() => LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<LevelLoaderData>().ActiveScene.CurrentValue == SceneName._2);
+        player = StartNewGame();
         gameplay = LifetimeScope.Find<GamePlaySceneLifetimeScope>();
-        player = UnityEngine.Object.FindObjectOfType<PlayableCharacterController>();
-        Frames(5);
     }
 
     // Job 1: the scope builds the character's container: its settings, damage components, input, machine over the gameplay

@@ -1,4 +1,5 @@
 using UnityEngine;
+using VContainer;
 
 /// <summary>Base of the tests that run the stand-in engine: each test starts from an empty world.</summary>
 public abstract class EngineTest
@@ -12,6 +13,17 @@ public abstract class EngineTest
     {
         for (int i = 0; i < 3000 && !done(); i++) { Frames(); System.Threading.Thread.Sleep(1); }
         Xunit.Assert.True(done());
+    }
+
+    /// <summary>The host's start and a new game on the first slot, up to the demo level _2: its player (at the origin, on the floor).</summary>
+    protected static PlayableCharacterController StartNewGame()
+    {
+        GameHost.Start();
+        Frames(30);
+        GameHost.Execute("tap Return");
+        Until(() => VContainer.Unity.LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<LevelLoaderData>().ActiveScene.CurrentValue == SceneName._2);
+        Frames(5);
+        return Object.FindObjectOfType<PlayableCharacterController>();
     }
 
     protected static T Add<T>(string name = null) where T : Component => new GameObject(name ?? typeof(T).Name).AddComponent<T>();

@@ -9,6 +9,8 @@ namespace UnityEngine
         public Color color { get; set; } = Color.white;
 
         public Material(string name = "Material") { this.name = name; _floats = new Dictionary<string, float>(); }
+        public Material(Shader shader) : this(shader.name) { this.shader = shader; }
+        public Shader shader { get; set; }
         public Material(Material source) { name = source.name; color = source.color; _floats = new Dictionary<string, float>(source._floats); }
 
         public float GetFloat(string property) => _floats.TryGetValue(property, out var v) ? v : 0f;
@@ -41,6 +43,7 @@ namespace UnityEngine
         readonly MaterialPropertyBlock _block = new MaterialPropertyBlock();
 
         public bool enabled { get; set; } = true;
+        public int sortingOrder { get; set; }
         public Material sharedMaterial { get => _shared; set { _shared = value; _instanced = false; _materials = null; } }
         /// <summary>As Unity: the first read gives this renderer its own copy of the shared material.</summary>
         public Material material

@@ -1,4 +1,4 @@
-// Stand-in for uGUI's Text (with Font and TextAnchor), Shadow/Outline, ScrollRect, RectMask2D and LayoutRebuilder:
+// Stand-in for uGUI's Text (with Font and TextAnchor), Shadow/Outline, CanvasScaler, ScrollRect, RectMask2D and LayoutRebuilder:
 // nothing is drawn; values are kept and ScrollRect's normalized positions move its content as uGUI's do.
 using UnityEngine.EventSystems;
 
@@ -30,6 +30,11 @@ namespace UnityEngine.UI
     }
 
     public class Outline : Shadow { }
+
+    public class CanvasScaler : UIBehaviour
+    {
+        public float dynamicPixelsPerUnit { get; set; } = 1f;
+    }
 
     public class RectMask2D : UIBehaviour
     {

@@ -180,7 +180,7 @@ public static class UI
     #endregion
 
     public static Tween TweenFloat(DOGetter<float> getter, DOSetter<float> setter, TweenSettings<float> settings,
-        GameObject link, bool instant)
+        GameObject link, bool instant = false)
     {
         return ConfigureTween(DOTween.To(getter, setter, settings.value, instant ? 0f : settings.durationSeconds)
             .SetLink(link), instant, settings.delaySeconds, settings.loops, settings.loopType, settings.blendType,
@@ -204,7 +204,7 @@ public static class UI
     }
 
     public static Tween TweenColor(DOGetter<Color> getter, DOSetter<Color> setter, TweenSettings<Color> settings,
-        GameObject link, bool instant)
+        GameObject link, bool instant = false)
     {
         return ConfigureTween(DOTween.To(getter, setter, settings.value, instant ? 0f : settings.durationSeconds)
             .SetLink(link), instant, settings.delaySeconds, settings.loops, settings.loopType, settings.blendType,

@@ -25,16 +25,16 @@ public class CharacterStateDisplay : MonoBehaviour
         mainCamera = Camera.main;
         characterTransform = CharacterStateData.transform;
         
-        // Subscribe to state changes
-        CharacterStateMachine.CurrentState
-            .Subscribe(OnStateChanged)
-            .AddTo(disposables);
-        
         // Create UI text if not assigned
         if (stateText == null)
         {
             CreateStateText();
         }
+        
+        // Subscribe to state changes
+        CharacterStateMachine.CurrentState
+            .Subscribe(OnStateChanged)
+            .AddTo(disposables);
         
         // Hide for main character if showOnlyForEnemies is true
         if (showOnlyForEnemies && IsMainCharacterData.Value)
