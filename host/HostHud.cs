@@ -87,6 +87,23 @@ public static class HostHud
         Set(scope, "autoInjectGameObjects", new List<GameObject> { manager.gameObject, canvas });
     }
 
+    /// <summary>A level's collectable coin: the player touching it collects it (the save's collected coins) and it goes.</summary>
+    public static void CoinPickup(GameObject parent, Vector3 position)
+    {
+        var pickup = new GameObject("CoinPickup");
+        pickup.transform.SetParent(parent.transform);
+        pickup.transform.position = position;
+        var box = pickup.AddComponent<BoxCollider>();
+        (box.isTrigger, box.center, box.size) = (true, new Vector3(0, 1, 0), new Vector3(1, 2, 1));
+        var coin = pickup.AddComponent<CollectableCoin>();
+        var touched = pickup.AddComponent<CharacterActivatorTriggerEventHandler>();
+        touched.tag = "Player";
+        var collect = new UnityEngine.Events.UnityEvent();
+        collect.AddListener(coin.Collect);
+        collect.AddListener(() => pickup.SetActive(false));
+        touched.OnEnter.Add(collect);
+    }
+
     // A fill of the segmented bar: a mask over the bar whose right padding hides the missing health.
     static HealthBarWithSegmentsFillAmountUI Fill(GameObject bar, string name, float delay, float duration)
     {

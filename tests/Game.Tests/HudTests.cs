@@ -52,8 +52,8 @@ public class HudTests : EngineTest
         return enemy;
     }
 
-    // Job 1: the coin count follows the player's collected particles (its image punches and settles), a collectable coin shows
-    // n/max, faded in and out again, and the play time reads the save's.
+    // Job 1: the coin count follows the player's collected particles (its image punches and settles), the level's coin run into
+    // shows n/max, faded in and out again, and the play time reads the save's.
     [Fact]
     public void HUD_shows_the_coins_the_player_collects_the_collectables_and_the_play_time()
     {
@@ -69,9 +69,9 @@ public class HudTests : EngineTest
 
         var collectables = Hud<CanvasGroup>("CollectableCoins");
         Assert.Equal(("0/50", 0f), (Text("CollectableCoinsText"), collectables.alpha));
-        var collectable = Add<CollectableCoin>();
-        LifetimeScope.Find<GamePlaySceneLifetimeScope>().Container.Inject(collectable);
-        collectable.Collect();
+        GameHost.Execute("press D");
+        Until(() => Text("CollectableCoinsText") == "1/50");
+        GameHost.Execute("release D");
         Frames(20);
         Assert.Equal(("1/50", 1f), (Text("CollectableCoinsText"), collectables.alpha));
         Frames(150);
