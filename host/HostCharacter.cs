@@ -74,6 +74,7 @@ public static class HostCharacter
         scope.parentReference = new VContainer.Unity.ParentReference { Object = parent() };
         var binding = new GameObject("MainCharacter").AddComponent<MainCharacterPlayableCharacterController>();
         var player = Player("Player", true, position, scope);
+        binding.transform.SetParent(player.transform, false); // it stands where the player stands (the map and the dead icon read its position)
         var controller = player.GetComponentInChildren<PlayableCharacterController>();
         binding.PlayableCharacterController = controller;
         binding.amuletAttachmentActivator = Child(binding.gameObject, "AmuletActivator");
@@ -160,6 +161,9 @@ public static class HostCharacter
         activator.AddComponent<OnTriggerEventTrigger>();
         c.followCamera = new GameObject(name + "CameraTarget").AddComponent<Follow>();
         c.collectableParticleCollector = Child(root, "Collector").AddComponent<CollectableParticleCollector>();
+        c.collectableParticleCollector.Collider = Trigger(c.collectableParticleCollector.gameObject, new Vector3(0, 1, 0), new Vector3(1.6f, 2.4f, 1));
+        c.collectableParticleCollector.ForceField = c.collectableParticleCollector.gameObject.AddComponent<ParticleSystemForceField>();
+        (c.collectableParticleCollector.ForceField.gravity, c.collectableParticleCollector.ForceField.endRange) = (30, 10);
         c.healingEffectParticleSystem = Child(root, "HealingEffect").AddComponent<ParticleSystem>();
         var audio = Child(root, "Audio").AddComponent<CharacterAudioManager>();
         var audioSourcePrefab = new GameObject("AudioSourcePrefab");
@@ -179,6 +183,7 @@ public static class HostCharacter
         foreach (CharacterState state in Enum.GetValues(typeof(CharacterState)))
             Settings(Child(states, state.ToString()).AddComponent<CharacterStateSettingsComponent>(), state);
         states.transform.Find(nameof(CharacterState.Attack1)).GetComponent<CharacterStateSettingsComponent>().Damage = attack;
+        states.transform.Find(nameof(CharacterState.AttackCrouch1)).GetComponent<CharacterStateSettingsComponent>().Damage = attack; // the attack a new game's player has (its attacks are not unlocked yet)
 
         // The debug labels over the character naming its state (they hide themselves on the main character).
         Child(root, "StateLabel").AddComponent<CharacterStateDisplay>().gameObject.AddComponent<CharacterStateDisplaySimple>();

@@ -1,6 +1,6 @@
 // What the player would see, as log lines (nothing is drawn): at the end of each frame the host logs what changed among the
-// loaded scenes, the current view, the selected UI object with its texts, the pad rumbles played, and what the HUD shows
-// (its health and energy bars as percentages, coins, collected coins, with the play time) once its bars have settled.
+// loaded scenes, the current view, the selected UI object with its texts, the characters' health, the pad rumbles played, and
+// what the HUD shows (its health and energy bars as percentages, coins, collected coins, with the play time) once its bars have settled.
 using System.Linq;
 using Lofelt.NiceVibrations;
 using TMPro;
@@ -12,13 +12,13 @@ using VContainer.Unity;
 
 public static class HostMonitor
 {
-    static string _scenes = "", _view = "", _selected = "", _hud = "";
+    static string _scenes = "", _view = "", _selected = "", _health = "", _hud = "";
     static string _hudShowing = "";
     static int _rumbles, _hudSettled;
 
     public static void Attach()
     {
-        _scenes = _view = _selected = _hud = _hudShowing = "";
+        _scenes = _view = _selected = _health = _hud = _hudShowing = "";
         _rumbles = 0;
         EngineLoop.EndOfFrame -= Report;
         EngineLoop.EndOfFrame += Report;
@@ -36,6 +36,9 @@ public static class HostMonitor
         var selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
         var texts = selected != null ? string.Join(" | ", selected.GetComponentsInChildren<TMP_Text>().Where(t => t.gameObject.activeInHierarchy && t.text != "").Select(t => t.text)) : "";
         Changed(ref _selected, selected != null ? selected.name + (texts != "" ? $" ({texts})" : "") : "", "selected");
+
+        var health = string.Join(", ", Object.FindObjectsOfType<PlayableCharacterController>().Select(c => $"{c.transform.root.name} {c.healthComponent.currentHealth.Value}"));
+        Changed(ref _health, health, "health");
 
         var hud = SceneManager.GetSceneByName(nameof(SceneName.HUDScene));
         var shown = hud.isLoaded ? Hud(hud.GetRootGameObjects()) : "";

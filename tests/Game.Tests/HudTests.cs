@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using R3;
 using TMPro;
@@ -14,18 +13,16 @@ using Xunit;
 using static HostScenes;
 
 // Issue 18: the HUD and the character's UI in the running game: the host's HUDScene (between the main character's scene and
-// the demo level) over the host's player, as a new game reaches the level.
+// the demo level) over the host's player, as a new game reaches the level (CharacterTests' start).
 public class HudTests : EngineTest
 {
-    public HudTests() => Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "hud-tests-" + Guid.NewGuid().ToString("N"))).FullName;
-
     PlayableCharacterController player;
     HUDSceneManager hud;
     SaveData Save => LifetimeScope.Find<MasterSceneLifetimeScope>().Container.Resolve<SaveSystem>().GetSaveData();
 
     void Start()
     {
-        player = StartNewGame();
+        player = CharacterTests.StartGame().Item1;
         hud = UnityEngine.Object.FindObjectOfType<HUDSceneManager>();
     }
 
