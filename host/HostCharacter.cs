@@ -177,6 +177,7 @@ public static class HostCharacter
         HostScenes.Set(attack, "boxCollider", Box(attack.gameObject, false));
         HostScenes.Set(attack, "triggerCollider", Box(attack.gameObject, true));
         attack.damage.damage = 10;
+        attack.damage.gainEnergy = 11; // three hits give a heal's energy
         c.hitBox.ignoreDamaDamageComponents.Add(attack);
 
         var states = Child(root, "States");
