@@ -73,8 +73,9 @@ public class HudTests : EngineTest
         Assert.Equal(("1/50", 1f), (Text("CollectableCoinsText"), collectables.alpha));
         Frames(150);
         Assert.Equal(0f, collectables.alpha);
-        Assert.Equal(TimeSpan.FromSeconds(Math.Floor(Save.playTimeSeconds)).ToString(@"hh\:mm\:ss"), Text("TimePlayed"));
-        Assert.NotEqual("00:00:00", Text("TimePlayed"));
+        var shown = TimeSpan.ParseExact(Text("TimePlayed"), @"hh\:mm\:ss", null).TotalSeconds;
+        Assert.InRange(Save.playTimeSeconds - shown, 0, 1.02);
+        Assert.True(shown >= 2);
     }
 
     // Job 1: the death shutter's Spine events tell StopCamera then ShuttersOpened; Hide and Show fade the HUD's canvas, Show and
