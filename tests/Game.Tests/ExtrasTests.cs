@@ -34,8 +34,9 @@ public class ExtrasTests : EngineTest
         player.StartState(CharacterState.Cutscene);
         for (int i = 0; i < 40; i++) { Frames(); path.Add(Position - start); }
 
+        // Within a fixed step's move of the curve (the fixed steps fall where game time puts them across frames).
         var shape = Enumerable.Range(0, 201).Select(i => (Vector3)SplineUtility.EvaluatePosition(spline.Spline, i / 200f)).ToList();
-        Assert.All(path, p => Assert.True(shape.Min(s => Vector3.Distance(s, p)) < 0.02f, $"{p} is off the spline"));
+        Assert.All(path, p => Assert.True(shape.Min(s => Vector3.Distance(s, p)) < 0.05f, $"{p} is off the spline"));
         Assert.Equal(1.5f, path.Max(p => p.y), 1);
         Assert.True(Vector3.Distance(new Vector3(2, 0, 0), path.Last()) < 0.01f);
     }

@@ -142,12 +142,12 @@ public class HudTests : EngineTest
         LifetimeScope.Find<HUDSceneLifetimeScope>().Container.InjectGameObject(go);
         go.SetActive(true);
         Frames(2);
-        GameHost.Execute("tap H");
-        Frames(2);
-        Assert.Equal(new[] { "flash", "full" }, log);
+        Assert.Equal(new[] { "flash" }, log);
 
         var red = Hud<RectMask2D>("Red");
         var white = Hud<RectMask2D>("White");
+        var healAmount = player.variables.healAmount.Value;
+        player.variables.healAmount.Value = 0; // the table may end a hit in Healing (Hit → Healing on EndHit), which would heal it back
         Enemy().StateMachine.TriggerEvent(CharacterEvent.StartAttack);
         Frames(20);
         Assert.Equal(390, player.healthComponent.currentHealth.Value);
@@ -157,12 +157,15 @@ public class HudTests : EngineTest
         Assert.Equal(0.975f, bar.healthBarWhite.image.fillAmount, 3);
         Assert.Equal(10f, white.padding.z, 3);
 
+        player.variables.healAmount.Value = healAmount;
         player.energyComponent.GiveEnergy(100);
         GameHost.Execute("press H");
         Until(() => player.healthComponent.IsHealthFull);
         GameHost.Execute("release H");
         Frames(90);
-        Assert.Equal(new[] { "flash", "full", "flash" }, log);
+        GameHost.Execute("tap H"); // at full health
+        Frames(2);
+        Assert.Equal(new[] { "flash", "flash", "full" }, log);
         Assert.Equal((0f, 0f, 1f), (red.padding.z, white.padding.z, bar.healthBarWhite.image.fillAmount));
 
         var segments = Hud<RectTransform>("Segments");
