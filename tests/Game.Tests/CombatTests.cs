@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using R3;
 using UnityEngine;
 using VContainer;
@@ -10,23 +9,17 @@ using Xunit;
 
 // Issue 16: combat, between the running game's player (CharacterTests' own start, reached by reflection: the host's new game
 // in the demo level) and an enemy character (HostCharacter.Player, under the gameplay scope) or a damager beside it.
-public class CombatTests
+public class CombatTests : EngineTest
 {
-    const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
-    readonly CharacterTests start = new();
     PlayableCharacterController player, enemy;
-
-    static void Frames(int n = 1) => EngineLoop.RunFrames(n);
 
     /// <summary>The player at 0 (its first attack unlocked) and an enemy at x (none when null), both on the floor.</summary>
     void Start(float? enemyX = 1.5f)
     {
-        var startPlayer = typeof(CharacterTests).GetMethod("StartPlayer", Private);
-        startPlayer.Invoke(start, startPlayer.GetParameters().Select(p => p.DefaultValue).ToArray());
-        player = (PlayableCharacterController)typeof(CharacterTests).GetField("player", Private).GetValue(start);
+        LifetimeScope gameplay;
+        (player, gameplay) = CharacterTests.StartGame();
         player.variables.attacksUnlocked.Value = 1;
         if (enemyX == null) return;
-        var gameplay = (LifetimeScope)typeof(CharacterTests).GetField("gameplay", Private).GetValue(start);
         enemy = HostCharacter.Player("Enemy", false, new Vector3(enemyX.Value, 0, 0), gameplay).GetComponentInChildren<PlayableCharacterController>();
         Frames(5);
     }

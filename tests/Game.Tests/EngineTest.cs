@@ -8,9 +8,9 @@ public abstract class EngineTest
     protected static void Frames(int count = 1) => EngineLoop.RunFrames(count);
 
     /// <summary>Runs frames until the condition holds (file access takes real time), with a bound.</summary>
-    protected static void Until(System.Func<bool> done)
+    protected static void Until(System.Func<bool> done, System.Action each = null)
     {
-        for (int i = 0; i < 3000 && !done(); i++) { Frames(); System.Threading.Thread.Sleep(1); }
+        for (int i = 0; i < 3000 && !done(); i++) { Frames(); each?.Invoke(); System.Threading.Thread.Sleep(1); }
         Xunit.Assert.True(done());
     }
 

@@ -33,12 +33,6 @@ public class LevelTests : EngineTest
         Frames(120);
     }
 
-    static void Until(Func<bool> done, Action each)
-    {
-        for (int i = 0; i < 3000 && !done(); i++) { Frames(); each(); System.Threading.Thread.Sleep(1); }
-        Assert.True(done());
-    }
-
     // Jobs 1, 2, 3, 5: new game loads GamePlayScene then the level under it (the level is current and said loaded, the coins the save's; the
     // level scope registers its instances, lists and services and injects its toBeInjected objects);
     // the player entering the exit takes the transition's target level, the exit is solid meanwhile, and the player stands at
