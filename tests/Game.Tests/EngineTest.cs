@@ -1,3 +1,4 @@
+using VContainer;
 using UnityEngine;
 
 /// <summary>Base of the tests that run the stand-in engine: each test starts from an empty world.</summary>
@@ -24,6 +25,10 @@ public abstract class EngineTest
         go.SetActive(true);
         return c;
     }
+
+    /// <summary>The master scene's container, and the scene LevelLoader holds active.</summary>
+    protected static VContainer.IObjectResolver Master => VContainer.Unity.LifetimeScope.Find<MasterSceneLifetimeScope>().Container;
+    protected static SceneName? Active => Master.Resolve<LevelLoaderData>().ActiveScene.CurrentValue;
 
     protected static T Add<T>(string name = null) where T : Component => new GameObject(name ?? typeof(T).Name).AddComponent<T>();
 }

@@ -18,9 +18,7 @@ public class LevelTests : EngineTest
 {
     public LevelTests() => Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "level-tests-" + Guid.NewGuid().ToString("N"))).FullName;
 
-    static IObjectResolver Master => LifetimeScope.Find<MasterSceneLifetimeScope>().Container;
     static SaveData Save => Master.Resolve<SaveSystem>().GetSaveData();
-    static SceneName? Active => Master.Resolve<LevelLoaderData>().ActiveScene.CurrentValue;
     static T Find<T>() where T : LifetimeScope => (T)LifetimeScope.Find<T>();
     static T Get<T>(SceneName scene, string name) where T : Component => SceneManager.GetSceneByName(scene.ToString()).GetRootGameObjects()
         .SelectMany(g => g.GetComponentsInChildren<T>(true)).Single(c => c.name == name);

@@ -14,8 +14,6 @@ public class MapTests : EngineTest
 {
     public MapTests() => Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "map-tests-" + Guid.NewGuid().ToString("N"))).FullName;
 
-    static IObjectResolver Master => LifetimeScope.Find<MasterSceneLifetimeScope>().Container;
-    static SceneName? Active => Master.Resolve<LevelLoaderData>().ActiveScene.CurrentValue;
     static T Get<T>(string name) where T : Component => SceneManager.GetSceneByName("MapScene").GetRootGameObjects()
         .SelectMany(g => g.GetComponentsInChildren<T>(true)).First(c => c.name == name);
     static Vector3 ViewCentre => Get<RectTransform>("Viewport").TransformPoint(Vector3.zero);

@@ -19,11 +19,9 @@ public class SaveTests : EngineTest
 {
     public SaveTests() => Application.persistentDataPath = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "save-tests-" + System.Guid.NewGuid().ToString("N"))).FullName;
 
-    static IObjectResolver Master => LifetimeScope.Find<MasterSceneLifetimeScope>().Container;
     static SaveSystem Saves => Master.Resolve<SaveSystem>();
     static GameObject Selected => EventSystem.current.currentSelectedGameObject;
     static string View => Master.Resolve<CurrentViewController>().GetCurrentView()?.ViewName;
-    static SceneName? Active => Master.Resolve<LevelLoaderData>().ActiveScene.CurrentValue;
     static string File(int slot) => Path.Combine(Application.persistentDataPath, $"saveData{slot}.json");
     static GameObject Find(string name) => Enumerable.Range(0, SceneManager.sceneCount).Select(SceneManager.GetSceneAt)
         .SelectMany(s => s.GetRootGameObjects()).SelectMany(g => g.GetComponentsInChildren<Transform>(true)).First(t => t.name == name).gameObject;

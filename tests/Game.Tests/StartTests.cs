@@ -18,7 +18,6 @@ public class StartTests : EngineTest
 {
     public StartTests() => Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "start-tests-" + Guid.NewGuid().ToString("N"));
 
-    static IObjectResolver Master => LifetimeScope.Find<MasterSceneLifetimeScope>().Container;
     static GameObject Selected => EventSystem.current.currentSelectedGameObject;
     static string Text(GameObject tile, string child) => tile.transform.Find(child).GetComponent<TMP_Text>().text;
 
