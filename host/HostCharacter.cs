@@ -166,10 +166,7 @@ public static class HostCharacter
         (c.collectableParticleCollector.ForceField.gravity, c.collectableParticleCollector.ForceField.endRange) = (30, 10);
         c.healingEffectParticleSystem = Child(root, "HealingEffect").AddComponent<ParticleSystem>();
         var audio = Child(root, "Audio").AddComponent<CharacterAudioManager>();
-        var audioSourcePrefab = new GameObject("AudioSourcePrefab");
-        audioSourcePrefab.AddComponent<AudioSource>();
-        audioSourcePrefab.SetActive(false);
-        HostScenes.Set(audio, "audioSourcePrefab", audioSourcePrefab);
+        HostScenes.Set(audio, "audioSourcePrefab", GameObject.CreatePrefab("AudioSourcePrefab", typeof(AudioSource)));
 
         // The first attack's damage: a box in front of the character (turning with it), its trigger on while the attack lasts.
         var damageComponents = Child(spine, "DamageComponents"); // on a bone: it turns with the skeleton's facing

@@ -37,6 +37,7 @@ namespace UnityEngine
             Safe(Initialization);
             while (Time.TryFixedStep())
             {
+                ScriptsStart(); // as Unity's delayed start-up in the fixed step: new objects start before their first FixedUpdate and triggers
                 Safe(FixedUpdate);
                 ScriptsFixedUpdate();
                 Safe(PhysicsStep);

@@ -1,5 +1,6 @@
 // Stand-in for UnityEngine.AudioSource and AudioClip: nothing is heard, but a playing source's time runs on the engine's
-// frames (real time, as audio ignores Time.timeScale, times its pitch) and it stops at its clip's end. AudioClip.Create makes
+// frames (real time, as audio ignores Time.timeScale, times its pitch) and it stops at its clip's end; a disabled source
+// (or one on an inactive object) does not play, with a warning, as in Unity. AudioClip.Create makes
 // the blank clips the host and tests use in place of the missing sound files.
 using System.Linq;
 using System.Runtime.CompilerServices;
@@ -22,7 +23,11 @@ namespace UnityEngine
         public float time { get; set; }
         public bool isPlaying { get; private set; }
 
-        public void Play() { isPlaying = clip != null; }
+        public void Play()
+        {
+            if (isActiveAndEnabled) isPlaying = clip != null;
+            else Debug.LogWarning($"Can not play a disabled audio source ({name})");
+        }
         public void Stop() { isPlaying = false; time = 0; }
 
         [ModuleInitializer]
