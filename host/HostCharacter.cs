@@ -43,8 +43,10 @@ public static class HostCharacter
             }
 
             if (state == CharacterState.Run) animation.Events.Add(new Event(0.25f, Event("spawnRunEffect")));
-            // Each loop of Healing drains the energy a heal needs, then heals.
-            if (state == CharacterState.Healing) animation.Events.AddRange(new[] { new Event(0.2f, Event("drainEnergy")), new Event(0.4f, Event("startHeal")) });
+            if (state is CharacterState.GroundBlock or CharacterState.AirBlock) animation.Events.Add(new Event(0f, Event("activateBlockCollider")));
+            // Each loop of Healing zooms the camera in and out, drains the energy a heal needs, then heals.
+            if (state == CharacterState.Healing)
+                animation.Events.AddRange(new[] { new Event(0f, Event("startCharge")), new Event(0.2f, Event("drainEnergy")), new Event(0.25f, Event("healZoomOut")), new Event(0.4f, Event("startHeal")) });
             data.Animations.Add(animation);
         }
 
@@ -165,6 +167,12 @@ public static class HostCharacter
         c.collectableParticleCollector.ForceField = c.collectableParticleCollector.gameObject.AddComponent<ParticleSystemForceField>();
         (c.collectableParticleCollector.ForceField.gravity, c.collectableParticleCollector.ForceField.endRange) = (30, 10);
         c.healingEffectParticleSystem = Child(root, "HealingEffect").AddComponent<ParticleSystem>();
+        if (isMainCharacter)
+        {
+            var healZoom = root.AddComponent<CinemachineHealZoom>(); // in and out within a heal's loop
+            HostScenes.Set(healZoom, "zoomInDuration", 0.2f);
+            HostScenes.Set(healZoom, "zoomOutDuration", 0.2f);
+        }
         var audio = Child(root, "Audio").AddComponent<CharacterAudioManager>();
         HostScenes.Set(audio, "audioSourcePrefab", GameObject.CreatePrefab("AudioSourcePrefab", typeof(AudioSource)));
 
@@ -230,9 +238,17 @@ public static class HostCharacter
             s.AlwaysNotGrounded = true;
         }
 
+        // Dashes move by a curve × speed over their animation (a back-step against the facing); one in the air spends a dash (Idle and Run give them back).
+        if (state is CharacterState.GroundDash or CharacterState.GroundDashBackwards or CharacterState.AirDash or CharacterState.AirDashBackwards)
+        {
+            (s.ApplyCurve, s.Curve, s.Speed) = (true, AnimationCurve.Linear(0, 1, 1, 0), state.ToString().EndsWith("Backwards") ? -12 : 12);
+            s.DecreaseDashesLeftOnEnter = s.RecordLastDashTimeOnExit = true;
+        }
+
         s.ApplyJumpInterruptFactorOnExit = state == CharacterState.Rise;
         s.JumpInterruptFactorOnExit = 0.5f;
-        // A one-shot state ends with its animation: GroundDash with EndGroundDash, Attack1 with EndAttack_1, the blocks with EndBlock.
+        // A one-shot state ends with its animation: GroundDash with EndGroundDash, Attack1 with EndAttack_1, the blocks with EndBlock;
+        // Dead does not (nothing revives at 0 health).
         var end = state switch
         {
             CharacterState.GroundBlock or CharacterState.AirBlock => "EndBlock",
@@ -240,7 +256,7 @@ public static class HostCharacter
             CharacterState.AirHit => "EndHit",
             _ => "End" + Regex.Replace(state.ToString(), @"(\d)$", "_$1"),
         };
-        s.TriggerEventOnAnimationComplete = Enum.TryParse(end, out CharacterEvent endEvent) && !s.IsLooping;
+        s.TriggerEventOnAnimationComplete = Enum.TryParse(end, out CharacterEvent endEvent) && !s.IsLooping && state != CharacterState.Dead;
         s.EventToTriggerOnAnimationComplete = endEvent;
     }
 
@@ -260,7 +276,7 @@ public static class HostCharacter
         return box;
     }
 
-    static BoxCollider Trigger(GameObject go, Vector3 center, Vector3 size)
+    public static BoxCollider Trigger(GameObject go, Vector3 center, Vector3 size)
     {
         var box = go.AddComponent<BoxCollider>();
         box.isTrigger = true;

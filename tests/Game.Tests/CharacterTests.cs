@@ -344,7 +344,9 @@ public class CharacterTests : EngineTest
         var states = new List<CharacterState>();
         player.StateMachine.CurrentState.Subscribe(states.Add);
         void Tap(string key, int frames) { GameHost.Execute("press " + key); Frames(frames); GameHost.Execute("release " + key); Frames(40); }
+        float x = Position.x;
         Tap("LeftShift", 2);
+        Assert.InRange(Position.x - x, -4f, -2f); // a back-step of a few metres (facing right)
         Tap("K", 2);
         player.variables.attacksUnlocked.Value = 1;
         Tap("J", 2);
@@ -356,6 +358,7 @@ public class CharacterTests : EngineTest
 
         var interactable = new GameObject("Lever").AddComponent<Interactable>();
         interactable.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+        interactable.transform.position = Position;
         gameplay.Container.InjectGameObject(interactable.gameObject);
         var log = new List<string>();
         interactable.onInteract.AddListener(() => log.Add("interact"));

@@ -168,8 +168,7 @@ public class CombatTests : EngineTest
         enemy.blockedDamageReactiveProperty.Subscribe(blocked.Add);
         var playerStates = new List<CharacterState>();
         player.StateMachine.CurrentState.Subscribe(playerStates.Add);
-        enemy.StartState(CharacterState.GroundBlock);
-        enemy.hitBox.IsBlocking = true;
+        enemy.StartState(CharacterState.GroundBlock); // its animation's activateBlockCollider event raises the block
         GameHost.Execute("tap J");
         Frames(12);
         Assert.Equal(CharacterState.BlockGroundSuccess, State(enemy));

@@ -49,7 +49,7 @@ public class LevelTests : EngineTest
         var level = Get<LevelLifetimeScope>(SceneName._2, "_2Scope").Container;
         Assert.Same(Get<CombatDirector>(SceneName._2, "CombatDirector"), level.Resolve<CombatDirector>());
         Assert.Equal("East", Assert.Single(level.Resolve<IEnumerable<EntryExitPoint>>()).name);
-        Assert.Empty(level.Resolve<MainCharacterCameras>().cameras);
+        Assert.Equal("PlayerCamera", Assert.Single(level.Resolve<MainCharacterCameras>().cameras).name);
         Assert.NotNull(level.Resolve<Registry<DimensionTag>>());
         Assert.Same(level.Resolve<CinemachineBrainWrapper>(), Get<CutSceneManager>(SceneName._2, "CutSceneManager").CinemachineBrainWrapper);
         float played = Save.playTimeSeconds;
@@ -85,7 +85,7 @@ public class LevelTests : EngineTest
         await call();
     }
 
-    // Job 4: a check point activated is the manager's active one; a save point saves its Guid, marks it activated and sets the
+    // Job 4: a check point the player walks into is the manager's active one; E at a save point saves its Guid, marks it activated and sets the
     // save's level; the main menu's tile then reads the zone, not "New Game"; continuing the save puts the player at the saved
     // point, and only for that load (the next exit leads to the entry).
     [Fact]
@@ -98,9 +98,12 @@ public class LevelTests : EngineTest
         Until(() => Active == SceneName.COLOSSEUM);
         Frames(60);
         var checkPoint = Get<CheckPointComponent>(SceneName.COLOSSEUM, "CheckPoint");
-        checkPoint.Activate();
+        player.position = checkPoint.transform.position;
+        Frames(5);
         Assert.Same(checkPoint, Get<LevelLifetimeScope>(SceneName.COLOSSEUM, "COLOSSEUMScope").Container.Resolve<CheckPointManager>().ActiveCheckPoint);
-        Get<SavePointComponent>(SceneName.COLOSSEUM, "SavePoint").Save();
+        player.position = Get<SavePointComponent>(SceneName.COLOSSEUM, "SavePoint").transform.position;
+        Frames(5);
+        GameHost.Execute("tap E");
         var guid = Guid.Parse("0f8fad5b-d9cb-469f-a165-70867728950e");
         var file = Path.Combine(Application.persistentDataPath, "saveData0.json");
         SaveData saved = null;
@@ -118,7 +121,7 @@ public class LevelTests : EngineTest
         OnLoop(() => Master.Resolve<LevelLoader>().LoadLevel(Save.level.Value, Save.savePointGuid.Value)).Forget();
         Until(() => Active == SceneName.COLOSSEUM);
         Frames(60);
-        Assert.Equal(0f, player.position.x); // at the save point (0, 3), landed on the floor below it
+        Assert.Equal(3f, player.position.x); // at the save point (3, 0), on the floor
         Assert.InRange(player.position.y, 0f, 0.1f);
         player.position = Get<BoxCollider>(SceneName.COLOSSEUM, "Exit").transform.position;
         Until(() => Active == SceneName._2);
