@@ -32,6 +32,7 @@ public class CharacterFsmTests : EngineTest
         data.animationHandler = spine.AddComponent<CharacterSkeletonAnimationHandler>();
         data.animationHandler.animationReferences = HostCharacter.AnimationReferences(HostCharacter.Skeleton());
         data.input = new MockCharacterInput();
+        data.energyComponent = go.AddComponent<EnergyComponent>();
         data.variables.isGrounded.Value = true;
         return data;
     }
@@ -141,6 +142,9 @@ public class CharacterFsmTests : EngineTest
         Assert.Equal(CharacterState.Attack3, longer.GetNextState(data, CharacterState.Attack2, CharacterEvent.StartAttack));
 
         Assert.Equal(CharacterState.Hit, Next(CharacterState.Run, CharacterEvent.StartHit));
+        Assert.Equal(CharacterState.Idle, Next(CharacterState.Hit, CharacterEvent.EndHit)); // Healing only with heal held and its energy
+        data.HorizontalMovementInput.Value = 1;
+        Assert.Equal(CharacterState.Run, Next(CharacterState.Fall, CharacterEvent.Land));
         data.variables.ignoreHit.Value = true;
         Assert.Null(Next(CharacterState.Run, CharacterEvent.StartHit));
         Assert.All(System.Enum.GetValues(typeof(CharacterState)).Cast<CharacterState>(),

@@ -146,8 +146,6 @@ public class HudTests : EngineTest
 
         var red = Hud<RectMask2D>("Red");
         var white = Hud<RectMask2D>("White");
-        var healAmount = player.variables.healAmount.Value;
-        player.variables.healAmount.Value = 0; // the table may end a hit in Healing (Hit → Healing on EndHit), which would heal it back
         Enemy().StateMachine.TriggerEvent(CharacterEvent.StartAttack);
         Frames(20);
         Assert.Equal(390, player.healthComponent.currentHealth.Value);
@@ -157,7 +155,6 @@ public class HudTests : EngineTest
         Assert.Equal(0.975f, bar.healthBarWhite.image.fillAmount, 3);
         Assert.Equal(10f, white.padding.z, 3);
 
-        player.variables.healAmount.Value = healAmount;
         player.energyComponent.GiveEnergy(100);
         GameHost.Execute("press H");
         Until(() => player.healthComponent.IsHealthFull);
