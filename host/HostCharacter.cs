@@ -178,6 +178,7 @@ public static class HostCharacter
         HostScenes.Set(attack, "boxCollider", Box(attack.gameObject, false));
         HostScenes.Set(attack, "triggerCollider", Box(attack.gameObject, true));
         attack.damage.damage = 10;
+        attack.damage.knockback = 1; // the Hit state's push, at full strength
         attack.damage.gainEnergy = 11; // three hits give a heal's energy
         c.hitBox.ignoreDamaDamageComponents.Add(attack);
 
@@ -235,6 +236,10 @@ public static class HostCharacter
 
         s.ApplyJumpInterruptFactorOnExit = state == CharacterState.Rise;
         s.JumpInterruptFactorOnExit = 0.5f;
+        // Hit pushes the character away from its attacker: 4 m/s times the damage's knockback, fading out over the animation.
+        s.ApplyCurve = s.ApplyKnockbackMultiplier = state == CharacterState.Hit;
+        s.Curve = AnimationCurve.Linear(0, 1, 1, 0);
+        s.Speed = 4;
         // A one-shot state ends with its animation: GroundDash with EndGroundDash, Attack1 with EndAttack_1, the blocks with EndBlock.
         var end = state switch
         {

@@ -54,7 +54,8 @@ public class CombatTests : EngineTest
         return damage;
     }
 
-    // The running game: a new game's attack (J: AttackCrouch1 while the attacks are locked) lands with the host's damage.
+    // The running game: a new game's attack (J: AttackCrouch1 while the attacks are locked) lands with the host's damage and
+    // knocks the enemy away from the attacker, on either side.
     [Fact]
     public void A_new_game_player_hits_the_enemy_in_front()
     {
@@ -63,6 +64,14 @@ public class CombatTests : EngineTest
         GameHost.Execute("tap J");
         Frames(20);
         Assert.Equal(90, enemy.healthComponent.currentHealth.Value);
+        Frames(30);
+        Assert.InRange(enemy.characterActor.Position.x, 2.3f, 2.7f); // pushed 1 m right, from 1.5
+        enemy.CharacterTeleport.Teleport(new Vector3(-1.5f, 0, 0));
+        GameHost.Execute("tap A"); // the player turns left
+        Frames(2);
+        GameHost.Execute("tap J");
+        Frames(50);
+        Assert.InRange(enemy.characterActor.Position.x, -2.7f, -2.3f);
     }
 
     // Job 1: damage is scaled by the random factor when set and clamped to the min/max damage, health stays in [0, max], each

@@ -834,7 +834,6 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
             state.EffectManager.AddSlow(damage.slowDuration, damage.slowAmount);
         }
 
-        state.variables.knockbackMultiplier.Value = knockback;
         state.tookDamageReactiveProperty.OnNext(damage);
         state.variables.isDead.Value = state.healthComponent.currentHealth.Value <= 0;
 
@@ -853,6 +852,7 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
         }
 
         state.CharacterEvents.Hit.OnNext(damage);
+        state.variables.knockbackMultiplier.Value = knockback;
     }
 
     private void ApplyEffect(IEffect effect)
