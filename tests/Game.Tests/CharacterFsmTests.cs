@@ -85,7 +85,7 @@ public class CharacterFsmTests : EngineTest
         machine.CurrentState.Skip(1).Subscribe(s => log.Add("current " + s));
 
         machine.Start();
-        Assert.Equal(new[] { "create Idle", "enter Idle" }, log);
+        Assert.Equal(new[] { "create Idle", "enter Idle", "current Idle" }, log);
         log.Clear();
         machine.TriggerEvent(CharacterEvent.StartJump);
         Assert.Equal(new[] { "preExit", "exit Idle", "postExit", "create Rise", "preEnter", "enter Rise", "current Rise", "postEnter Rise" }, log);

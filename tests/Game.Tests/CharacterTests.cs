@@ -43,6 +43,7 @@ public class CharacterTests : EngineTest
     {
         StartPlayer();
         Assert.Equal(CharacterState.Idle, State);
+        Assert.Equal("Idle", player.animationHandler.GetCurrentAnimation()?.Name); // the first state's animation, with no change yet
         Assert.IsType<CharacterInput>(Character.Resolve<ICharacterInput>());
         Assert.Same(Character.Resolve<CharacterStateMachine>(), player.StateMachine);
         Assert.Equal(Enum.GetValues(typeof(CharacterState)).Length, player.StateSettings.Count);

@@ -165,6 +165,7 @@ public class StateMachine<GlobalState, TState, TEvent> : IDisposable, IStartable
     {
         currentStateInstance ??= CreateState(currentState.Value);
         currentStateInstance?.OnEnterState();
+        currentState.ForceNotify();
     }
 
     public void Tick()
