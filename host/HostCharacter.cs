@@ -183,6 +183,7 @@ public static class HostCharacter
         HostScenes.Set(attack, "boxCollider", Box(attack.gameObject, false));
         HostScenes.Set(attack, "triggerCollider", Box(attack.gameObject, true));
         attack.damage.damage = 10;
+        attack.damage.knockback = 1; // the Hit state's push, at full strength
         attack.damage.gainEnergy = 11; // three hits give a heal's energy
         c.hitBox.ignoreDamaDamageComponents.Add(attack);
 
@@ -244,6 +245,10 @@ public static class HostCharacter
             (s.ApplyCurve, s.Curve, s.Speed) = (true, AnimationCurve.Linear(0, 1, 1, 0), state.ToString().EndsWith("Backwards") ? -12 : 12);
             s.DecreaseDashesLeftOnEnter = s.RecordLastDashTimeOnExit = true;
         }
+
+        // Hit pushes the character away from its attacker: 4 m/s times the damage's knockback, fading out over the animation.
+        if (state == CharacterState.Hit)
+            (s.ApplyCurve, s.ApplyKnockbackMultiplier, s.Curve, s.Speed) = (true, true, AnimationCurve.Linear(0, 1, 1, 0), 4);
 
         s.ApplyJumpInterruptFactorOnExit = state == CharacterState.Rise;
         s.JumpInterruptFactorOnExit = 0.5f;
