@@ -57,7 +57,8 @@ public class MapTests : EngineTest
 
     // Jobs 1, 2, 5: icons revealed in the level come from the save at the map position of their world position (a text icon with its
     // text), one hidden while the map is open hides; the map opens from the game menu with the player's icon at the main character binding's place,
-    // zoomed in from the start zoom to 1 with the player centred; Tab closes it back to the game menu.
+    // zoomed in from the start zoom to 1 with the player centred; Tab closes it back to the game menu (issue 24: Resume selected as at
+    // its first show, the history holding it once), whose Resume (Return) gets back to the running level.
     [Fact]
     public void The_game_menu_opens_the_map_with_the_saves_icons_and_the_player_centred()
     {
@@ -79,9 +80,18 @@ public class MapTests : EngineTest
         Assert.True(Icon(MapIconType.Shrine).activeSelf);
         shrine.Hide();
         Assert.False(Icon(MapIconType.Shrine).activeSelf);
+        string history = null;
+        Application.LogCallback onLog = (message, _, _) => { if (message.StartsWith("[SceneHistory] Added")) history = message; };
+        Application.logMessageReceived += onLog;
         GameHost.Execute("tap Tab");
         Until(() => Active == SceneName.GameUIScene);
+        Application.logMessageReceived -= onLog;
         Assert.False(SceneManager.GetSceneByName("MapScene").IsValid());
+        Assert.EndsWith("history: MainMenu -> _2 -> GameUIScene\n[Other]", history);
+        Frames(30); // the game menu's fade in
+        GameHost.Execute("tap Return");
+        Until(() => Active == SceneName._2);
+        Assert.Equal(1f, Time.timeScale);
     }
 
     // Jobs 3, 4: an icon near the player is centred by the snapping (the crosshair snapped) and its tooltip shows after its delay

@@ -359,6 +359,7 @@ public class LevelLoader {
         }
 
         // Track activation order: add at end.
+        sceneActivationHistory.Remove(sceneName);
         sceneActivationHistory.Add(sceneName);
         Log(
             $"[SceneHistory] Added '{sceneName}' to history. Current history: {string.Join(" -> ", sceneActivationHistory)}");
