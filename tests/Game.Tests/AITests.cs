@@ -402,7 +402,8 @@ public class AITests : EngineTest
         Assert.Equal("end", thrown.log.Last());
     }
 
-    // The running game: new game; the demo level's enemy waits until the player comes near, then comes to it and hits it.
+    // The running game: new game; the demo level's enemy waits until the player comes near, then runs at it; hit on its way
+    // (its tree stops, restarting when the Hit ends), it runs at the player again and hits it.
     [Fact]
     public void Demo_level_enemy_comes_to_the_player_and_hits_it()
     {
@@ -418,12 +419,14 @@ public class AITests : EngineTest
         Frames(120);
         Assert.Equal(CharacterState.Idle, State(enemy));
         GameHost.Execute("press A");
-        Frames(45);
+        Frames(56);
         GameHost.Execute("release A");
+        var health = enemy.healthComponent.currentHealth.Value; // the player, facing left, hits it as it runs in
+        Until(() => State(enemy) == CharacterState.Run);
+        Until(() => enemy.healthComponent.currentHealth.Value < health, () => GameHost.Execute("tap J"));
+        Assert.Equal(CharacterState.Hit, State(enemy));
+        Until(() => State(enemy) == CharacterState.Run);
         Until(() => hit);
         Assert.InRange(X(enemy), X(player) - 1.5f, X(player));
-        var health = enemy.healthComponent.currentHealth.Value; // the player, facing left, hits it back
-        for (int i = 0; i < 20 && enemy.healthComponent.currentHealth.Value == health; i++) { GameHost.Execute("tap J"); Frames(30); }
-        Assert.True(enemy.healthComponent.currentHealth.Value < health);
     }
 }

@@ -92,6 +92,7 @@ public class CharacterTests : EngineTest
         Assert.Equal(new[] { CharacterState.Idle, CharacterState.Run, CharacterState.Idle, CharacterState.Rise, CharacterState.Fall, CharacterState.Idle }, states);
         Assert.Equal(0, Position.y, 3);
 
+        UnityEngine.Object.Destroy(UnityEngine.Object.FindObjectsOfType<BoxCollider>().Single(b => b.name == "Wall" && b.center.x > 0)); // an edge: the floor's end, unwalled
         GameHost.Execute("press D");
         for (int i = 0; i < 300 && State != CharacterState.Fall; i++) Frames();
         Assert.Equal(2, player.variables.jumpsLeft.Value);

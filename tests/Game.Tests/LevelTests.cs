@@ -34,7 +34,7 @@ public class LevelTests : EngineTest
     // Jobs 1, 2, 3, 5: new game loads GamePlayScene then the level under it (the level is current and said loaded, the coins the save's; the
     // level scope registers its instances, lists and services and injects its toBeInjected objects);
     // the player entering the exit takes the transition's target level, the exit is solid meanwhile, and the player stands at
-    // the entry of the linked name; the gameplay scene stays; play time grows with the level's game time, not while paused.
+    // the entry of the linked name; a wall ends the floor; the gameplay scene stays; play time grows with the level's game time, not while paused.
     [Fact]
     public void New_game_reaches_the_level_and_the_player_goes_through_its_exit_to_the_other_levels_entry()
     {
@@ -70,6 +70,12 @@ public class LevelTests : EngineTest
         Assert.False(SceneManager.GetSceneByName("_2").isLoaded);
         Frames(60);
         Assert.True(Get<BoxCollider>(SceneName.COLOSSEUM, "Exit").isTrigger);
+        player.position = new Vector3(42, 0, 0); // running right, the player stops at the wall at the floor's end (45)
+        GameHost.Execute("press D");
+        Frames(60);
+        GameHost.Execute("release D");
+        Assert.InRange(player.position.x, 44, 45);
+        Assert.Equal(0, player.position.y, 1);
 
         GameHost.Execute("tap Tab");
         Frames(60);
