@@ -16,7 +16,7 @@ public class HostAssets
     public AudioMixer AudioMixer;
     public DefaultSceneSO DefaultScene;
     public SaveDataSettingsSO SaveDataSettings;
-    public SceneDatabaseSO SceneDatabase;
+    public SceneManagerSO SceneDatabase;
     public MiniMapLocatorSO MiniMapLocator;
     public LocalizationsSO Localizations;
 
@@ -33,7 +33,7 @@ public class HostAssets
             AudioMixer = new AudioMixer { name = "AudioMixer" },
             DefaultScene = Asset<DefaultSceneSO>(),
             SaveDataSettings = Asset<SaveDataSettingsSO>(),
-            SceneDatabase = Asset<SceneDatabaseSO>(),
+            SceneDatabase = Asset<SceneManagerSO>(),
             MiniMapLocator = Asset<MiniMapLocatorSO>(),
             Localizations = Asset<LocalizationsSO>(),
         };

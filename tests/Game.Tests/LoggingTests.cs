@@ -76,9 +76,11 @@ public class LoggingTests
         Assert.NotNull(UnityEngine.Object.FindObjectOfType<GlobalExceptionHandler>());
         Debug.LogWarning("engine warning");
         Debug.LogError("engine error");
+        _Logger.Log("echoed once", _Logger.LogCategory.General);
         FillBuffer();
         var lines = WaitForLines(file, l => l.Count(x => x.Contains("filler")) >= 1000);
         Assert.Contains(lines, l => l.EndsWith("[Warning][Other] engine warning"));
         Assert.Contains(lines, l => l.EndsWith("[Error][Other] engine error"));
+        Assert.Single(lines, l => l.Contains("echoed once"));
     }
 }

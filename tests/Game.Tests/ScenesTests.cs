@@ -36,7 +36,7 @@ public class ScenesTests : EngineTest
     static void Set(object o, string f, object v) => Field(o.GetType(), f).SetValue(o, v);
     static FieldInfo Field(Type t, string f) => t.GetField(f, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) ?? Field(t.BaseType, f);
 
-    readonly SceneDatabaseSO db = ScriptableObject.CreateInstance<SceneDatabaseSO>();
+    readonly SceneManagerSO db = ScriptableObject.CreateInstance<SceneManagerSO>();
     readonly LevelTransitionsList transitions = ScriptableObject.CreateInstance<LevelTransitionsList>();
     readonly Dictionary<string, int> builds = new Dictionary<string, int>();
     readonly List<SceneName?> activations = new List<SceneName?>(), deactivations = new List<SceneName?>();

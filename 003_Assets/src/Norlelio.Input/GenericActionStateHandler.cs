@@ -92,8 +92,9 @@ public class GenericActionStateHandler<TAction> : IGenericActionStateHandler whe
         if (!forceNotify && statePrp.Value == newState)
             return;
 
+        bool changed = statePrp.Value != newState;
         statePrp.Value = newState;
-        if (forceNotify)
+        if (forceNotify && !changed) // a new value already notifies
             statePrp.ForceNotify();
     }
 }

@@ -7,7 +7,7 @@ namespace ScriptableObjects {
     /// ScriptableObject that defines default settings and database of all scenes
     /// </summary>
     [CreateAssetMenu(fileName = "SceneDatabase", menuName = "ScriptableObjects/Scene/SceneDatabase")]
-    public class SceneDatabaseSO : ScriptableObject {
+    public class SceneManagerSO : ScriptableObject {
         public List<SceneDatabaseEntry> scenes;
 
         /// <summary>

@@ -29,7 +29,7 @@ public class LevelLoader {
     public PayloadManager PayloadManager;
 
     [Inject]
-    public SceneDatabaseSO SceneDatabaseSo;
+    public SceneManagerSO SceneDatabaseSo;
 
     [Inject]
     public TimeScale TimeScale;

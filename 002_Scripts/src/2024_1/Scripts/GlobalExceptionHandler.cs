@@ -48,6 +48,7 @@ public class GlobalExceptionHandler : MonoBehaviour
 
     private void HandleLog(string logString, string stackTrace, LogType type)
     {
+        if (_Logger.IsEchoing) return; // the logger's own console echo: it writes that line itself
         string fullMessage = string.IsNullOrEmpty(stackTrace) ? logString : logString + "\n" + stackTrace;
         
         switch (type)

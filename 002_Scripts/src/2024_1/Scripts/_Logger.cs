@@ -35,6 +35,10 @@ public static class _Logger
     private static readonly ConcurrentQueue<string> _queue = new ConcurrentQueue<string>();
     private static readonly Timer _flushTimer;
 
+    // true while a line is echoed to the console: the engine's log event then carries a line this logger already writes
+    [ThreadStatic] private static bool _echoing;
+    public static bool IsEchoing => _echoing;
+
     private const int FLUSH_INTERVAL_MS = 5000;   // flush every 5 s
     private const int MAX_BUFFER_SIZE = 1000; // flush every 1000 lines
     private const long MAX_LOG_BYTES = 10 * 1_024 * 1_024; // 10 MB
@@ -97,6 +101,7 @@ public static class _Logger
         if (writeToConsole)
         {
             string output = $"{message}\n[{category}]";
+            _echoing = true;
             switch (type)
             {
                 case LogType.Log:
@@ -112,6 +117,7 @@ public static class _Logger
                     Debug.LogException(new Exception(output));
                     break;
             }
+            _echoing = false;
         }
         EnqueueLine(type, message, category); // buffered write 
     }

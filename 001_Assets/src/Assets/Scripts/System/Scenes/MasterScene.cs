@@ -7,7 +7,7 @@ using VContainer;
 
 public class MasterSceneManager : SceneManagerBase
 {
-    [Inject] public SceneDatabaseSO SceneDatabaseSO;
+    [Inject] public SceneManagerSO SceneDatabaseSO;
     [Inject] public DefaultSceneSO DefaultSceneSO;
     [Inject, HideInInspector] public DeepLink DeepLink;
     [Inject] public PayloadManager PayloadManager;

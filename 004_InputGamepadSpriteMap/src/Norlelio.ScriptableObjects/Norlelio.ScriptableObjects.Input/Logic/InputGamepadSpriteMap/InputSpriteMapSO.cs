@@ -98,6 +98,7 @@ public class InputSpriteMapSO : ScriptableObject
         }
 
         if (_any == null) RebuildCaches();
+        if (keyboardMapper == null) input = input.Replace(".KeyCode.", "."); // "Group.KeyCode.Name": the prefix is no group
 
         // 1. Peel off ".SuffixPart" w/ Last Dot
         int lastDot = input.LastIndexOf('.');

@@ -18,7 +18,7 @@ public class MasterSceneLifetimeScope : SceneLifetimeScope
     [SerializeField] AudioMixer audioMixer;
     [SerializeField] DefaultSceneSO defaultScene;
     [SerializeField] SaveDataSettingsSO saveDataSettings;
-    [SerializeField] ScriptableObjects.SceneDatabaseSO sceneDatabase;
+    [SerializeField] ScriptableObjects.SceneManagerSO sceneDatabase;
     [SerializeField] MiniMapLocatorSO miniMapLocatorSO;
     [SerializeField] TimeScale timeScale;
     [SerializeField] LocalizationsSO localizations;
