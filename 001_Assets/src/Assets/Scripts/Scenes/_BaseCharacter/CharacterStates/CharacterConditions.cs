@@ -30,7 +30,7 @@ public class CharacterConditions
 
     public bool BlockInterruptible => Data.variables.blockInterruptible.Value;
 
-    public bool HardFall => Data.characterActor.VerticalVelocity.magnitude > Data.hardLandVelocityThreshold.Value;
+    public bool HardFall => Data.characterActor.VerticalVelocity.y < Data.hardLandVelocityThreshold.Value;
 
     public bool Crouch => Data.variables.isCrouchInputDown.Value && Data.variables.isGrounded.Value;
     public bool AttackChain => Data.variables.attackInterruptible.Value;
