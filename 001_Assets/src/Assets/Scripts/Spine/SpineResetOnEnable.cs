@@ -14,7 +14,7 @@ public class SpineResetOnEnable : MonoBehaviour
 
         if (currentEntry != null)
         {
-            skeletonAnimation.AnimationState.SetAnimation(0, currentEntry.Animation, false);  // Поддържаме текущата анимация
+            skeletonAnimation.AnimationState.SetAnimation(0, currentEntry.Animation, currentEntry.Loop);  // Поддържаме текущата анимация
             skeletonAnimation.AnimationState.Apply(skeletonAnimation.skeleton);  // Приложаваме анимацията
         }
     }
