@@ -298,7 +298,7 @@ public class CharacterTests : EngineTest
         Frames(2);
         try { Assert.Equal(0.02f, Lightbug.CharacterControllerPro.Core.CharacterConstants.SkinWidth); }
         finally { Lightbug.CharacterControllerPro.Core.CharacterConstants.SkinWidth = skin; }
-        Assert.Equal(new[] { "Outline", "Material" }, add.meshRenderer.materials.Select(m => m.name));
+        Assert.Equal(new[] { "Outline (Instance)", "Material (Instance)" }, add.meshRenderer.materials.Select(m => m.name));
         player.CharacterTeleport.Teleport(Vector3.zero);
         Assert.Equal(1, teleported);
         setState.TriggerEvent();

@@ -45,18 +45,35 @@ namespace UnityEngine
         public bool enabled { get; set; } = true;
         public int sortingOrder { get; set; }
         public Material sharedMaterial { get => _shared; set { _shared = value; _instanced = false; _materials = null; } }
+        readonly HashSet<Material> _copies = new HashSet<Material>();
+        /// <summary>As Unity: this renderer's own copy of a material, named "… (Instance)"; a copy it made is kept.</summary>
+        Material Own(Material m)
+        {
+            if (m == null || _copies.Contains(m)) return m;
+            var copy = new Material(m) { name = m.name + " (Instance)" };
+            _copies.Add(copy);
+            return copy;
+        }
+
         /// <summary>As Unity: the first read gives this renderer its own copy of the shared material.</summary>
         public Material material
         {
-            get { if (!_instanced && _shared != null) { _shared = new Material(_shared); _instanced = true; } return _shared; }
+            get { if (!_instanced && _shared != null) { _shared = Own(_shared); _instanced = true; } return _shared; }
             set { _shared = value; _instanced = true; _materials = null; }
         }
 
         Material[] _materials;
-        /// <summary>All the renderer's materials (the first is material); a copy of the array, set as a whole.</summary>
+        /// <summary>All the renderer's materials (the first is material); a copy of the array, set as a whole. As Unity, a read
+        /// gives the renderer its own copy of each material set that is not one already.</summary>
         public Material[] materials
         {
-            get => (Material[])(_materials ??= new[] { material }).Clone();
+            get
+            {
+                _materials ??= new[] { material };
+                for (var i = 0; i < _materials.Length; i++) _materials[i] = Own(_materials[i]);
+                if (_materials.Length > 0) _shared = _materials[0];
+                return (Material[])_materials.Clone();
+            }
             set { _materials = (Material[])value.Clone(); _shared = value.Length > 0 ? value[0] : null; _instanced = true; }
         }
 

@@ -19,7 +19,7 @@ namespace Character
         {
             var materialsList = meshRenderer.materials.ToList();
             ////Check if the material is already on the list by it's name.
-            if (materialsList.Any(m => m.name == material.name))
+            if (materialsList.Any(m => m.name.Replace(" (Instance)", "") == material.name))
                 return;
 
             materialsList.Insert(0, material);
