@@ -172,6 +172,15 @@ public class CharacterTests : EngineTest
         Assert.InRange(run.AnimationEndTime.Value - run.AnimationStartTime, 0.45f, 0.55f);
         Assert.True(run.IsLooping);
         Assert.Null(changes[1].ToStateMetaData.AnimationEndTime);
+        Assert.Null(run.ExitedEarly()); // a looping state has no end to exit before
+
+        // A one-shot state left at its animation's end did not exit early; one cut short did.
+        player.StartState(CharacterState.GroundDash);
+        Frames(45);
+        player.StartState(CharacterState.GroundDash);
+        Frames(10);
+        player.StartState(CharacterState.Idle);
+        Assert.Equal(new bool?[] { false, true }, changes.Where(c => c.FromState == CharacterState.GroundDash).Select(c => c.FromStateMetaData.ExitedEarly()));
     }
 
     // Job 7: the save's health and energy become the components' own, its unlocks reach the character's variables, and the

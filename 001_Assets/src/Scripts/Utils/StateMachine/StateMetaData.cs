@@ -22,10 +22,10 @@ public class StateMetaData
     /// </summary>
     public bool? ExitedEarly()
     {
-        if (!IsLooping || !AnimationEndTime.HasValue)
+        if (IsLooping || !AnimationEndTime.HasValue)
             return null;
         
-        return Mathf.Abs(AnimationEndTime.Value - ExpectedAnimationEndTime) < Time.maximumDeltaTime * 2;
+        return ExpectedAnimationEndTime - AnimationEndTime.Value > Time.deltaTime * 2;
     }
 }
 
