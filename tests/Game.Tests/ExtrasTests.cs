@@ -19,7 +19,7 @@ public class ExtrasTests : EngineTest
     Vector3 Position => player.characterActor.Position;
 
     // Issue 15 job 3: a state with spline movement moves the character along its spline over the state's animation (0.5 s),
-    // here a bump rising 1.5 over 2 to the right and back down to the floor.
+    // here a bump rising 1.5 over 2 to the right (mirrored when facing left) and back down to the floor.
     [Fact]
     public void Spline_state_moves_the_character_along_its_spline()
     {
@@ -39,6 +39,13 @@ public class ExtrasTests : EngineTest
         Assert.All(path, p => Assert.True(shape.Min(s => Vector3.Distance(s, p)) < 0.05f, $"{p} is off the spline"));
         Assert.Equal(1.5f, path.Max(p => p.y), 1);
         Assert.True(Vector3.Distance(new Vector3(2, 0, 0), path.Last()) < 0.01f);
+
+        // Facing left, the spline is mirrored: the bump goes 2 to the left.
+        player.animationHandler.SetFlip(-1);
+        start = Position;
+        player.StartState(CharacterState.Cutscene);
+        Frames(40);
+        Assert.True(Vector3.Distance(new Vector3(-2, 0, 0), Position - start) < 0.01f, $"{Position - start}");
     }
 
     // Issue 15 job 8: touching a spin bar snaps the character's bar point onto the bar's point (it follows the bar while it

@@ -637,7 +637,7 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
         normalizedTime = Mathf.Clamp(normalizedTime, 0, 1);
         var t = stateSettings.SplineCurve.Evaluate(normalizedTime);
         return ((Vector3)UnityEngine.Splines.SplineUtility.EvaluatePosition(stateSettings.Spline.Spline, t))
-            .ComponentWiseMultiply(new Vector3(-state.animationHandler.GetFlip(), 1, 1));
+            .ComponentWiseMultiply(new Vector3(state.animationHandler.GetFlip(), 1, 1));
     }
 
     public override void FixedUpdateState()
@@ -684,9 +684,7 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
             var position = CalculateSpline(Time.fixedTime);
             var deltaPosition = position - previousPosition;
 
-            state.characterActor.Move(state.characterActor.Position +
-                                      ((Vector3)deltaPosition).ComponentWiseMultiply(
-                                          new Vector3(-state.animationHandler.GetFlip(), 1, 1)));
+            state.characterActor.Move(state.characterActor.Position + deltaPosition);
         }
         else
         {
