@@ -5,6 +5,7 @@ using Spine;
 using Spine.Unity;
 using UnityEngine;
 using Animation = Spine.Animation;
+using AnimationState = Spine.AnimationState;
 
 /// <summary>
 /// Plays a state's animation (from its AnimationReferencesSO) on the skeleton, flips the skeleton, and turns the
