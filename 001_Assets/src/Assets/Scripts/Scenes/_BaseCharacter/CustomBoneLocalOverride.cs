@@ -30,6 +30,11 @@ public class CustomBoneLocalOverride : MonoBehaviour
 
         bone = spineComponent.skeleton.FindBone(boneName);
     }
+
+    private void OnDestroy()
+    {
+        spineComponent.UpdateLocal -= OverrideLocal;
+    }
     
     private void OverrideLocal(ISkeletonAnimation animated)
     {
