@@ -118,14 +118,14 @@ public class TransitionsTableFactory
             new(CharacterState.Idle, CharacterEvent.Jump, state => state.variables.isGrounded.Value),
             new(CharacterState.Idle, CharacterEvent.StaggerFall, takeDown),
             new(CharacterState.Idle, CharacterEvent.Fall, fallTransition, validateTransition: state => state.variables.isGrounded.Value is false),
-            new(conditions.AttacksCrouchUnlocked >= 1, CharacterState.Idle, CharacterEvent.CrouchAttackHold1, state => state.variables.attackInterruptible.Value && state.variables.isGrounded.Value && conditions.IsUpInputActionDown),
-            new(conditions.AttacksCrouchUnlocked >= 1, CharacterState.Idle, CharacterEvent.CrouchAttackHold1, state => state.variables.wasAttackPressed.Value && conditions.IsUpInputActionDown && state.variables.isGrounded.Value),
+            new(conditions.AttacksCrouchUnlocked >= 1, CharacterState.Idle, CharacterEvent.CrouchAttackHold1, state => state.variables.attackInterruptible.Value && state.variables.isGrounded.Value && conditions.Crouch),
+            new(conditions.AttacksCrouchUnlocked >= 1, CharacterState.Idle, CharacterEvent.CrouchAttackHold1, state => state.variables.wasAttackPressed.Value && conditions.Crouch && state.variables.isGrounded.Value),
 
             new(CharacterState.Run, CharacterEvent.Hit, takeFall),
             new(CharacterState.Run, CharacterEvent.Hit, takeHit),
             new(CharacterState.Run, CharacterEvent.Fall, fallTransition, validateTransition: state => state.variables.isGrounded.Value is false),
             new(CharacterState.Run, CharacterEvent.Jump, state => state.variables.isGrounded.Value),
-            new(CharacterState.Run, CharacterEvent.Hit),
+            new(CharacterState.Run, CharacterEvent.Hit, takeGroundHit),
             new(CharacterState.Run, CharacterEvent.StaggerFall, takeDown),
             new(CharacterState.Run, CharacterEvent.AttackSlide, state => state.variables.attackInterruptible.Value && state.variables.isGrounded.Value && conditions.AttackSlide),
             new(CharacterState.Run, CharacterEvent.AttackSlide, state => state.variables.wasAttackPressed.Value && state.variables.isGrounded.Value && conditions.AttackSlide),
@@ -262,7 +262,7 @@ public class TransitionsTableFactory
             {
                 states = states.Add(new StateTransition<CharacterState>(CharacterState.Idle, attackCrouchEvent[attackStateIndex]));
                 states = states.Add(new StateTransition<CharacterState>(CharacterState.Crouch, attackCrouchEvent[attackStateIndex]));
-                states = states.Add(new StateTransition<CharacterState>(conditions.variables.isGrounded.Value, attackCrouchState[attackStateIndex]));
+                states = states.Add(new StateTransition<CharacterState>(true, attackCrouchState[attackStateIndex], state => state.variables.isGrounded.Value));
                 states = states.Add(new StateTransition<CharacterState>(lastState: attackCrouchState[attackStateIndex], state: conditions.MovementInterruptible ? CharacterState.Idle : CharacterState.Run, triggeringEvent: CharacterEvent.Finish));
             }
         }
@@ -279,7 +279,7 @@ public class TransitionsTableFactory
                 states = states.Add(new StateTransition<CharacterState>(CharacterState.Jump, attackEvent[attackStateIndex]));
                 states = states.Add(new StateTransition<CharacterState>(CharacterState.Fall, attackEvent[attackStateIndex], state => state.variables.ignoreFallEvent.Value is false));
                 states = states.Add(new StateTransition<CharacterState>(CharacterState.GroundBlock, attackEvent[attackStateIndex]));
-                states = states.Add(new StateTransition<CharacterState>(attackstate[attackStateIndex], conditions.variables.isGrounded.Value, CharacterState.GroundBlock));
+                states = states.Add(new StateTransition<CharacterState>(attackstate[attackStateIndex], state => state.variables.isGrounded.Value, CharacterState.GroundBlock));
             }
 
             foreach (var currentState in new[] { CharacterState.Fall, CharacterState.AirBlock })
@@ -298,6 +298,7 @@ public class TransitionsTableFactory
             var attackEvent = CreateAttackHoldSuccessEvent(j);
             for (var attackStateIndex = 0; attackStateIndex < attackstate.Length; attackStateIndex++)
             {
+                states = states.Add(new StateTransition<CharacterState>(CreateAttackHoldState(j)[attackStateIndex], attackEvent[attackStateIndex]));
                 states = states.Add(new StateTransition<CharacterState>(lastState: attackstate[attackStateIndex], state: conditions.MovementInterruptible ? CharacterState.Idle : CharacterState.Run, triggeringEvent: CharacterEvent.Finish));
             }
         }
@@ -309,6 +310,7 @@ public class TransitionsTableFactory
             var attackEvent = CreateAttackHoldFailEvent(j);
             for (var attackStateIndex = 0; attackStateIndex < attackstate.Length; attackStateIndex++)
             {
+                states = states.Add(new StateTransition<CharacterState>(CreateAttackHoldState(j)[attackStateIndex], attackEvent[attackStateIndex]));
                 states = states.Add(new StateTransition<CharacterState>(lastState: attackstate[attackStateIndex], state: conditions.MovementInterruptible ? CharacterState.Idle : CharacterState.Run, triggeringEvent: CharacterEvent.Finish));
             }
         }
