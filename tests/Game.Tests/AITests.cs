@@ -173,6 +173,10 @@ public class AITests : EngineTest
 
         var sight = With(With(new LineOfSightCondition(), "originOffset", Vector3.up), "targetOffset", Vector3.up);
         Assert.Equal(S.Success, Run(enemy, sight));
+        enemy.target.Value = Enemy(4).transform; // a character: its body's colliders are its own, they do not block
+        Frames();
+        Assert.Equal(S.Success, Run(enemy, sight));
+        enemy.target.Value = target;
         var wall = Wall(2);
         Assert.Equal(S.Failure, Run(enemy, sight));
 

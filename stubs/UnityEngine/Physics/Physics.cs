@@ -59,6 +59,22 @@ namespace UnityEngine
             return found;
         }
 
+        public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
+            QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
+        {
+            var hits = new List<RaycastHit>();
+            if (direction == Vector3.zero) return hits.ToArray();
+            var dir = direction.normalized;
+            foreach (var c in Candidates(layerMask, queryTriggerInteraction))
+            {
+                var shape = c.WorldShape();
+                if (!shape.Raycast(origin, dir, maxDistance, out float d)) continue;
+                var p = origin + dir * d;
+                hits.Add(new RaycastHit { collider = c, distance = d, point = p, normal = shape.Normal(p) });
+            }
+            return hits.ToArray();
+        }
+
         public static Collider[] OverlapBox(Vector3 center, Vector3 halfExtents, Quaternion orientation, int layerMask = AllLayers,
             QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal) =>
             Overlap(Shape.Box(center, halfExtents, orientation), layerMask, queryTriggerInteraction).ToArray();

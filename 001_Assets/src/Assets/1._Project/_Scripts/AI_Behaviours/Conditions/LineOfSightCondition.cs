@@ -44,7 +44,12 @@ public class LineOfSightCondition : BaseCondition
 
         if (distance > maxDistance) return false;
         
-        return !Physics.Raycast(origin, direction, distance, obstacleLayerMask);
+        // The target's own colliders (on it, under it or on its body) and those with an ignored tag do not block.
+        var body = target.GetComponentInParent<Rigidbody>();
+        foreach (var hit in Physics.RaycastAll(origin, direction, distance, obstacleLayerMask))
+            if (!hit.transform.IsChildOf(target) && (body == null || hit.rigidbody != body) && !ignoreTags.Exists(t => hit.collider.CompareTag(t.Name())))
+                return false;
+        return true;
     }
 
     public override string OnDrawNodeText()
