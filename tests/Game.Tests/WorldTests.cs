@@ -95,12 +95,12 @@ public class WorldTests : EngineTest
         var timeScale = Add<TimeScale>();
         timeScale.SlowTimeScale(Unit.Default);
         Frames(15);
-        Assert.InRange(Time.timeScale, 0f, 0.05f);
+        Assert.Equal(0.1f, Time.timeScale, 3); // the configured target
         timeScale.Pause();
         Assert.Equal(0f, Time.timeScale);
         Frames(60);
         timeScale.Unpause();
-        Assert.InRange(Time.timeScale, 0f, 0.05f);
+        Assert.Equal(0.1f, Time.timeScale, 3);
         Frames(16);
         Assert.Equal(1f, Time.timeScale);
     }

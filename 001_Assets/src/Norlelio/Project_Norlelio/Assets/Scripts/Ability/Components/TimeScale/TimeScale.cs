@@ -130,9 +130,9 @@ public class TimeScale : MonoBehaviour
         else
         {
             hitEffectTween = DOTween.Sequence()
-                .Append(TweenTimeScale(originalTimeScale, hitEffectTargetTimeScale * hitEffectTargetTimeScale,
+                .Append(TweenTimeScale(originalTimeScale, hitEffectTargetTimeScale,
                     duration / 2f, hitEffectEaseIn))
-                .Append(TweenTimeScale(hitEffectTargetTimeScale * hitEffectTargetTimeScale, originalTimeScale,
+                .Append(TweenTimeScale(hitEffectTargetTimeScale, originalTimeScale,
                     duration / 2f, hitEffectEaseOut)).OnComplete(() => { hitEffectTween = null; })
                 .SetUpdate(true).SetLink(gameObject);
         }
