@@ -115,10 +115,11 @@ public class PatrolBehaviour : BaseBehaviour
             UpdateMovement();
         }
 
-        // Handle loop reset
+        // Handle loop reset: the configured loops are done
         if (LastLoop && currentWaypointIndex == 0 && waitTimer <= 0)
         {
             currentLoopCount = 0;
+            return TaskStatus.Success;
         }
 
         return TaskStatus.Running;
