@@ -98,7 +98,7 @@ public static class ActionTagReplacer
             {
                 // Incomplete tag: append rest and exit
                 sb.Append(input, tagStart, input.Length - tagStart);
-                return new ReplaceResult(ReturnSb(sb), true);
+                return new ReplaceResult(ReturnSb(sb), tagStart != firstTagStart);
             }
 
             int tagClose = input.IndexOf('>', attrValueEnd + 1);
@@ -106,7 +106,7 @@ public static class ActionTagReplacer
             {
                 // Error, append rest and exit
                 sb.Append(input, tagStart, input.Length - tagStart);
-                return new ReplaceResult(ReturnSb(sb), true);
+                return new ReplaceResult(ReturnSb(sb), tagStart != firstTagStart);
             }
 
             string tagName = input.Substring(attrValueStart, attrValueEnd - attrValueStart);
