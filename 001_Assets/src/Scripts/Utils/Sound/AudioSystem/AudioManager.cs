@@ -27,7 +27,7 @@ public class AudioManager : MonoBehaviour
 
     public PlayingAudioClip PlayAudioClip(AudioClip clip, float pitch, float volume, float delay, float fadeOutDuration)
     {
-        if (clip == null || audioSources.Count == 0)
+        if (clip == null || (audioSources.Count == 0 && maxAudioSources.Value <= 0))
         {
             return new PlayingAudioClip();
         }
