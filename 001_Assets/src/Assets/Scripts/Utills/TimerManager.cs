@@ -9,6 +9,7 @@ public class TimerManager : MonoBehaviour
 
     public void StartTimer()
     {
+        StopAllCoroutines();
         timer = timerDuration;
         StartCoroutine(TimerCoroutine());
     }
