@@ -46,7 +46,7 @@ public class MultiConditional : Conditional
             for (int i = 0; i < condtionalTasks.Length; ++i)
             {
                 returnStatus = condtionalTasks[i].OnUpdate();
-                if (inversionFlags[i])
+                if (inversionFlags != null && i < inversionFlags.Length && inversionFlags[i])
                 {
                     returnStatus = InvertStatus(returnStatus);
                 }
@@ -79,6 +79,7 @@ public class MultiConditional : Conditional
     public override void OnReset()
     {
         condtionalTasks = new Conditional[0];
+        inversionFlags = new bool[0];
     }
     
     private TaskStatus InvertStatus(TaskStatus inputStatus)
