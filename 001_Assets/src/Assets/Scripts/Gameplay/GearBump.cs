@@ -30,7 +30,7 @@ public class GearBump : MonoBehaviour
             float t = elapsed / duration;
             t = Mathf.SmoothStep(0f, 1f, t);
 
-            transform.localRotation = Quaternion.Slerp(startRot, endRot, t);
+            transform.localRotation = startRot * Quaternion.Euler(0, 0, rotationAngle * t);
 
             elapsed += Time.deltaTime;
             yield return null;
