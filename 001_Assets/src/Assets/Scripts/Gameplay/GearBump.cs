@@ -16,6 +16,12 @@ public class GearBump : MonoBehaviour
         StartCoroutine(RotateCoroutine());
     }
 
+    private void OnDisable()
+    {
+        // Deactivating stops the coroutine before it clears the flag
+        isRotating = false;
+    }
+
     private IEnumerator RotateCoroutine()
     {
         isRotating = true;
