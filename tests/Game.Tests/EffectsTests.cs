@@ -106,6 +106,11 @@ public class EffectsTests : EngineTest
         Frames(30);
         Assert.Equal((2f, true), (fade.targetLight.intensity, fade.targetLight.enabled));
         fade.FadeOut();
+        Frames(30);
+        fade.FadeIn(); // the fade-out under way gives way
+        Frames(61);
+        Assert.Equal((2f, true), (fade.targetLight.intensity, fade.targetLight.enabled));
+        fade.FadeOut();
         Frames(61);
         Assert.Equal((0f, false), (fade.targetLight.intensity, fade.targetLight.enabled));
 

@@ -13,9 +13,12 @@ public class LightFadeOut : MonoBehaviour
         public Vector3 targetScale = Vector3.one;  // The final scale (1,1,1 by default)
         public float scaleDuration = 0.5f;         // How fast it scales in
 
+        private Coroutine fadeCoroutine;
+
         public void FadeOut()
         {
-            StartCoroutine(
+            if (fadeCoroutine != null) StopCoroutine(fadeCoroutine);
+            fadeCoroutine = StartCoroutine(
                 FadeLight(targetLight.intensity, 0f));
         }
 
@@ -24,7 +27,8 @@ public class LightFadeOut : MonoBehaviour
             targetLight.intensity = 0f;
             targetLight.enabled = true;
 
-            StartCoroutine(
+            if (fadeCoroutine != null) StopCoroutine(fadeCoroutine);
+            fadeCoroutine = StartCoroutine(
                 FadeLight(0f, targetIntensity));
                 FadeScaleIn();
         }
