@@ -200,7 +200,9 @@ public class PhysicsTests : EngineTest
         Frames(40);
         Assert.Equal(Vector3.zero, p.transform.position);
         Assert.Equal(0f, p.rotatingObject.localEulerAngles.z, 2);
-        p.TeleportBasedOnButton(false);
+        p.OnEnterPlatform();
+        Frames(10);
+        p.TeleportBasedOnButton(false); // the move under way ends
         Frames(2);
         Assert.Equal(new Vector3(0, -10, 0), p.transform.position);
         Assert.True(p.GetComponent<Rigidbody>().isKinematic);

@@ -194,6 +194,7 @@ public class MovingPlatform : MonoBehaviour
     public void TeleportToPointAInstant()
     {
         if (pointA == null) return;
+        if (moveCoroutine != null) StopCoroutine(moveCoroutine);
         MoveOrTeleport(new Vector3(transform.position.x, pointA.position.y, transform.position.z));
         canMove = true;
         cutscene = false;
@@ -202,6 +203,7 @@ public class MovingPlatform : MonoBehaviour
 
     public void TeleportToStartPosition()
     {
+        if (moveCoroutine != null) StopCoroutine(moveCoroutine);
         MoveOrTeleport(defaultPosition);
         canMove = false;
         cutscene = true;
