@@ -62,7 +62,7 @@ public class PhysicsTests : EngineTest
     }
 
     [Fact]
-    public void Trigger_2D_honours_tag_and_enter_delay()
+    public void Trigger_2D_honours_tag_and_its_delays()
     {
         var zone = Add<BoxCollider2D>("zone2D");
         zone.isTrigger = true;
@@ -73,6 +73,7 @@ public class PhysicsTests : EngineTest
         float start = Time.time;
         Get<UnityEvent>(t, "OnEnter").AddListener(() => log.Add("enter@" + (Time.time - start).ToString("0.0")));
         Get<UnityEvent<Collider2D>>(t, "OnExitWithCollider").AddListener(c => log.Add("exit " + c.name));
+        Get<UnityEvent<Collider2D>>(t, "OnEnterWithCollider").AddListener(c => log.Add("enter " + c.name));
         var other = new GameObject("Enemy") { tag = "Enemy" };
         other.AddComponent<BoxCollider2D>(); other.AddComponent<Rigidbody2D>();
         var player = new GameObject("Player") { tag = "Player" };
@@ -81,10 +82,18 @@ public class PhysicsTests : EngineTest
         Frames(20);
         Assert.Empty(log);
         Frames(20);
-        Assert.Equal(new[] { "enter@0.5" }, log);
+        Assert.Equal(new[] { "enter Player", "enter@0.5" }, log);
         player.transform.position = new Vector3(1.2f, 0, 0);
         Frames(2);
-        Assert.Equal("exit Player", log[1]);
+        Assert.Equal("exit Player", log[2]);
+        Set(t, "exitDelay", 0.25f);
+        player.transform.position = new Vector3(0.8f, 0, 0);
+        Frames(2);
+        player.transform.position = new Vector3(1.2f, 0, 0);
+        Frames(10);
+        Assert.Equal(3, log.Count);
+        Frames(10);
+        Assert.Equal("exit Player", log[3]);
     }
 
     [Fact]

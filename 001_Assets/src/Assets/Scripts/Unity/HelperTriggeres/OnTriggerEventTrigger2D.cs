@@ -33,7 +33,7 @@ public class OnTriggerEventTrigger2D : MonoBehaviour
         {
             if (enterDelay > 0f)
             {
-                StartCoroutine(InvokeWithDelay(OnEnter, enterDelay));
+                StartCoroutine(InvokeWithDelay(OnEnter, enterDelay, OnEnterWithCollider, other));
             }
             else
             {
@@ -49,7 +49,7 @@ public class OnTriggerEventTrigger2D : MonoBehaviour
         {
             if (exitDelay > 0f)
             {
-                StartCoroutine(InvokeWithDelay(OnExit, exitDelay));
+                StartCoroutine(InvokeWithDelay(OnExit, exitDelay, OnExitWithCollider, other));
             }
             else
             {
@@ -70,9 +70,10 @@ public class OnTriggerEventTrigger2D : MonoBehaviour
         }
     }
 
-    private IEnumerator InvokeWithDelay(UnityEvent unityEvent, float delayTime)
+    private IEnumerator InvokeWithDelay(UnityEvent unityEvent, float delayTime, UnityEvent<Collider2D> withCollider = null, Collider2D other = null)
     {
         yield return new WaitForSeconds(delayTime);
+        withCollider?.Invoke(other);
         unityEvent.Invoke();
     }
 }
