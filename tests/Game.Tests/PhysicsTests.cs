@@ -268,18 +268,20 @@ public class PhysicsTests : EngineTest
         Assert.False(zone.IsTargetInsde.CurrentValue);
         player.transform.position = new Vector3(1, 0, 0);
         Frames(2);
-        Assert.True(zone.IsTargetInsde.CurrentValue);
+        Assert.True(zone.IsTargetInsde.CurrentValue && zone.AreYouInside.CurrentValue);
         player.transform.position = new Vector3(9, 0, 0);
         Frames(2);
-        Assert.False(zone.IsTargetInsde.CurrentValue);
+        Assert.False(zone.IsTargetInsde.CurrentValue || zone.AreYouInside.CurrentValue);
         Assert.Equal(new[] { "target Player", "entered", "target none", "you exited" }, log);
 
         var parent = new GameObject("points").transform;
         Zone<TeleportPoint>(new Vector3(20, 0, 0)).transform.SetParent(parent);
         Zone<TeleportPoint>(new Vector3(30, 0, 0)).transform.SetParent(parent);
         var points = new TeleportPoints(parent.GetComponentsInChildren<TeleportPoint>());
+        Set(points[1], "yourCollider", player.GetComponent<Collider>());
         player.transform.position = new Vector3(30.5f, 0, 0);
         Frames(2);
         Assert.Equal(new[] { false, true }, points.ConvertAll(p => p.IsTargetInsde.CurrentValue));
+        Assert.True(points[1].AreYouInside.CurrentValue);
     }
 }

@@ -46,6 +46,14 @@ public class TargetZone : MonoBehaviour
             .Select((count) => count > 0)
             .Subscribe(isInside => isTargetInside.Value = isInside)
             .AddTo(this);
+
+        youEntered
+            .Subscribe(_ => areYouInside.Value = true)
+            .AddTo(this);
+
+        youExited
+            .Subscribe(_ => areYouInside.Value = false)
+            .AddTo(this);
     }
 
     void OnTriggerEnter(Collider other)

@@ -47,6 +47,14 @@ public class TeleportPoint : MonoBehaviour
             .Select((count) => count > 0)
             .Subscribe(isInside => isTargetInside.Value = isInside)
             .AddTo(this);
+
+        youEntered
+            .Subscribe(_ => areYouInside.Value = true)
+            .AddTo(this);
+
+        youExited
+            .Subscribe(_ => areYouInside.Value = false)
+            .AddTo(this);
     }
 
     void OnTriggerEnter(Collider other)
