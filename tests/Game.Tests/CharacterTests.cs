@@ -200,7 +200,7 @@ public class CharacterTests : EngineTest
     }
 
     // Jobs 8 and 11: the teleport moves the actor and its extra transforms and says so; touching a grip holds the character
-    // with its grip point on it; telporttoboss moves the main character.
+    // with its grip point on it; teleporttoboss moves the main character.
     [Fact]
     public void Teleports_move_the_character_and_its_extra_transforms()
     {
@@ -224,7 +224,7 @@ public class CharacterTests : EngineTest
         Assert.Equal(CharacterState.WallGrip, State);
         Assert.True(Vector3.Distance(grip.GripPoint - player.gripPoint, Position) < 0.01f);
 
-        var boss = new GameObject("ToBoss").AddComponent<telporttoboss>();
+        var boss = new GameObject("ToBoss").AddComponent<teleporttoboss>();
         boss.targetPosition = new Vector3(-6, 0, 0);
         LifetimeScope.Find<MainCharacterSceneLifetimeScope>().Container.InjectGameObject(boss.gameObject);
         teleported = 0;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using VContainer;
 
-public class telporttoboss : MonoBehaviour
+public class teleporttoboss : MonoBehaviour
 {
     public Vector3 targetPosition;
 
