@@ -23,6 +23,12 @@ public class SpriteFader : MonoBehaviour
         StartFade(0f);
     }
 
+    private void OnDisable()
+    {
+        // Deactivating stops the fade short of its target
+        currentTargetAlpha = -1f;
+    }
+
     private void StartFade(float alpha)
     {
         // Ако вече сме в същия таргет – не правим нищо
