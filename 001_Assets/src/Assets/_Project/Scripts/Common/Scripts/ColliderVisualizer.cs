@@ -31,9 +31,10 @@ public class ColliderVisualizer : MonoBehaviour
         else if (col is CapsuleCollider capsuleCollider)
         {
             Gizmos.matrix = capsuleCollider.transform.localToWorldMatrix;
-            Gizmos.DrawWireSphere(capsuleCollider.center + Vector3.up * (capsuleCollider.height / 2 - capsuleCollider.radius), capsuleCollider.radius);
-            Gizmos.DrawWireSphere(capsuleCollider.center - Vector3.up * (capsuleCollider.height / 2 - capsuleCollider.radius), capsuleCollider.radius);
-            Gizmos.DrawWireCube(capsuleCollider.center, new Vector3(capsuleCollider.radius * 2, capsuleCollider.height - capsuleCollider.radius * 2, capsuleCollider.radius * 2));
+            Vector3 axis = capsuleCollider.direction == 0 ? Vector3.right : capsuleCollider.direction == 2 ? Vector3.forward : Vector3.up;
+            Gizmos.DrawWireSphere(capsuleCollider.center + axis * (capsuleCollider.height / 2 - capsuleCollider.radius), capsuleCollider.radius);
+            Gizmos.DrawWireSphere(capsuleCollider.center - axis * (capsuleCollider.height / 2 - capsuleCollider.radius), capsuleCollider.radius);
+            Gizmos.DrawWireCube(capsuleCollider.center, Vector3.one * (capsuleCollider.radius * 2) + axis * (capsuleCollider.height - capsuleCollider.radius * 4));
         }
     }
 }
