@@ -11,13 +11,20 @@ public class OnEnableEventTrigger : MonoBehaviour
     [SerializeField]
     private float delaySeconds = 0f;
 
+    private IDisposable timer;
+
     private void OnEnable()
     {
-        Observable
+        timer = Observable
             .Timer(TimeSpan.FromSeconds(delaySeconds))
             .Subscribe(_ => {
                 @event.Invoke();
             })
             .AddTo(this);
+    }
+
+    private void OnDisable()
+    {
+        timer?.Dispose();
     }
 }
