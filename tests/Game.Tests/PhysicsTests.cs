@@ -62,7 +62,7 @@ public class PhysicsTests : EngineTest
     }
 
     [Fact]
-    public void Trigger_2D_honours_tag_and_enter_delay()
+    public void Trigger_2D_honours_tag_and_its_delays()
     {
         var zone = Add<BoxCollider2D>("zone2D");
         zone.isTrigger = true;
@@ -73,6 +73,7 @@ public class PhysicsTests : EngineTest
         float start = Time.time;
         Get<UnityEvent>(t, "OnEnter").AddListener(() => log.Add("enter@" + (Time.time - start).ToString("0.0")));
         Get<UnityEvent<Collider2D>>(t, "OnExitWithCollider").AddListener(c => log.Add("exit " + c.name));
+        Get<UnityEvent<Collider2D>>(t, "OnEnterWithCollider").AddListener(c => log.Add("enter " + c.name));
         var other = new GameObject("Enemy") { tag = "Enemy" };
         other.AddComponent<BoxCollider2D>(); other.AddComponent<Rigidbody2D>();
         var player = new GameObject("Player") { tag = "Player" };
@@ -81,10 +82,18 @@ public class PhysicsTests : EngineTest
         Frames(20);
         Assert.Empty(log);
         Frames(20);
-        Assert.Equal(new[] { "enter@0.5" }, log);
+        Assert.Equal(new[] { "enter Player", "enter@0.5" }, log);
         player.transform.position = new Vector3(1.2f, 0, 0);
         Frames(2);
-        Assert.Equal("exit Player", log[1]);
+        Assert.Equal("exit Player", log[2]);
+        Set(t, "exitDelay", 0.25f);
+        player.transform.position = new Vector3(0.8f, 0, 0);
+        Frames(2);
+        player.transform.position = new Vector3(1.2f, 0, 0);
+        Frames(10);
+        Assert.Equal(3, log.Count);
+        Frames(10);
+        Assert.Equal("exit Player", log[3]);
     }
 
     [Fact]
@@ -200,7 +209,9 @@ public class PhysicsTests : EngineTest
         Frames(40);
         Assert.Equal(Vector3.zero, p.transform.position);
         Assert.Equal(0f, p.rotatingObject.localEulerAngles.z, 2);
-        p.TeleportBasedOnButton(false);
+        p.OnEnterPlatform();
+        Frames(10);
+        p.TeleportBasedOnButton(false); // the move under way ends
         Frames(2);
         Assert.Equal(new Vector3(0, -10, 0), p.transform.position);
         Assert.True(p.GetComponent<Rigidbody>().isKinematic);
@@ -257,18 +268,20 @@ public class PhysicsTests : EngineTest
         Assert.False(zone.IsTargetInsde.CurrentValue);
         player.transform.position = new Vector3(1, 0, 0);
         Frames(2);
-        Assert.True(zone.IsTargetInsde.CurrentValue);
+        Assert.True(zone.IsTargetInsde.CurrentValue && zone.AreYouInside.CurrentValue);
         player.transform.position = new Vector3(9, 0, 0);
         Frames(2);
-        Assert.False(zone.IsTargetInsde.CurrentValue);
+        Assert.False(zone.IsTargetInsde.CurrentValue || zone.AreYouInside.CurrentValue);
         Assert.Equal(new[] { "target Player", "entered", "target none", "you exited" }, log);
 
         var parent = new GameObject("points").transform;
         Zone<TeleportPoint>(new Vector3(20, 0, 0)).transform.SetParent(parent);
         Zone<TeleportPoint>(new Vector3(30, 0, 0)).transform.SetParent(parent);
         var points = new TeleportPoints(parent.GetComponentsInChildren<TeleportPoint>());
+        Set(points[1], "yourCollider", player.GetComponent<Collider>());
         player.transform.position = new Vector3(30.5f, 0, 0);
         Frames(2);
         Assert.Equal(new[] { false, true }, points.ConvertAll(p => p.IsTargetInsde.CurrentValue));
+        Assert.True(points[1].AreYouInside.CurrentValue);
     }
 }

@@ -16,6 +16,12 @@ public class GearBump : MonoBehaviour
         StartCoroutine(RotateCoroutine());
     }
 
+    private void OnDisable()
+    {
+        // Deactivating stops the coroutine before it clears the flag
+        isRotating = false;
+    }
+
     private IEnumerator RotateCoroutine()
     {
         isRotating = true;
@@ -30,7 +36,7 @@ public class GearBump : MonoBehaviour
             float t = elapsed / duration;
             t = Mathf.SmoothStep(0f, 1f, t);
 
-            transform.localRotation = Quaternion.Slerp(startRot, endRot, t);
+            transform.localRotation = startRot * Quaternion.Euler(0, 0, rotationAngle * t);
 
             elapsed += Time.deltaTime;
             yield return null;
