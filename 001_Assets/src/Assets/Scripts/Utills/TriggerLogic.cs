@@ -12,13 +12,20 @@ public class TriggerLogic : MonoBehaviour
     [Header("End Event")]
     public UnityEvent onEventEnd;
 
+    private System.IDisposable timer;
+
     private void OnEnable()
     {
-        Observable.Timer(System.TimeSpan.FromSeconds(delaySeconds))
+        timer = Observable.Timer(System.TimeSpan.FromSeconds(delaySeconds))
         .Subscribe(_ =>
                     {
                         @event.Invoke();
                     }).AddTo(this);
+    }
+
+    private void OnDisable()
+    {
+        timer?.Dispose();
     }
 
     public void OnEventEnd()
