@@ -141,6 +141,31 @@ public class ViewTests : EngineTest
         Assert.Null(current.GetCurrentView());
     }
 
+    // A push or replace while the current view fades (out, or in) is ignored: the stack keeps the views shown, none left on screen.
+    [Fact]
+    public void Pushes_and_replaces_while_a_view_fades_are_ignored()
+    {
+        Menu();
+        controller.PushViewInstant("A").Forget();
+        Frames(2);
+        controller.PushView("B").Forget();
+        Frames(5);
+        controller.PushView("C").Forget(); // A fades out
+        Frames(35);
+        controller.PushView("C").Forget(); // B fades in
+        Frames(70);
+        Assert.Equal(2, controller.GetViewStackCount());
+        Assert.Same(views["B"], controller.GetCurrentView());
+        Assert.Equal(0f, Alpha(views["C"]));
+
+        controller.PopView().Forget();
+        Frames(40);
+        controller.ReplaceView("C").Forget(); // A fades in
+        Frames(70);
+        Assert.Same(views["A"], controller.GetCurrentView());
+        Assert.Equal(0f, Alpha(views["C"]));
+    }
+
     [Fact]
     public void Hover_selects_navigation_sends_hover_and_an_empty_click_reselects_and_clicks()
     {

@@ -22,13 +22,19 @@ public class ViewController : MonoBehaviour
 
     private async UniTask PushView(View view, bool instant)
     {
+        if (view.IsTransitioning || _viewStack.Count > 0 && _viewStack.Peek().IsTransitioning)
+        {
+            _Logger.LogWarning($"ViewController.PushView: View '{view.ViewName}' or the current view is transitioning, ignoring Push request.");
+            return;
+        }
+
         if (_viewStack.Count > 0)
             await _viewStack.Peek().Hide();
 
+        _viewStack.Push(view);
+
         var show = instant ? view.ShowInstant() : view.Show();
         await show;
-
-        _viewStack.Push(view);
     }
 
     public async UniTask PopView()
@@ -57,6 +63,12 @@ public class ViewController : MonoBehaviour
 
     public async UniTask ReplaceView(View view)
     {
+        if (view.IsTransitioning || _viewStack.Count > 0 && _viewStack.Peek().IsTransitioning)
+        {
+            _Logger.LogWarning($"ViewController.ReplaceView: View '{view.ViewName}' or the current view is transitioning, ignoring Replace request.");
+            return;
+        }
+
         if (_viewStack.Count > 0)
         {
             var currentView = _viewStack.Pop();
