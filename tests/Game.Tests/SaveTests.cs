@@ -224,6 +224,21 @@ public class SaveTests : EngineTest
         Assert.False(JsonConvert.DeserializeObject<SaveData>(System.IO.File.ReadAllText(File(1))).isInitialized);
     }
 
+    // The save selection hidden under the popup while the banners drop: shown again, its tiles take input.
+    [Fact]
+    public void Save_tiles_take_input_again_after_the_popup_opened_during_the_banner_drop()
+    {
+        GameHost.Start();
+        var tiles = new Func<CanvasGroup>(() => Find("SaveTiles").GetComponent<CanvasGroup>());
+        Until(() => Loaded(SceneName.MainMenu) && !tiles().interactable);
+        Find(HostScenes.SaveSelectionView).GetComponent<View>().OpenView(HostScenes.ClearSavePopupView);
+        Frames(90);
+        GameHost.Execute("tap Return"); // Cancel
+        Frames(70);
+        Assert.Equal(HostScenes.SaveSelectionView, View);
+        Assert.True(tiles().interactable);
+    }
+
     // Jobs 4-6: confirming a tile plays the menu's Hide clip, whose event starts the slot (demo: cleared and set to the demo
     // level); the loading screen shows while the level loads, then goes; ToggleMenu opens the game menu over the level (paused),
     // Resume returns to the level and Main Menu to the main menu.

@@ -19,6 +19,7 @@ public class StartGameBackgroundManager : View, IDeleteInputHandler
     private IDisposable selectionSubscription;
     private bool isInitialShow = true;
     private int activeBannerAnimations = 0;
+    private int deleteProfileLookups = 0;
 
     protected override void PreShow()
     {
@@ -88,6 +89,7 @@ public class StartGameBackgroundManager : View, IDeleteInputHandler
 
         if (!foundMatch && deleteProfileText != null)
         {
+            deleteProfileLookups++;
             deleteProfileText.SetActive(false);
         }
     }
@@ -96,6 +98,7 @@ public class StartGameBackgroundManager : View, IDeleteInputHandler
     {
         if (deleteProfileText == null) return;
 
+        var lookup = ++deleteProfileLookups;
         var saveTile = selectedButton.GetAssociatedSaveTile();
         if (saveTile == null || saveTile.SaveSystem == null)
         {
@@ -104,7 +107,8 @@ public class StartGameBackgroundManager : View, IDeleteInputHandler
         }
 
         var saveData = await saveTile.SaveSystem.GetSaveDataByIndex(saveTile.GetSaveDataIndex());
-        deleteProfileText.SetActive(saveData.isInitialized);
+        if (lookup == deleteProfileLookups)
+            deleteProfileText.SetActive(saveData.isInitialized);
     }
 
     protected override void PreHide()
@@ -112,6 +116,8 @@ public class StartGameBackgroundManager : View, IDeleteInputHandler
         base.PreHide();
 
         UnsubscribeFromBannerDrops();
+        activeBannerAnimations = 0; // a drop still under way now ends unheard
+        UpdateSaveTilesInteractability();
         
         selectionSubscription?.Dispose();
         selectionSubscription = null;
