@@ -44,7 +44,6 @@ public static class HostHud
         Set(manager, "collectableCoinsText", Rect<TextMeshProUGUI>(collectables.gameObject, "CollectableCoinsText", new Vector2(200, 40)));
         Set(manager, "collectableCoinsTweenSettings", Fade(0.3f, 0.3f, 2f));
         Set(manager, "timePlayedText", Rect<TextMeshProUGUI>(canvas, "TimePlayed", new Vector2(200, 40)));
-        Set(manager, "timePlayerTextFormatter", @"hh\:mm\:ss");
         var dimension = Rect<Image>(canvas, "IsInDimension", new Vector2(100, 100));
         dimension.gameObject.SetActive(false);
         Set(manager, "isInDimension", dimension);

@@ -29,7 +29,7 @@ public class HUDSceneManager : SceneManagerBase
     
     [Header("Playtime")]
     [SerializeField] private TMP_Text timePlayedText;
-    [SerializeField] private string timePlayerTextFormatter = "F2";
+    [SerializeField] private string timePlayerTextFormatter = @"hh\:mm\:ss";
     [SerializeField] private Image isInDimension;
     [SerializeField] private Image isInDimension2;
     
