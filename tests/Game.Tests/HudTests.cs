@@ -204,8 +204,8 @@ public class HudTests : EngineTest
         Assert.Equal(new[] { "not enough", "increased", "above", "max", "below", "decreased" }, log);
     }
 
-    // Job 4: the state labels (both kinds, on every host character) name the state in its group's colour, face the camera, and
-    // hide on the main character.
+    // Job 4: the state labels (both kinds, on every host character) name the state in its group's colour (the text mesh drawn with
+    // its font's glyphs), face the camera, and hide on the main character.
     [Fact]
     public void State_labels_show_an_enemys_state_in_its_colour_facing_the_camera_and_hide_on_the_player()
     {
@@ -217,6 +217,7 @@ public class HudTests : EngineTest
         var text = enemy.transform.root.GetComponentInChildren<Text>();
         var mesh = enemy.transform.root.GetComponentInChildren<TextMesh>();
         Assert.Equal(("Idle", Color.white, "Idle", Color.white), (text.text, text.color, mesh.text, mesh.color));
+        Assert.Same(mesh.font.material.mainTexture, mesh.GetComponent<MeshRenderer>().material.mainTexture);
         enemy.StateMachine.TriggerEvent(CharacterEvent.StartAttack);
         Frames(2);
         Assert.Equal(("Attack1", Color.red, "Attack1", Color.red), (text.text, text.color, mesh.text, mesh.color));

@@ -11,7 +11,8 @@ namespace UnityEngine
         public Material(string name = "Material") { this.name = name; _floats = new Dictionary<string, float>(); }
         public Material(Shader shader) : this(shader.name) { this.shader = shader; }
         public Shader shader { get; set; }
-        public Material(Material source) { name = source.name; color = source.color; _floats = new Dictionary<string, float>(source._floats); }
+        public Texture mainTexture { get; set; }
+        public Material(Material source) { name = source.name; color = source.color; mainTexture = source.mainTexture; _floats = new Dictionary<string, float>(source._floats); }
 
         public float GetFloat(string property) => _floats.TryGetValue(property, out var v) ? v : 0f;
         public void SetFloat(string property, float value) => _floats[property] = value;

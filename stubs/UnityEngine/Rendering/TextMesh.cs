@@ -8,6 +8,8 @@ namespace UnityEngine
     public class TextMesh : Component
     {
         public string text { get; set; } = "";
+        /// <summary>None when added from a script, as in Unity.</summary>
+        public Font font { get; set; }
         public int fontSize { get; set; }
         public Color color { get; set; } = Color.white;
         public TextAnchor anchor { get; set; }

@@ -9,7 +9,9 @@ namespace UnityEngine
     public class Font : Object
     {
         public Font() { }
-        public Font(string name) { this.name = name; }
+        /// <summary>A named font, with its material holding the glyph texture.</summary>
+        public Font(string name) { this.name = name; material = new Material(name) { mainTexture = new Texture2D(256, 256, TextureFormat.Alpha8, false) }; }
+        public Material material { get; set; }
     }
 }
 

@@ -46,6 +46,7 @@ public class CharacterStateDisplaySimple : MonoBehaviour
         
         // Add TextMesh component
         textMesh = textGO.AddComponent<TextMesh>();
+        textMesh.font = Resources.GetBuiltinResource<Font>("LegacyRuntime.ttf");
         textMesh.text = "Unknown";
         textMesh.fontSize = fontSize;
         textMesh.color = textColor;
@@ -56,7 +57,7 @@ public class CharacterStateDisplaySimple : MonoBehaviour
         MeshRenderer meshRenderer = textGO.GetComponent<MeshRenderer>();
         if (meshRenderer != null)
         {
-            meshRenderer.material = new Material(Shader.Find("Sprites/Default"));
+            meshRenderer.material = textMesh.font.material;
             meshRenderer.sortingOrder = 100;
         }
         
