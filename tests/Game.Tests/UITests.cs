@@ -175,7 +175,7 @@ public class UITests : EngineTest
     }
 
     // Issue 18, job 6: a Hint shows its key's text through the level's HintManager and plays "HintShow" (asked while the hint
-    // panel is still off, played once it is on); HideHint plays "HintHide"; with playOnce a second hide does nothing.
+    // panel is still off, played once it is on); HideHint plays "HintHide"; with playOnce a second hide or show does nothing.
     [Fact]
     public void Hint_shows_its_localized_text_and_plays_the_hint_states()
     {
@@ -203,6 +203,9 @@ public class UITests : EngineTest
         Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("HintShow"));
         hint.HideHint();
         hint.HideInstant();
+        Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("HintHide"));
+        hint.ShowAssignedHint();
+        Frames();
         Assert.True(animator.GetCurrentAnimatorStateInfo(0).IsName("HintHide"));
     }
 

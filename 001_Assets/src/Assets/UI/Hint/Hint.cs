@@ -14,6 +14,9 @@ public class Hint : MonoBehaviour
 
     public void ShowAssignedHint()
     {
+        if (playOnce && hasBeenHidden)
+            return;
+
         this.HintManager.ShowHintByKey(key);
     }
 
