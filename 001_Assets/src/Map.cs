@@ -353,7 +353,8 @@ public class Map : MonoBehaviour
         if (!_mapIcons.TryGetValue(guid, out GameObject go))
         {
             go = InstantiateType(data);
-            _mapIcons[guid] = go;
+            if (go != null)
+                _mapIcons[guid] = go;
             
             // Register with snapping system
             if (iconSnapping != null && go != null)

@@ -246,7 +246,7 @@ public class UITooltip : MonoBehaviour
                 .OnComplete(() => {
                     if (tooltipRectTransform != null)
                     {
-                        tooltipRectTransform
+                        showTween = tooltipRectTransform
                             .DOScale(compensatedScale * endScale, showDuration * 0.5f)
                             .SetEase(Ease.InOutSine)
                             .SetUpdate(true);

@@ -144,7 +144,7 @@ public class EnergyBarUI : MonoBehaviour
         {
             energyBarIncreased.Invoke();
         }
-        else
+        else if (energy.currentEnergy.currentEnergy < energy.previousEnergy.currentEnergy)
         {
             energyBarDecreased.Invoke();
         }
