@@ -5,7 +5,7 @@ using VContainer.Unity;
 [DefaultExecutionOrder(-5000)]
 public abstract class SceneLifetimeScope : LifetimeScope
 {
-    [SerializeReference] private SceneManagerBase sceneManagerBase;
+    [SerializeField] private SceneManagerBase sceneManagerBase;
 
     protected abstract void Config(IContainerBuilder builder);
 
