@@ -29,7 +29,7 @@ namespace UnityEngine
 
     public static class Resources
     {
-        /// <summary>The engine's built-in asset of that name (a font here: one that only keeps its name).</summary>
+        /// <summary>The engine's built-in asset of that name (a font here: its name, and its material with the glyph texture).</summary>
         public static T GetBuiltinResource<T>(string path) where T : Object => (T)Activator.CreateInstance(typeof(T), path);
     }
 
