@@ -44,19 +44,9 @@ namespace UnityEngine
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity,
             int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
         {
-            hitInfo = default;
-            if (direction == Vector3.zero) return false;
-            var dir = direction.normalized;
-            bool found = false;
-            foreach (var c in Candidates(layerMask, queryTriggerInteraction))
-            {
-                var shape = c.WorldShape();
-                if (!shape.Raycast(origin, dir, maxDistance, out float d) || (found && d >= hitInfo.distance)) continue;
-                var p = origin + dir * d;
-                hitInfo = new RaycastHit { collider = c, distance = d, point = p, normal = shape.Normal(p) };
-                found = true;
-            }
-            return found;
+            var hits = RaycastAll(origin, direction, maxDistance, layerMask, queryTriggerInteraction);
+            hitInfo = hits.OrderBy(h => h.distance).FirstOrDefault(); // the nearest; the first found among equals
+            return hits.Length > 0;
         }
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers,
