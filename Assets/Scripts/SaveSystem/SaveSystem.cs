@@ -19,7 +19,7 @@ public class SaveSystem
 
     public void ClearSaveData()
     {
-        _saveData.Clear();
+        _saveSystems.Clear();
     }
 
     public SaveData GetSaveData()
@@ -29,9 +29,9 @@ public class SaveSystem
 
     public async UniTask<SaveData> GetSaveDataByIndex(int index)
     {
-        if (!_saveData.TryGetValue(index, out var saveData))
+        if (!_saveSystems.TryGetValue(index, out var saveSystem))
         {
-            System.Action<SaveData> injector = (SaveData a) => { ObjectResolver.Inject(a); };
+            System.Action<SaveData> injector = (SaveData data) => { ObjectResolver.Inject(data); };
 
             System.Func<SaveData> factory = () =>
             {
@@ -40,15 +40,15 @@ public class SaveSystem
                 return saveData;
             };
 
-            saveData = new GenericSaveSystem<SaveData>(@$"{_saveDataKey}{index}", factory, injector);
+            saveSystem = new GenericSaveSystem<SaveData>(@$"{_saveDataKey}{index}", factory, injector);
 
             IsSaving.Value = true;
-            await saveData.LoadAsync();
+            await saveSystem.LoadAsync();
             IsSaving.Value = false;
-            saveData = _saveData.TryAdd(index, saveData) ? saveData : _saveData[index];
+            saveSystem = _saveSystems.TryAdd(index, saveSystem) ? saveSystem : _saveSystems[index];
         }
 
-        return saveData.data;
+        return saveSystem.data;
     }
 
     public void ClearOutRenderTexture(RenderTexture renderTexture)
@@ -95,7 +95,7 @@ public class SaveSystem
     {
         if (saveDataIndex != -1)
         {
-            var saveSystem = _saveData[saveDataIndex];
+            var saveSystem = _saveSystems[saveDataIndex];
 
             IsSaving.Value = true;
             await UniTask.DelayFrame(1);
@@ -115,13 +115,13 @@ public class SaveSystem
 
     public async UniTask DeleteSaveDataByIndex(int index)
     {
-        if (_saveData.TryGetValue(index, out var saveData))
+        if (_saveSystems.TryGetValue(index, out var saveSystem))
         {
-            saveData.Reset();
+            saveSystem.Reset();
 
             IsSaving.Value = true;
-            _saveData.Remove(index);
-            await saveData.SaveAsync();
+            _saveSystems.Remove(index);
+            await saveSystem.SaveAsync();
             IsSaving.Value = false;
         }
         else
@@ -149,6 +149,6 @@ public class SaveSystem
         return pngData;
     }
 
-    private System.Collections.Generic.Dictionary<int, GenericSaveSystem<SaveData>> _saveData = new();
+    private System.Collections.Generic.Dictionary<int, GenericSaveSystem<SaveData>> _saveSystems = new();
     private int saveDataIndex = -1;
 }
