@@ -18,22 +18,22 @@ public class MultipleShuffledAudioClips
 
         if (shuffledAudioClipsQueue.Count == 0)
         {
-            ShuffleFootsteps();
+            ShuffleClips();
         }
 
-        AudioClipWithDelay acwd = shuffledAudioClipsQueue.Dequeue();
-        if (acwd == lastPlayedClip && shuffledAudioClipsQueue.Count > 0)
+        AudioClipWithDelay clip = shuffledAudioClipsQueue.Dequeue();
+        if (clip == lastPlayedClip && shuffledAudioClipsQueue.Count > 0)
         {
             AudioClipWithDelay nextClip = shuffledAudioClipsQueue.Dequeue();
-            shuffledAudioClipsQueue.Enqueue(acwd);
-            acwd = nextClip;
+            shuffledAudioClipsQueue.Enqueue(clip);
+            clip = nextClip;
         }
 
-        lastPlayedClip = acwd;
-        return acwd;
+        lastPlayedClip = clip;
+        return clip;
     }
 
-    private void ShuffleFootsteps()
+    private void ShuffleClips()
     {
         var shuffled = new List<AudioClipWithDelay>(clips);
 
@@ -43,9 +43,9 @@ public class MultipleShuffledAudioClips
             (shuffled[i], shuffled[swapWith]) = (shuffled[swapWith], shuffled[i]);
         }
 
-        foreach (var step in shuffled)
+        foreach (var clip in shuffled)
         {
-            shuffledAudioClipsQueue.Enqueue(step);
+            shuffledAudioClipsQueue.Enqueue(clip);
         }
     }
 }

@@ -59,10 +59,10 @@ public class AudioManager : MonoBehaviour
 
     public PlayingAudioClip PlayMultipleShuffledAudioClips(string name)
     {
-        var multipleFootstepClip = multipleShuffledAudioClips.Find(m => m.name == name);
-        if (multipleFootstepClip == null) return new PlayingAudioClip();
+        var shuffledClips = multipleShuffledAudioClips.Find(m => m.name == name);
+        if (shuffledClips == null) return new PlayingAudioClip();
 
-        AudioClipWithDelay audioClip = multipleFootstepClip.GetMultipleShuffledAudioClip();
+        AudioClipWithDelay audioClip = shuffledClips.GetMultipleShuffledAudioClip();
         return PlayAudioClipWithDelay(audioClip);
     }
 
