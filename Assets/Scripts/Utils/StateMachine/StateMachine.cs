@@ -142,11 +142,11 @@ public class StateMachine<GlobalState, TState, TEvent> : IDisposable, IStartable
 
     private IState<GlobalState, TEvent> CreateState(TState state)
     {
-        var currentState = stateFactory(state);
-        currentState.Initialize(globalState, state);
+        var stateInstance = stateFactory(state);
+        stateInstance.Initialize(globalState, state);
 
-        currentState.EventTriggered.Subscribe(TriggerEvent);
-        return currentState;
+        stateInstance.EventTriggered.Subscribe(TriggerEvent);
+        return stateInstance;
     }
 
     private Subject<Unit> preEnterState = new();
