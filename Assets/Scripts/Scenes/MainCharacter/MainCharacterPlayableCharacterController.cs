@@ -47,7 +47,7 @@ public class MainCharacterPlayableCharacterController : SceneManagerBase
 
         var unlockables = SaveDataFactory().saveDataUnlockables;
         unlockables.extraJumps.Subscribe(OnExtraJumpsChanged).AddTo(this);
-        unlockables.extraDashes.Subscribe(OnExtraDashedChanged).AddTo(this);
+        unlockables.extraDashes.Subscribe(OnExtraDashesChanged).AddTo(this);
         unlockables.attacksUnlocked.Subscribe(OnAttacksUnlockedChanged).AddTo(this);
         unlockables.attacksHoldUnlocked.Subscribe(OnAttacksHoldUnlockedChanged).AddTo(this);
         unlockables.attacksCrouchedUnlocked.Subscribe(OnAttacksCrouchedUnlockedChanged).AddTo(this);
@@ -84,7 +84,7 @@ public class MainCharacterPlayableCharacterController : SceneManagerBase
         this.PlayableCharacterController.variables.extraJumps.Value = extraJumps;
     }
 
-    private void OnExtraDashedChanged(int extraDashes)
+    private void OnExtraDashesChanged(int extraDashes)
     {
         this.PlayableCharacterController.variables.extraDashes.Value = extraDashes;
     }
