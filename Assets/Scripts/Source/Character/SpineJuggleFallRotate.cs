@@ -74,11 +74,11 @@ public class SpineJuggleFallRotate : MonoBehaviour
         spineGameObjectTransform.localEulerAngles = new Vector3(e.x, e.y, nextZ);
     }
 
-    static float NormalizeAngle(float a)
+    static float NormalizeAngle(float angle)
     {
-        a %= 360f;
-        if (a > 180f) a -= 360f;
-        if (a < -180f) a += 360f;
-        return a;
+        angle %= 360f;
+        if (angle > 180f) angle -= 360f;
+        if (angle < -180f) angle += 360f;
+        return angle;
     }
 }
