@@ -26,8 +26,7 @@ public class ExternalForcesSystem
             // normalized time [0..1] based on the element's own timeline
             float durationSeconds = e.DurationSeconds;
             float normalizedTime = Mathf.Clamp01((time - forcePairStartTime.startTime) / durationSeconds);
-            Vector3 f = e.GetForceAt(position, normalizedTime);
-            totalForce += f;
+            totalForce += e.GetForceAt(position, normalizedTime);
         }
 
         _Data.externalForces.RemoveAll(
