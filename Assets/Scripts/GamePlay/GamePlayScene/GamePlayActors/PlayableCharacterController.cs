@@ -403,7 +403,7 @@ public partial class PlayableCharacterController : CharacterStateData
 
     public void Start()
     {
-        Start2();
+        WireParts();
 
         rb = GetComponentInParent<Rigidbody>();
         capsuleCollider.Value = GetComponentInParent<CapsuleCollider>();
