@@ -79,9 +79,9 @@ public partial class PlayableCharacterController : CharacterStateData
         }
     }
 
-    public void EnableAI(bool flag)
+    public void EnableAI(bool isEnabled)
     {
-        isAI.Value = flag;
+        isAI.Value = isEnabled;
     }
 
     public static string ToName(CharacterState state)
@@ -335,11 +335,11 @@ public partial class PlayableCharacterController : CharacterStateData
 
     void WireParticles()
     {
-        CanCollectParticles.Subscribe(x =>
+        CanCollectParticles.Subscribe(canCollect =>
         {
             foreach (var damageComponent in damageComponents)
             {
-                damageComponent.addAsCollector.Value = x;
+                damageComponent.addAsCollector.Value = canCollect;
             }
         }).AddTo(this);
 
@@ -347,25 +347,25 @@ public partial class PlayableCharacterController : CharacterStateData
             .AddTo(this);
     }
 
-    public void Interact(Unit a)
+    public void Interact(Unit _)
     {
         var bounds = activatorCollider.bounds;
         var hitColliders = Physics.OverlapBox(bounds.center, bounds.extents, activatorCollider.transform.rotation);
 
-        foreach (var collider2 in hitColliders)
+        foreach (var hitCollider in hitColliders)
         {
-            collider2.GetComponent<Interactable>()?.Interact();
+            hitCollider.GetComponent<Interactable>()?.Interact();
         }
     }
 
-    public void InteractRelease(Unit a)
+    public void InteractRelease(Unit _)
     {
         var bounds = activatorCollider.bounds;
         var hitColliders = Physics.OverlapBox(bounds.center, bounds.extents, activatorCollider.transform.rotation);
 
-        foreach (var collider2 in hitColliders)
+        foreach (var hitCollider in hitColliders)
         {
-            collider2.GetComponent<Interactable>()?.InteractRelease();
+            hitCollider.GetComponent<Interactable>()?.InteractRelease();
         }
     }
 
@@ -639,16 +639,16 @@ public partial class PlayableCharacterController : CharacterStateData
     private void IsOnLedge()
     {
         var rayLength = ledgeDetection.RayLength;
-        var position = characterActor.Position + Vector3.up * ledgeDetection.yOffset + Vector3.left * ledgeDetection.xOffset;
-        var position2 = characterActor.Position + Vector3.up * ledgeDetection.yOffset + Vector3.right * ledgeDetection.xOffset;
-        variables.isLeftFootOnEdge.Value = !Physics.Raycast(position, Vector3.down, rayLength, 1280);
-        variables.isRightFootOnEdge.Value = !Physics.Raycast(position2, Vector3.down, rayLength, 1280);
+        var leftFootPosition = characterActor.Position + Vector3.up * ledgeDetection.yOffset + Vector3.left * ledgeDetection.xOffset;
+        var rightFootPosition = characterActor.Position + Vector3.up * ledgeDetection.yOffset + Vector3.right * ledgeDetection.xOffset;
+        variables.isLeftFootOnEdge.Value = !Physics.Raycast(leftFootPosition, Vector3.down, rayLength, 1280);
+        variables.isRightFootOnEdge.Value = !Physics.Raycast(rightFootPosition, Vector3.down, rayLength, 1280);
 
-        variables.isLeftFootOnEnvironment.Value = Physics.Raycast(position, Vector3.down, rayLength, 1024);
-        variables.isRightFootOnEnvironment.Value = Physics.Raycast(position2, Vector3.down, rayLength, 1024);
+        variables.isLeftFootOnEnvironment.Value = Physics.Raycast(leftFootPosition, Vector3.down, rayLength, 1024);
+        variables.isRightFootOnEnvironment.Value = Physics.Raycast(rightFootPosition, Vector3.down, rayLength, 1024);
 
-        Debug.DrawLine(position, position + Vector3.down * rayLength, variables.isLeftFootOnEdge.Value ? Color.red : Color.green);
-        Debug.DrawLine(position2, position2 + Vector3.down * rayLength, variables.isRightFootOnEdge.Value ? Color.red : Color.green);
+        Debug.DrawLine(leftFootPosition, leftFootPosition + Vector3.down * rayLength, variables.isLeftFootOnEdge.Value ? Color.red : Color.green);
+        Debug.DrawLine(rightFootPosition, rightFootPosition + Vector3.down * rayLength, variables.isRightFootOnEdge.Value ? Color.red : Color.green);
     }
 
     public void CallEvent(CharacterEvent characterEvent) => StateMachine.TriggerEvent(characterEvent);
