@@ -42,38 +42,38 @@ public class Instantiate : MonoBehaviour
 
     public void InstantiateAtPosition(Vector3 position)
     {
-        var pref = default(GameObject);
+        var instance = default(GameObject);
       
         if (AtPositionWithoutParenting)
         {
-            pref = Instantiate(prefab);
-            Resolver.InjectGameObject(pref);
-            pref.transform.position = position + Offset;
+            instance = Instantiate(prefab);
+            Resolver.InjectGameObject(instance);
+            instance.transform.position = position + Offset;
         }
         else
         {
-            pref = Instantiate(prefab, parent);
-            Resolver.InjectGameObject(pref);
-            pref.transform.position = position + Offset;
+            instance = Instantiate(prefab, parent);
+            Resolver.InjectGameObject(instance);
+            instance.transform.position = position + Offset;
         }
         
         if (CopyRotation)
         {
-            pref.transform.rotation = transform.rotation;
+            instance.transform.rotation = transform.rotation;
         }
         
-        if (pref == null)
+        if (instance == null)
             _Logger.LogError("GameObject not found");
   
-        Resolver.InjectGameObject(pref);
+        Resolver.InjectGameObject(instance);
 
-        TryAddIgnoreDamageComponent(pref, ignoreDamaDamageComponents);
+        TryAddIgnoreDamageComponent(instance, ignoreDamaDamageComponents);
     }
 
     [ContextMenu(nameof(InstantiatePrefab))]
     public void InstantiatePrefab()
     {
-        var pref = default(GameObject);
+        var instance = default(GameObject);
         
         var x = RandomBetween(RandomPositionX);
         var y = RandomBetween(RandomPositionY);
@@ -83,21 +83,21 @@ public class Instantiate : MonoBehaviour
         
         if (AtPositionWithoutParenting)
         {
-            pref = Instantiate(prefab);
-            Resolver.InjectGameObject(pref);
-            pref.transform.position = transform.position;
-            pref.transform.position += randomPos;
+            instance = Instantiate(prefab);
+            Resolver.InjectGameObject(instance);
+            instance.transform.position = transform.position;
+            instance.transform.position += randomPos;
         }
         else
         {
-            pref = Instantiate(prefab, parent);
-            Resolver.InjectGameObject(pref);
-            pref.transform.localPosition += randomPos;
+            instance = Instantiate(prefab, parent);
+            Resolver.InjectGameObject(instance);
+            instance.transform.localPosition += randomPos;
         }
         
         if (CopyRotation)
         {
-            pref.transform.rotation = transform.rotation;
+            instance.transform.rotation = transform.rotation;
         }
         
         if (applyRotation)
@@ -107,7 +107,7 @@ public class Instantiate : MonoBehaviour
             z = RandomBetween(RandomRotationZ);
 
             var angles = new Vector3(x, y, z);
-            pref.transform.rotation *= Quaternion.Euler(angles);
+            instance.transform.rotation *= Quaternion.Euler(angles);
         }
         
         if (applyScale)
@@ -117,9 +117,9 @@ public class Instantiate : MonoBehaviour
                 x = RandomBetween(RandomScaleX);
                 var randomScale = new Vector3(x, x, x);
 
-                var defaultScale = pref.transform.localScale;
+                var defaultScale = instance.transform.localScale;
             
-                pref.transform.localScale = defaultScale.ComponentWiseMultiply(randomScale);
+                instance.transform.localScale = defaultScale.ComponentWiseMultiply(randomScale);
                 
             }
             else
@@ -130,17 +130,17 @@ public class Instantiate : MonoBehaviour
         
                 var randomScale = new Vector3(x, y, z);
                 
-                var defaultScale = pref.transform.localScale;
+                var defaultScale = instance.transform.localScale;
 
-                pref.transform.localScale = defaultScale.ComponentWiseMultiply(randomScale);
+                instance.transform.localScale = defaultScale.ComponentWiseMultiply(randomScale);
             }
          
         }
         
-        if (pref == null)
+        if (instance == null)
             _Logger.LogError("GameObject not found");
 
-        TryAddIgnoreDamageComponent(pref, ignoreDamaDamageComponents);
+        TryAddIgnoreDamageComponent(instance, ignoreDamaDamageComponents);
     }
 
     private float RandomBetween(Vector2 fromTo)
