@@ -35,7 +35,7 @@ public class HealthComponent : MonoBehaviour
 
     public void TakeDamage(int damage)
     {
-        var isLoose = currentHealth.Value == 0;
+        var wasDead = currentHealth.Value == 0;
         
         if (applyRandomHealth)
         {
@@ -54,7 +54,7 @@ public class HealthComponent : MonoBehaviour
         
         currentHealth.Value = Mathf.Clamp(currentHealth.Value - damage, 0, maxHealth.Value);
         
-        if (!isLoose && currentHealth.Value == 0)
+        if (!wasDead && currentHealth.Value == 0)
         {
             OnDeath?.Invoke();
         }
@@ -62,9 +62,9 @@ public class HealthComponent : MonoBehaviour
 
     public void Kill()
     {
-        var isLoose = currentHealth.Value == 0;
+        var wasDead = currentHealth.Value == 0;
         currentHealth.Value = 0;
-        if (!isLoose && currentHealth.Value == 0)
+        if (!wasDead && currentHealth.Value == 0)
         {
             OnDeath?.Invoke();
         }

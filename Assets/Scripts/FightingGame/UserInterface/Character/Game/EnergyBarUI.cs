@@ -74,7 +74,7 @@ public class EnergyBarUI : MonoBehaviour
         
         
         energyComponent.currentEnergy
-            .Select(health => health > aboveEnergyThreshold)
+            .Select(energy => energy > aboveEnergyThreshold)
             .DistinctUntilChanged()
             .WhereTrue()
             .AsUnitObservable()
@@ -82,7 +82,7 @@ public class EnergyBarUI : MonoBehaviour
             .AddTo(this);
 
         energyComponent.currentEnergy
-            .Select(health => health < bellowEnergyThreshold)
+            .Select(energy => energy < bellowEnergyThreshold)
             .DistinctUntilChanged()
             .WhereTrue()
             .AsUnitObservable()
@@ -115,7 +115,7 @@ public class EnergyBarUI : MonoBehaviour
             manyPoints ? active : inactive,
             gameObject);
 
-        var round = Mathf.Lerp(energyBarFillRange.x, energyBarFillRange.y, (float) energy.currentEnergy.currentEnergy / energy.currentEnergy.maxEnergy);  
+        var fillY = Mathf.Lerp(energyBarFillRange.x, energyBarFillRange.y, (float) energy.currentEnergy.currentEnergy / energy.currentEnergy.maxEnergy);  
 
         bool increase = energy.currentEnergy.currentEnergy > energy.previousEnergy.currentEnergy;
 
@@ -131,7 +131,7 @@ public class EnergyBarUI : MonoBehaviour
         
         energyBarTween?.Kill();
         energyBarTween = EnergyBarTransform
-            .DOLocalMoveY(round, energyBarFillDuration)
+            .DOLocalMoveY(fillY, energyBarFillDuration)
             .SetDelay(energyBarFillDelay)
             .SetEase(energyBarFillEase)
             .SetLink(gameObject);
