@@ -37,7 +37,7 @@ public class EntryExitPoint : MonoBehaviour
         exitPoint.OnExitPointTriggered.Subscribe(OnExitPointTriggered).AddTo(this);
     }
 
-    public void OnExitPointTriggered(Unit a)
+    public void OnExitPointTriggered(Unit _)
     {
         LevelLoader.LoadLevel(Enum.Parse<SceneName>(gameObject.scene.name), entryExitPointName).Forget();
     }

@@ -16,13 +16,13 @@ public class EnemySpawner : MonoBehaviour
     
     public void SpawnEnemy()
     {
-        var obj = ObjectResolver.Instantiate(enemyPrefab, transform.position, Quaternion.identity);
-        var controller = obj.GetComponentInChildren<PlayableCharacterController>();
+        var enemy = ObjectResolver.Instantiate(enemyPrefab, transform.position, Quaternion.identity);
+        var controller = enemy.GetComponentInChildren<PlayableCharacterController>();
         enemies.Add(controller);
         controller.StateMachine.CurrentState
             .Where(state => state == CharacterState.Dead || state == CharacterState.InstantDeath)
             .AsUnitObservable()
-            .Merge(obj.OnDestroyAsObservable())
+            .Merge(enemy.OnDestroyAsObservable())
             .Subscribe(_ =>
             {
                 enemies.Remove(controller);

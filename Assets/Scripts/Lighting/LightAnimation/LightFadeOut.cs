@@ -66,25 +66,25 @@ public class LightFadeOut : MonoBehaviour
                 targetLight.enabled = false;
         }
 
-        private IEnumerator ScaleUp(GameObject obj,
+        private IEnumerator ScaleUp(GameObject target,
         Vector3 from, Vector3 to,
         float duration)
         {
             float time = 0f;
-            obj.transform.localScale = from;
+            target.transform.localScale = from;
 
             while(time < duration)
             {
                 time += Time.deltaTime;
                 float t = Mathf.Clamp01(time / duration);
 
-                obj.transform.localScale =
+                target.transform.localScale =
                     Vector3.Lerp(from, to, t);
 
                 yield return null;
             }
 
-            obj.transform.localScale = to;
+            target.transform.localScale = to;
 
             // Call the trigger after scaling
             OnTrigger?.Invoke();

@@ -37,14 +37,14 @@ public class ProjectileSpawner : AbstractProjectileSpawner
 
         var delta = target.position - transform.position;
         side = Mathf.Sign(delta.x);
-        float x = Mathf.Abs(delta.x), speed2 = launchSpeed * launchSpeed, g = -Physics.gravity.y;
-        var discriminant = speed2 * speed2 - g * (g * x * x + 2 * delta.y * speed2);
+        float x = Mathf.Abs(delta.x), speedSquared = launchSpeed * launchSpeed, g = -Physics.gravity.y;
+        var discriminant = speedSquared * speedSquared - g * (g * x * x + 2 * delta.y * speedSquared);
         if (discriminant < 0)
         {
             return false;
         }
 
-        angle = Mathf.Atan2(speed2 - Mathf.Sqrt(discriminant), g * x);
+        angle = Mathf.Atan2(speedSquared - Mathf.Sqrt(discriminant), g * x);
         return true;
     }
 }

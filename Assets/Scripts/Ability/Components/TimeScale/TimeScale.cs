@@ -96,9 +96,9 @@ public class TimeScale : MonoBehaviour
                director.time < director.duration * stopCutSceneTimeScaleDurationThreshold)
         {
             double t = director.time - currentTime;
-            double b = director.duration * stopCutSceneTimeScaleDurationThreshold - currentTime;
-            if (b == 0) break;
-            double x = t / b;
+            double span = director.duration * stopCutSceneTimeScaleDurationThreshold - currentTime;
+            if (span == 0) break;
+            double x = t / span;
             x = Mathf.Clamp01((float) x);
             float targetTimeScale = Mathf.Clamp(skipCutSceneTimeScaleCurve.Evaluate((float) x), 0.1f, 100f);
             this.timeScale.Value = targetTimeScale;

@@ -41,9 +41,9 @@ public class MainMenuManager : SceneManagerBase
         return UniTask.CompletedTask;
     }
 
-    public void StartAnimation(int n)
+    public void StartAnimation(int saveIndex)
     {
-        selectedSaveIndex = n;
+        selectedSaveIndex = saveIndex;
         animator.SetTrigger("Hide");
     }
     public void LoadSave()
@@ -51,23 +51,23 @@ public class MainMenuManager : SceneManagerBase
         LoadSaveHelper(selectedSaveIndex).Forget();
     }
 
-    private async UniTask LoadSaveHelper(int n)
+    private async UniTask LoadSaveHelper(int saveIndex)
     {
         // 1. Load or Prepare Save Data
         if (MasterSceneManager.IS_DEMO)
         {
-            await SaveSystem.DeleteSaveDataByIndex(n);
+            await SaveSystem.DeleteSaveDataByIndex(saveIndex);
         }
 
 
-        var saveData = await SaveSystem.GetSaveDataByIndex(n);
+        var saveData = await SaveSystem.GetSaveDataByIndex(saveIndex);
 
-        await SaveSystem.SelectSaveData(n);
+        await SaveSystem.SelectSaveData(saveIndex);
 
         //For Demo
         if (MasterSceneManager.IS_DEMO)
         {
-            saveData.level.Value = n == 0 ? SceneName._2 : SceneName.COLOSSEUM; 
+            saveData.level.Value = saveIndex == 0 ? SceneName._2 : SceneName.COLOSSEUM; 
         }
 
         // 3. Unload the current scene (MainMenu)
