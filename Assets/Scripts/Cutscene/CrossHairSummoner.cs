@@ -37,15 +37,15 @@ public class CrossHairSummoner : MonoBehaviour
         if (target == null || skeletonUtilityBone == null) return;
 
         Vector3 want = target.position + worldOffset;
-        if (keepCurrentZ) want.z = ((Component) skeletonUtilityBone).transform.position.z;
+        if (keepCurrentZ) want.z = skeletonUtilityBone.transform.position.z;
 
         if (smoothTime > 0f)
-            ((Component) skeletonUtilityBone).transform.position = Vector3.SmoothDamp(
-                ((Component) skeletonUtilityBone).transform.position, want, ref smoothVel, smoothTime);
+            skeletonUtilityBone.transform.position = Vector3.SmoothDamp(
+                skeletonUtilityBone.transform.position, want, ref smoothVel, smoothTime);
         else
-            ((Component) skeletonUtilityBone).transform.position = want;
+            skeletonUtilityBone.transform.position = want;
 
         if (copyRotation)
-            ((Component) skeletonUtilityBone).transform.rotation = target.rotation;
+            skeletonUtilityBone.transform.rotation = target.rotation;
     }
 }
