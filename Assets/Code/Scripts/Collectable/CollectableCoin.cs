@@ -8,7 +8,6 @@ public class CollectableCoin : MonoBehaviour
 
     public void Collect()
     {
-        var m_CollectedCoins = SaveDataFactory().collectedCoins;
-        m_CollectedCoins.Value += 1;
+        SaveDataFactory().collectedCoins.Value += 1;
     }
 }
