@@ -442,7 +442,7 @@ public class Map : MonoBehaviour
 
         if (mapIconPrefabsSO == null || mapIconPrefabsSO.Prefab == null)
         {
-            _Logger.LogError($"No prefab found for MapIconType {data.Type}", bounce: true);
+            _Logger.LogError($"No prefab found for MapIconType {data.Type}", writeToConsole: true);
             return null;
         }
 
@@ -464,7 +464,7 @@ public class Map : MonoBehaviour
 
         if (levelLocator == null)
         {
-            _Logger.LogError($"No level locator found for scene '{level}'", bounce: true);
+            _Logger.LogError($"No level locator found for scene '{level}'", writeToConsole: true);
             return null;
         }
 

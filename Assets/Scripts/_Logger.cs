@@ -148,8 +148,7 @@ public static class _Logger
         LogInternal(LogType.Error, message, category, writeToConsole);
     }
 
-    // bounce: the error also goes (bounces) to the console, as writeToConsole.
-    public static void LogError(string message, bool bounce) => LogError(message, LogCategory.Other, bounce);
+    public static void LogError(string message, bool writeToConsole) => LogError(message, LogCategory.Other, writeToConsole);
 
     public static void LogError(object message, LogCategory category = LogCategory.Other, bool writeToConsole = true)
     {
