@@ -34,7 +34,7 @@ public class StartTests : EngineTest
         StartHost();
         foreach (var t in new[] { typeof(InputKeyboardMapper), typeof(InputJoystickMapper), typeof(LevelTransitionsList), typeof(MapMaskRenderTexturesScriptableObject),
                      typeof(GamepadRumblesSO), typeof(AudioMixer), typeof(LocalizationsSO), typeof(MiniMapLocatorSO), typeof(InputSpriteDatabaseSO), typeof(EventSystem),
-                     typeof(TEMP_DeviceJoystickTypeWatcher_), typeof(LocalizationService), typeof(ScreenSizeTracker), typeof(InputDeviceManager), typeof(JoystickInputManager),
+                     typeof(DeviceJoystickTypeWatcher), typeof(LocalizationService), typeof(ScreenSizeTracker), typeof(InputDeviceManager), typeof(JoystickInputManager),
                      typeof(KeyboardInputManager), typeof(IInput), typeof(ILevelLoaderEvents), typeof(IReadonlyLevelLoaderEvents), typeof(LevelLoaderData), typeof(LevelLoader),
                      typeof(PayloadManager), typeof(ParticleSystemManager), typeof(DeepLink), typeof(CameraScreenShake), typeof(SaveDataSettingsSO), typeof(SceneManagerSO),
                      typeof(DefaultSceneSO), typeof(TimeScale), typeof(SaveSystem), typeof(UiNextSelectable), typeof(CurrentViewController), typeof(TransitionsTableFactory) })

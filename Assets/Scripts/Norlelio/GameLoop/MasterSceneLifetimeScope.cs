@@ -41,7 +41,7 @@ public class MasterSceneLifetimeScope : SceneLifetimeScope
         builder.RegisterInstance(miniMapLocatorSO);
         builder.RegisterInstance(inputSpriteDatabaseSO);
         builder.RegisterInstance(eventSystem);
-        builder.Register<TEMP_DeviceJoystickTypeWatcher_>(Lifetime.Singleton).As<TEMP_DeviceJoystickTypeWatcher_, IStartable, System.IDisposable>();
+        builder.Register<DeviceJoystickTypeWatcher>(Lifetime.Singleton).As<DeviceJoystickTypeWatcher, IStartable, System.IDisposable>();
         builder.Register<LocalizationService>(Lifetime.Singleton).As<LocalizationService, IInitializable>();
         builder.Register<ScreenSizeTracker>(Lifetime.Singleton).As<ScreenSizeTracker, IStartable, VContainer.Unity.ITickable>();
         builder.Register<InputDeviceManager>(Lifetime.Singleton)

@@ -4,7 +4,7 @@ using System;
 
 using UnityEngine.InputSystem;
 
-public class TEMP_DeviceJoystickTypeWatcher_ : IStartable, IDisposable
+public class DeviceJoystickTypeWatcher : IStartable, IDisposable
 {
     private CompositeDisposable _disposable = new();
     

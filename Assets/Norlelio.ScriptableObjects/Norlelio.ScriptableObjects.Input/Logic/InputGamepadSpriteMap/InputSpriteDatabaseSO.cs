@@ -14,7 +14,7 @@ public class InputSpriteDatabaseSO : ScriptableObject
     public InputGamepadSpriteMapSO Switch;
 
     // ----------------------------------------------------------------
-    public string GetSprite(string text, IInput input, TEMP_DeviceJoystickTypeWatcher_ watcher, InputJoystickMapper inputJoystickMapper, InputKeyboardMapper inputKeyboardMapper)
+    public string GetSprite(string text, IInput input, DeviceJoystickTypeWatcher watcher, InputJoystickMapper inputJoystickMapper, InputKeyboardMapper inputKeyboardMapper)
     {
         if (string.IsNullOrEmpty(text))
         {
@@ -60,7 +60,7 @@ public class InputSpriteDatabaseSO : ScriptableObject
         return Keyboard.FindSpriteName(keyCode, group);
     }
 
-    string GetGamepadSprite(string text, string group, TEMP_DeviceJoystickTypeWatcher_ watcher, InputJoystickMapper inputJoystickMapper)
+    string GetGamepadSprite(string text, string group, DeviceJoystickTypeWatcher watcher, InputJoystickMapper inputJoystickMapper)
     {
         if (inputJoystickMapper == null)
         {
