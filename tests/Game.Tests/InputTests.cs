@@ -223,9 +223,9 @@ public class InputTests : EngineTest, IDisposable
         Enable(db.Keyboard); Enable(db.Xbox); Enable(db.Playstation);
         string Sprite(string text) => db.GetSprite(text, input, watcher, pads, keys);
 
-        Assert.Equal(KeyCode.Space, keys.Gimme1Gimme1("GamePlayActions.Jump"));
-        Assert.Equal(KeyCode.JoystickButton0, pads.Gimme1Gimme1("X.GamePlayAction.Jump"));
-        Assert.Equal(KeyCode.None, keys.Gimme1Gimme1("NoSuchActions.Jump"));
+        Assert.Equal(KeyCode.Space, keys.GetKeyCode("GamePlayActions.Jump"));
+        Assert.Equal(KeyCode.JoystickButton0, pads.GetKeyCode("X.GamePlayAction.Jump"));
+        Assert.Equal(KeyCode.None, keys.GetKeyCode("NoSuchActions.Jump"));
         Tap(KeyCode.Space, true);
         Assert.Equal("key_space", Sprite("GamePlayActions.Jump"));
         Assert.Equal("Error", Sprite("GamePlayActions.Dash"));

@@ -113,7 +113,7 @@ public class InputKeyboardMapper : ScriptableObject
         return arr;
     }
 
-    public KeyCode Gimme1Gimme1(string input)
+    public KeyCode GetKeyCode(string input)
     {
         if (string.IsNullOrEmpty(input))
             return KeyCode.None;

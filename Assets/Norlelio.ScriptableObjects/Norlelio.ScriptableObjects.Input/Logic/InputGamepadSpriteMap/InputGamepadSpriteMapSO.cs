@@ -207,7 +207,7 @@ public class InputGamepadSpriteMapSO : ScriptableObject
         KeyCode keyCode = default;
         if (joystickMapper != null)
         {
-            keyCode = joystickMapper.Gimme1Gimme1(input);
+            keyCode = joystickMapper.GetKeyCode(input);
         }
 
         if (keyCode == KeyCode.None)

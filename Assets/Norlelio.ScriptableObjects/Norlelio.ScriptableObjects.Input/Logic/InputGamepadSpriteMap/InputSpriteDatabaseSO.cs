@@ -48,7 +48,7 @@ public class InputSpriteDatabaseSO : ScriptableObject
         }
 
         KeyCode keyCode = inputKeyboardMapper != null
-            ? inputKeyboardMapper.Gimme1Gimme1(text)
+            ? inputKeyboardMapper.GetKeyCode(text)
             : KeyCode.None;
 
         if (keyCode == KeyCode.None)

@@ -117,7 +117,7 @@ public class InputSpriteMapSO : ScriptableObject
         KeyCode keyCode = default;
         if (keyboardMapper != null)
         {
-            keyCode = keyboardMapper.Gimme1Gimme1(input);
+            keyCode = keyboardMapper.GetKeyCode(input);
         }
         else
         {

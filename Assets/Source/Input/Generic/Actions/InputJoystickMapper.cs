@@ -168,7 +168,7 @@ public class InputJoystickMapper : ScriptableObject
     }
 
     // O(1) hot path.
-    public KeyCode Gimme1Gimme1(string input)
+    public KeyCode GetKeyCode(string input)
     {
         if (string.IsNullOrEmpty(input))
         {
