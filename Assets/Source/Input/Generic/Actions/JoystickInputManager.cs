@@ -43,7 +43,7 @@ public class JoystickInputManager : IInputManager, IDisposable, IInitializable
                     $"InputJoystickMapper is missing property '{propName}' for enum {actionType.Name}.");
             }
 
-            var mapListObj = prop.GetValue(JoystickMapper) as object
+            var mapListObj = prop.GetValue(JoystickMapper)
                              ?? throw new InvalidOperationException($"{propName} returned null.");
 
             _maps[actionType] = mapListObj;
@@ -69,8 +69,7 @@ public class JoystickInputManager : IInputManager, IDisposable, IInitializable
             throw new KeyNotFoundException($"No handler registered for {typeof(TEnum).Name}");
         }
 
-        var handler = (GenericActionStateHandler<TEnum>)handlerObj;
-        return handler[action];
+        return ((GenericActionStateHandler<TEnum>)handlerObj)[action];
     }
 
     /// <summary>
