@@ -88,13 +88,13 @@ public class GenericActionStateHandler<TAction> : IGenericActionStateHandler whe
 
     private void UpdateState(TAction action, ActionButtonState newState, bool forceNotify)
     {
-        var statePrp = _actionStates[action];
-        if (!forceNotify && statePrp.Value == newState)
+        var stateProperty = _actionStates[action];
+        if (!forceNotify && stateProperty.Value == newState)
             return;
 
-        bool changed = statePrp.Value != newState;
-        statePrp.Value = newState;
+        bool changed = stateProperty.Value != newState;
+        stateProperty.Value = newState;
         if (forceNotify && !changed) // a new value already notifies
-            statePrp.ForceNotify();
+            stateProperty.ForceNotify();
     }
 }
