@@ -365,9 +365,9 @@ public class InputGamepadSpriteMapSO : ScriptableObject
     // -------------------------------------------------------------
 
     // KeyCode.JoystickButton0 (330) .. KeyCode.JoystickButton19 (349)
-    static bool IsButtonKeyCode(KeyCode code) => (int)code >= 330 && (int)code <= 349;
+    static bool IsButtonKeyCode(KeyCode code) => code >= KeyCode.JoystickButton0 && code <= KeyCode.JoystickButton19;
 
-    static int GamepadButtonKeyCodeToIndex(KeyCode code) => (int)code - 330;
+    static int GamepadButtonKeyCodeToIndex(KeyCode code) => (int)code - (int)KeyCode.JoystickButton0;
 
     // Stick KeyCodes start at 350, offset by Stick * 4 + StickDirection
     static int StickKeyCodeToIndex(KeyCode code) => (int)code - 350;
