@@ -352,7 +352,7 @@ public class Map : MonoBehaviour
     {
         if (!_mapIcons.TryGetValue(guid, out GameObject go))
         {
-            go = InstantiateType(data);
+            go = InstantiateIcon(data);
             if (go != null)
                 _mapIcons[guid] = go;
             
@@ -370,10 +370,10 @@ public class Map : MonoBehaviour
         if (go == null)
             return;
 
-        UpdateType(go, data);
+        UpdateIcon(go, data);
     }
 
-    private void UpdateType(GameObject go, MapIconData data)
+    private void UpdateIcon(GameObject go, MapIconData data)
     {
         if (!data.isVisible)
         {
@@ -436,7 +436,7 @@ public class Map : MonoBehaviour
         }
     }
 
-    private GameObject InstantiateType(MapIconData data)
+    private GameObject InstantiateIcon(MapIconData data)
     {
         var mapIconPrefabsSO = miniMapLocatorSo.MapIconPrefabs.FirstOrDefault(mapIconPrefabsSO => mapIconPrefabsSO.Type == data.Type);
 
