@@ -51,11 +51,11 @@ public class CutSceneManager : MonoBehaviour
             return;
         }
 
-        foreach (var b in director.playableAsset.outputs)
+        foreach (var output in director.playableAsset.outputs)
         {
-            if (b.outputTargetType == typeof(Cinemachine.CinemachineBrain))
+            if (output.outputTargetType == typeof(Cinemachine.CinemachineBrain))
             {
-                director.SetGenericBinding(b.sourceObject, brain);
+                director.SetGenericBinding(output.sourceObject, brain);
             }
         }
     }
@@ -90,7 +90,7 @@ public class CutSceneManager : MonoBehaviour
             .AddTo(this);
 
         CutSceneStarted
-            .Subscribe(a =>
+            .Subscribe(_ =>
             {
                 isTimelinePausedBySignal.Value = false;
                 Observable.EveryUpdate(UnityFrameProvider.Update)
