@@ -11,8 +11,8 @@ public class IsHealthAboveThresholdCondition : Conditional
     public override TaskStatus OnUpdate()
     {
         var health = CharacterStateData.healthComponent;
-        var currentHealth = (float)health.currentHealth.Value / (float)health.maxHealth.Value;
-        if (!(currentHealth > healthPercentThreshold))
+        var healthPercent = (float)health.currentHealth.Value / (float)health.maxHealth.Value;
+        if (!(healthPercent > healthPercentThreshold))
             return TaskStatus.Failure;
         return TaskStatus.Success;
     }
