@@ -23,15 +23,15 @@ public static class GameObjectExtensions
         return results;
     }
 
-    private static void CollectChildrenWithLayer(Transform parent, int envLayer, List<GameObject> results)
+    private static void CollectChildrenWithLayer(Transform parent, int layer, List<GameObject> results)
     {
         foreach (Transform child in parent)
         {
-            if (child.gameObject.layer == envLayer)
+            if (child.gameObject.layer == layer)
             {
                 results.Add(child.gameObject);
             }
-            CollectChildrenWithLayer(child, envLayer, results);
+            CollectChildrenWithLayer(child, layer, results);
         }
     }
 }
