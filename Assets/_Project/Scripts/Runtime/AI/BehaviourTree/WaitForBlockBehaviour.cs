@@ -12,7 +12,7 @@ public class WaitForBlockBehaviour : BaseBehaviour
 
     public override void OnStart()
     {
-        _Logger.Log("WaitForBlockBehaviour - Start", default(_Logger.LogCategory), true);
+        _Logger.Log("WaitForBlockBehaviour - Start", _Logger.LogCategory.Other, true);
 
         var timeout = Observable
             .Timer(System.TimeSpan.FromSeconds(timeoutSeconds))
@@ -30,7 +30,7 @@ public class WaitForBlockBehaviour : BaseBehaviour
 
     void OnResult(bool result)
     {
-        _Logger.Log($"WaitForBlockBehaviour - Result: {result}", default(_Logger.LogCategory), true);
+        _Logger.Log($"WaitForBlockBehaviour - Result: {result}", _Logger.LogCategory.Other, true);
         status.Value = result ? TaskStatus.Success : TaskStatus.Failure;
     }
 }
