@@ -11,8 +11,7 @@ namespace Utils
 
         public static T Measure<T>(Func<T> func, string label = null)
         {
-            T result = func();
-            return result;
+            return func();
         }
     }
 }

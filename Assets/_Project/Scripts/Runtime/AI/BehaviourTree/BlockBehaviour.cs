@@ -51,9 +51,7 @@ public class BlockBehaviour : BaseBehaviour
         var isBlockSuccessState = newState == CharacterState.BlockGroundSuccess
                                   || newState == CharacterState.BlockAirSuccess;
 
-        var result = isBlockState && isBlockSuccessState ? TaskStatus.Success : TaskStatus.Failure;
-
-        return result;
+        return isBlockState && isBlockSuccessState ? TaskStatus.Success : TaskStatus.Failure;
     }
 
     void ObserveExitFromSuccessState(CharacterState state)
@@ -63,8 +61,6 @@ public class BlockBehaviour : BaseBehaviour
             .Take(1)
             .Subscribe(stateChange =>
             {
-                var previousState = stateChange.FromState;
-                var newState = stateChange.ToState;
                 status.Value = TaskStatus.Success;
             })
             .AddTo(this);
