@@ -16,12 +16,12 @@ public class MultiConditional : Conditional
     {
         if (condtionalTasks.Length != 0)
         {
-            foreach (var condtionalTask in condtionalTasks)
+            foreach (var conditionalTask in condtionalTasks)
             {
-                condtionalTask.Owner = Owner;
-                condtionalTask.GameObject = gameObject;
-                condtionalTask.Transform = transform;
-                condtionalTask.OnAwake();
+                conditionalTask.Owner = Owner;
+                conditionalTask.GameObject = gameObject;
+                conditionalTask.Transform = transform;
+                conditionalTask.OnAwake();
             }
         }
     }
@@ -30,10 +30,10 @@ public class MultiConditional : Conditional
     {
         if (condtionalTasks.Length != 0)
         {
-            foreach (var condtionalTask in condtionalTasks)
+            foreach (var conditionalTask in condtionalTasks)
             {
-                ObjectResolver.Inject(condtionalTask);
-                condtionalTask.OnStart();
+                ObjectResolver.Inject(conditionalTask);
+                conditionalTask.OnStart();
             }
         }
     }
@@ -69,9 +69,9 @@ public class MultiConditional : Conditional
     {
         if (condtionalTasks.Length != 0)
         {
-            foreach (var condtionalTask in condtionalTasks)
+            foreach (var conditionalTask in condtionalTasks)
             {
-                condtionalTask.OnEnd();
+                conditionalTask.OnEnd();
             }
         }
     }
