@@ -10,7 +10,7 @@ using Norlelio.Core.Util;
 using Transition = Transition<CharacterState, CharacterEvent, CharacterStateData>;
 
     public partial class TransitionsTableFactory {
-        // Build's inputs, read by the other parts (Transitions2, GetAttacksCrouchTransitions, be).
+        // Build's inputs, read by the other parts (Transitions2, GetAttacksCrouchTransitions, AttackExtraRules).
         private CharacterConditions conditions;
         private int maxAttackChain;
         private List<CharacterState> chainAttackState;
@@ -18,11 +18,11 @@ using Transition = Transition<CharacterState, CharacterEvent, CharacterStateData
         private CharacterState[] chainAttackHoldState, chainAttackHoldSuccessState, chainAttackHoldFailState;
         private CharacterEvent[] chainAttackHoldEvent, chainAttackHoldSuccessEvent, chainAttackHoldFailEvent;
 
-        private sealed partial class be {
+        private sealed partial class AttackExtraRules {
             internal CharacterConditions conditions;
             internal CharacterState[] attackExtraState;
             internal CharacterEvent[] attackExtraEvent;
-            internal System.Predicate<CharacterStateData> xi, xj, xk, xl;
+            internal System.Predicate<CharacterStateData> cachedHealingCondition, cachedCrouchCondition, cachedMovementCondition, cachedFallCondition;
         }
 
         public TransitionsTable<CharacterState, CharacterEvent, CharacterStateData> Build(CharacterConditions conditions, int maxAttackChain, int maxAttackCrouchChain) {
@@ -86,7 +86,7 @@ using Transition = Transition<CharacterState, CharacterEvent, CharacterStateData
                 new TransitionsTableBuilder<CharacterStateData, CharacterState, CharacterEvent>().InitialState(CharacterState.Idle)
                     .Add(Transitions2)
                     .Add(() => GetAttacksCrouchTransitions(chainAttackCrouchState, chainAttackCrouchEvent, maxAttackCrouchChain, conditions))
-                    .Add(new be { conditions = conditions, attackExtraState = attackExtraState, attackExtraEvent = attackExtraEvent }.BuildAttackExtraTransitions)
+                    .Add(new AttackExtraRules { conditions = conditions, attackExtraState = attackExtraState, attackExtraEvent = attackExtraEvent }.BuildAttackExtraTransitions)
                     .Add(Transition.From(CharacterState.Rise, CharacterState.Fall).To(CharacterState.DashDown).On(CharacterEvent.StartDashDown))
                     .Add(Transition.From(CharacterState.DashDown).To(CharacterState.Fall).On(CharacterEvent.StartJump)
                         .When(data => data.animationHandler.DashDown.IsOverTime()))

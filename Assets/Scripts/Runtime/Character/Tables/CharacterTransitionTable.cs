@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
     public partial class TransitionsTableFactory
     {
-        private sealed partial class be
+        private sealed partial class AttackExtraRules
         {
             internal bool CrouchCondition(CharacterStateData data)
             {
@@ -106,25 +106,25 @@ using System.Collections.Generic;
                         .From(new[] { extraState })
                         .To(new[] { CharacterState.Healing })
                         .On(new[] { extraEvent })
-                        .When(xi ?? (xi = ExtraHealingCondition)));
+                        .When(cachedHealingCondition ?? (cachedHealingCondition = ExtraHealingCondition)));
 
                     transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>
                         .From(new[] { extraState })
                         .To(new[] { CharacterState.Crouch })
                         .On(new[] { extraEvent })
-                        .When(xj ?? (xj = ExtraCrouchCondition)));
+                        .When(cachedCrouchCondition ?? (cachedCrouchCondition = ExtraCrouchCondition)));
 
                     transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>
                         .From(new[] { extraState })
                         .To(new[] { CharacterState.Run })
                         .On(new[] { extraEvent })
-                        .When(xk ?? (xk = ExtraMovementCondition)));
+                        .When(cachedMovementCondition ?? (cachedMovementCondition = ExtraMovementCondition)));
 
                     transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>
                         .From(new[] { extraState })
                         .To(new[] { CharacterState.Fall })
                         .On(new[] { extraEvent })
-                        .When(xl ?? (xl = ExtraFallCondition)));
+                        .When(cachedFallCondition ?? (cachedFallCondition = ExtraFallCondition)));
 
                     transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>
                         .From(new[] { extraState })
