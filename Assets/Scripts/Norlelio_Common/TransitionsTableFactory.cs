@@ -4,7 +4,7 @@ using System.Linq;
 public partial class TransitionsTableFactory
 {
     
-    private IEnumerable<Transition<CharacterState, CharacterEvent, CharacterStateData>> Transitions2()
+    private IEnumerable<Transition<CharacterState, CharacterEvent, CharacterStateData>> GetAttackChainTransitions()
     {
         List<Transition<CharacterState, CharacterEvent, CharacterStateData>> transitions = new();
 

@@ -10,7 +10,7 @@ using Norlelio.Core.Util;
 using Transition = Transition<CharacterState, CharacterEvent, CharacterStateData>;
 
     public partial class TransitionsTableFactory {
-        // Build's inputs, read by the other parts (Transitions2, GetAttacksCrouchTransitions, AttackExtraRules).
+        // Build's inputs, read by the other parts (GetAttackChainTransitions, GetAttacksCrouchTransitions, AttackExtraRules).
         private CharacterConditions conditions;
         private int maxAttackChain;
         private List<CharacterState> chainAttackState;
@@ -84,7 +84,7 @@ using Transition = Transition<CharacterState, CharacterEvent, CharacterStateData
 
             var transitions =
                 new TransitionsTableBuilder<CharacterStateData, CharacterState, CharacterEvent>().InitialState(CharacterState.Idle)
-                    .Add(Transitions2)
+                    .Add(GetAttackChainTransitions)
                     .Add(() => GetAttacksCrouchTransitions(chainAttackCrouchState, chainAttackCrouchEvent, maxAttackCrouchChain, conditions))
                     .Add(new AttackExtraRules { conditions = conditions, attackExtraState = attackExtraState, attackExtraEvent = attackExtraEvent }.BuildAttackExtraTransitions)
                     .Add(Transition.From(CharacterState.Rise, CharacterState.Fall).To(CharacterState.DashDown).On(CharacterEvent.StartDashDown))
