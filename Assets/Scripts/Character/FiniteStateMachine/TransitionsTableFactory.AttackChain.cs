@@ -59,7 +59,7 @@ public partial class TransitionsTableFactory
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(attackState)
                     .To(CharacterState.Crouch).On(attackEvent).When(_ => conditions.Crouch));
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(attackState)
-                    .To(CharacterState.Run).On(default(CharacterEvent)).When(_ => conditions.Movement && conditions.MovementInterruptible));
+                    .To(CharacterState.Run).On(CharacterEvent.StartRunning).When(_ => conditions.Movement && conditions.MovementInterruptible));
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(attackState)
                     .To(CharacterState.Run).On(CharacterEvent.MovementInterruptible).When(_ => conditions.Movement && conditions.MovementInterruptible));
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(attackState)
@@ -67,7 +67,7 @@ public partial class TransitionsTableFactory
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(attackState)
                     .To(CharacterState.Fall).On(attackEvent).When(_ => conditions.Fall));
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(attackState)
-                    .To(default(CharacterState)).On(attackEvent));
+                    .To(CharacterState.Idle).On(attackEvent));
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(attackState)
                     .To(CharacterState.AttackCrouch1).On(CharacterEvent.StartAttack).When(state => state.variables.attackInterruptible.Value && 1 <= conditions.AttacksCrouchUnlocked && conditions.Crouch && state.variables.isGrounded.Value));
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(attackState)
@@ -106,7 +106,7 @@ public partial class TransitionsTableFactory
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(holdState)
                     .To(CharacterState.AttackSlide).On(CharacterEvent.AttackInterruptible).When(state => state.variables.wasAttackPressed.Value && state.variables.isGrounded.Value && conditions.AttackSlide));
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(holdState)
-                    .To(default(CharacterState)).On(holdEvent));
+                    .To(CharacterState.Idle).On(holdEvent));
 
                 
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(successState)
@@ -126,7 +126,7 @@ public partial class TransitionsTableFactory
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(successState)
                     .To(CharacterState.AttackSlide).On(CharacterEvent.AttackInterruptible).When(state => state.variables.wasAttackPressed.Value && state.variables.isGrounded.Value && conditions.AttackSlide));
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(successState)
-                    .To(default(CharacterState)).On(successEvent));
+                    .To(CharacterState.Idle).On(successEvent));
                 
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(failState)
                     .To(CharacterState.Healing).On(failEvent).When(_ => conditions.HealingCompound));
@@ -145,7 +145,7 @@ public partial class TransitionsTableFactory
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(failState)
                     .To(CharacterState.AttackSlide).On(CharacterEvent.AttackInterruptible).When(state => state.variables.wasAttackPressed.Value && state.variables.isGrounded.Value && conditions.AttackSlide));
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(failState)
-                    .To(default(CharacterState)).On(failEvent));
+                    .To(CharacterState.Idle).On(failEvent));
                 
                 transitions.Add(Transition<CharacterState, CharacterEvent, CharacterStateData>.From(holdState)
                     .To(successState).On(CharacterEvent.AttackReleased).When(_ => conditions.AttackHeld && !conditions.IgnoreAttackHoldSuccessAndFailure));
