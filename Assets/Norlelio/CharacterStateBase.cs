@@ -72,9 +72,9 @@ public class CharacterStateBase : StateBase<CharacterStateData, CharacterEvent>
 
         StateBaseExtensions.AddTo(stateTransitionObserver.StateChanged().Subscribe(stateChange =>
         {
-            var prevSate = stateChange.FromState;
+            var prevState = stateChange.FromState;
             var state = stateChange.ToState;
-            var continuePrevAnimation = stateSettings.ContinueStates.Contains(prevSate);
+            var continuePrevAnimation = stateSettings.ContinueStates.Contains(prevState);
             this.state.animationHandler.PlayAnimationForState(state, 0, stateSettings.IsLooping,
                 continuePrevAnimation);
             this.state.animationHandler.ForceUpdate();
