@@ -85,7 +85,7 @@ public class CharacterHitDetectionService
         Vector3 worldCenter = collider.transform.TransformPoint(collider.center);
         Vector3 halfExtents = Vector3.Scale(collider.size, collider.transform.lossyScale) * 0.5f;
         Quaternion worldRotation = collider.transform.rotation;
-        int layerMask = -1;
+        int layerMask = Physics.AllLayers;
 
         if (owner == null || !back)
         {
@@ -110,7 +110,7 @@ public class CharacterHitDetectionService
             return Enumerable.Empty<Collider>();
         }
 
-        int layerMask = -1;
+        int layerMask = Physics.AllLayers;
 
         // No flipping — just query
         if (owner == null || !back)
