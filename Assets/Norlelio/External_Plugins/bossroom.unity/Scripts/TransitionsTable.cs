@@ -61,11 +61,10 @@ public class TransitionsTable<TState, TEvent, TGlobalState> where TState : struc
             return null;
         }
 
-        var nextState = destinations
+        return destinations
             .Where(transition => transition.condition is null || transition.condition(globalState))
             .Select(transition => (TState?)transition.toState)
             .FirstOrDefault();
-        return nextState.HasValue ? nextState.Value : null;
     }
 
     public string ToGraphvizDot()
