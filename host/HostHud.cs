@@ -49,7 +49,7 @@ public static class HostHud
         Set(manager, "isInDimension", dimension);
         var dimensionMask = Rect<Image>(canvas, "IsInDimension2", new Vector2(100, 100));
         dimensionMask.color = new Color(1, 1, 1, 0);
-        Set(dimensionMask.gameObject.AddComponent<hudhemask>(), "fadeTweenSettings", Fade(0.3f, 0.3f, 0));
+        Set(dimensionMask.gameObject.AddComponent<HUDDimensionMask>(), "fadeTweenSettings", Fade(0.3f, 0.3f, 0));
         Set(manager, "isInDimension2", dimensionMask);
 
         var health = Rect<HealthBarWithSegmentsUI>(canvas, "HealthBar", new Vector2(400, 40));

@@ -176,11 +176,11 @@ public class HUDSceneManager : SceneManagerBase
         isInDimension.gameObject.SetActive(!isInDimension.gameObject.activeSelf);
         if (isInDimension.gameObject.activeSelf)
         {
-            isInDimension2.GetComponent<hudhemask>().Enable();
+            isInDimension2.GetComponent<HUDDimensionMask>().Enable();
         }
         else
         {
-            isInDimension2.GetComponent<hudhemask>().Disable();
+            isInDimension2.GetComponent<HUDDimensionMask>().Disable();
         }
     }
 

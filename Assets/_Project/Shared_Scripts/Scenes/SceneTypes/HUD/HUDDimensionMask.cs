@@ -5,7 +5,7 @@ using UnityEngine.UI;
 // The mask over the HUD's second dimension image, switched by HUDSceneManager.ToggleDimension: Enable fades its graphic in,
 // Disable fades it out.
 [RequireComponent(typeof(Graphic))]
-public class hudhemask : MonoBehaviour
+public class HUDDimensionMask : MonoBehaviour
 {
     [SerializeField] private UI.FadeInOutTween fadeTweenSettings;
 
